@@ -1,0 +1,20 @@
+using Bravonex.Lib.Asset;
+
+namespace Bravonex.Asset
+{
+    public class CreateText
+    {
+        public static IAssetStorategy<string> New(string remoteRoot, string path)
+        {
+            var parsedPath = new ParsedPath(remoteRoot, path);
+            // Text assets are always built from a remote location.
+            return parsedPath.Create(loc => Remote(loc));
+        }
+
+        private static IAssetStorategy<string> Remote(Location loc)
+        {
+            var builder = new TextBuilder();
+            return new DownloadAsset<string>(builder, loc);
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using Bravonex.Lib.Asset;
+using System.Linq;
+using UnityEngine;
+
+namespace Bravonex.Asset
+{
+    public class CreateWebPTexture
+    {
+        /// <summary>
+        /// Create a new asset that downloads specified webp texture.
+        /// </summary>
+        /// <param name="remoteRoot">the root directory of repository</param>
+        /// <param name="path">Location has path. If you specify asset.remoteRoot="http://localhost/", and Location.path = "asset/s_002.webp", the asset will be downloaded from "http://localhost/asset/s_002.webp". </param>
+        public static IAssetStorategy<Texture2D> New(string remoteRoot, string path, int? encriptSize)
+        {
+            var parsedPath = new ParsedPath(remoteRoot, path);
+            // encriptSize may be null, and it is forwarded unchanged to the WebP builder so that
+            // it decides how to decode.
+            return parsedPath.Create(loc => Remote(loc, encriptSize));
+        }
+
+        private static IAssetStorategy<Texture2D> Remote(Location loc, int? encriptSize)
+        {
+            var builder = new WebPTextureBuilder(encriptSize);
+            return new DownloadAsset<Texture2D>(builder, loc);
+        }
+    }
+}

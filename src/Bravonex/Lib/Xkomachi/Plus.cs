@@ -1,0 +1,20 @@
+using System;
+using System.Xml.Linq;
+using System.Linq;
+
+namespace Bravonex.Lib.Xkomachi{
+  public class Plus : Token{
+    Token [] tokens;
+    public Plus(XElement e, XSystem system){
+      tokens = e.Elements().Select(e1 => Parser.Parse(e1, system)).ToArray();
+    }
+    public Object Eval(){
+      var tokenValues = tokens.Select(t => t.Eval() as IIntType);
+      if(tokenValues.Any(x => x == null))
+        throw new InvaludArgument();
+      // The sum wraps silently on overflow. An empty element throws.
+      var value = tokenValues.Select(x => x.ToInt()).Aggregate((a, b) => a + b);
+      return new IntType(value);
+    }
+  }
+}

@@ -1,0 +1,13 @@
+using System;
+namespace Bravonex.XML.Effect{
+using Helper;
+/// <summary>
+/// Play runs the animated effect; forward and backward apply its lasting result when stepping
+/// without playback.
+/// </summary>
+public class StepEval{
+    public Func<NovelManager, ICounter> play;
+    public Action forward;
+    public Action backward;
+}
+}

@@ -1,0 +1,16 @@
+using Bravonex;
+using Bravonex.Util;
+using Bravonex.Lib.Asset;
+
+public class BravonexMovieImage : BravonexImage, IImageController {
+	public void Create(ILocalAsset asset, bool loop){
+		gameObject.AddComponent<BravonexFFmepgMovieGraphic>();
+		// Reports ready at once, since no asset is loaded here.
+		imageReady.Call();
+	}
+
+	public void OnCreate ()
+	{
+		gameObject.layer = ImageManager.ImageLayer;
+	}
+}

@@ -1,0 +1,32 @@
+using UnityEngine;
+using System;
+
+using Bravonex.Helper.Global;
+using Bravonex.Lib.Extensions;
+using Bravonex.Lib.Collection;
+using Bravonex.Lib.Entity.Procedure;
+using Bravonex.Lib.Entity.Procedure.Preprocess;
+using Bravonex.Lib.Math;
+
+namespace NovelUI {
+    /// <summary>
+    /// Reader control exposing the current scenario and word position.
+    /// </summary>
+    public interface INovelController {
+        NovelManager Novel { get; }
+        string ScenarioID { get; }
+        int WordID { get; }
+
+        /// <summary>
+        /// Temporary click handler; remove it with RemoveTemporaryOnClickAction when done.
+        /// </summary>
+        void SetTemporaryOnCLick(Action OnClick);
+        void RemoveTemporaryOnClickAction();
+
+        /// <summary>
+        /// Pause and StartReading stop and resume reader progress.
+        /// </summary>
+        void Pause();
+        void StartReading();
+    }
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+using Bravonex.Lib.Asset;
+using Bravonex.Lib.Asset.MergedTexture;
+
+namespace ObjectModel
+{
+    /// <summary>
+    /// Texture assembled through a merge strategy and scaled by Scale.
+    /// </summary>
+    public interface IMergeTexture
+    {
+        IAssetStorategy<IMergeMethod> MergeStorategy();
+        Vector2 Scale { get; }
+    }
+}

@@ -1,0 +1,37 @@
+using UnityEngine;
+using System.Linq;
+using System.Xml.Linq;
+using Bravonex;
+using Bravonex.Lib.Asset;
+using Bravonex.Helper;
+
+namespace ObjectModel
+{
+	/// <summary>
+	/// Merges its children, pictures and blend effects, in document order into one texture and then
+	/// into one sprite.
+	/// </summary>
+	public class MergedSpriteModel : SingleSpriteBase
+	{
+		Vector2 scale;
+		IAssetStorategy<Sprite> storategy;
+		AssetFactory<Sprite> factory;
+
+		public MergedSpriteModel(XElement e,IImageManager manager) : base(e)
+		{
+			var graphics = this.CreateGraphics(e.Elements(), manager);
+			// The scale comes from the first child only, so an empty merge throws here.
+			scale = graphics.First().Scale;
+
+			var texStorategy = new MergedTexture(graphics.Select(m => m.MergeStorategy()));
+
+			// Position and crop apply to the merged result, not to each layer.
+			storategy = new TextureToSprite(PixelPosition,Crop, Utility.PixelsToUnits, texStorategy);
+
+			factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy(storategy);
+		}
+		public override IAssetStorategy<Sprite> Storategy { get { return storategy; } }
+		public override AssetFactory<Sprite> SpriteFactory { get { return factory; } }
+		public override Vector2 Scale { get { return scale; } }
+	}
+}

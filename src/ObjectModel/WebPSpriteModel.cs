@@ -1,0 +1,36 @@
+using UnityEngine;
+using System.Xml.Linq;
+using Bravonex.Lib.Asset;
+using Bravonex.Helper;
+
+namespace ObjectModel
+{
+	public class WebPSpriteModel : SingleSpriteBase,IMergeSprite
+	{
+		IAssetStorategy<Texture2D> texStorategy;
+		AssetFactory<Sprite> factory;
+		TextureToSprite storategy;
+
+		public WebPSpriteModel(XElement e, string remoteRoot) : base(e)
+		{
+			int? size = null;
+			// encrypt_size is read only when encrypted is true and defaults to -1 if absent;
+			// otherwise the size stays null.
+			if (e.AttributeBool("encrypted", false))
+			{
+				size = e.AttributeInt("encrypt_size", -1);
+			}
+			texStorategy = Bravonex.Asset.CreateWebPTexture.New(remoteRoot, e.AttributeNNString("src"), size);
+			storategy = new TextureToSprite(PixelPosition,Crop, Utility.PixelsToUnits, texStorategy);
+			factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy(storategy);
+		}
+		public override IAssetStorategy<Sprite> Storategy { get { return storategy; } }
+		public override AssetFactory<Sprite> SpriteFactory { get { return factory; } }
+		public IAssetStorategy<MergedTexture.IMergeMethod> MergeStorategy()
+		{
+			// As in NormalSpriteModel, the offset goes back to the XML's downward y for merging.
+			var offset = new Vector2(PixelPosition.x, -PixelPosition.y);
+			return new MergingTexture(texStorategy, offset);
+		}
+	}
+}
