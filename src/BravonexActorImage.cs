@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Bravonex;
-using Bravonex.Util;
 using Bravonex.Lib.Asset;
 using Bravonex.Helper;
 

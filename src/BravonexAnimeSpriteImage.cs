@@ -1,7 +1,6 @@
 using System.Linq;
 using UnityEngine;
 using Bravonex;
-using Bravonex.Util;
 using Bravonex.Lib.Asset;
 using Bravonex.Helper;
 

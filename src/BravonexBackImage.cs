@@ -1,5 +1,4 @@
 using Bravonex;
-using Bravonex.Util;
 using Bravonex.Helper;
 using Bravonex.Lib.Asset;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Bravonex;
-using Bravonex.Util;
 using Bravonex.Helper;
 using Bravonex.Lib.Asset;
 

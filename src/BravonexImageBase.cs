@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Bravonex;
-using Bravonex.Util;
 using Bravonex.Helper;
 using Bravonex.Lib.Asset;
 

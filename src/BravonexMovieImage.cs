@@ -1,5 +1,4 @@
 using Bravonex;
-using Bravonex.Util;
 using Bravonex.Lib.Asset;
 
 public class BravonexMovieImage : BravonexImage, IImageController {

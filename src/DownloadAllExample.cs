@@ -1,4 +1,3 @@
-using Bravonex.Async;
 using Bravonex.Lib.Asset;
 using Bravonex.Lib.Thread;
 using UnityEngine;

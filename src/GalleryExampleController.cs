@@ -1,5 +1,4 @@
 using System.IO;
-using Bravonex.Async;
 using Bravonex.Lib.Asset;
 using UnityEngine;
 using UnityEngine.UI;

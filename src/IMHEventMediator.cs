@@ -1,4 +1,3 @@
-using Bravonex.Scenario.Lib;
 using LanmeTia.Networking;
 using NovelData;
 using ralviRen;

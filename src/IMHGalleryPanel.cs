@@ -1,9 +1,7 @@
-using CGView;
 using Bravonex.Lib.Asset;
 using LanmeTia.Json;
 using LanmeTia.Networking;
 using NovelData;
-using RestClient;
 using ralviRen;
 using UnityEngine;
 using UnityEngine.UI;

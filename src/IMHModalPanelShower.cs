@@ -1,6 +1,5 @@
 using LanmeTia.Json;
 using LanmeTia.Networking;
-using RestClient;
 using Bravonex.Lib.Xkomachi;
 using NovelData;
 using ralviRen;

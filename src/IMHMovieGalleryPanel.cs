@@ -1,7 +1,5 @@
-using CGView;
 using LanmeTia.Json;
 using LanmeTia.Networking;
-using RestClient;
 using NovelData;
 using ralviRen;
 using UnityEngine;

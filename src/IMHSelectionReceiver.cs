@@ -1,5 +1,4 @@
 using Bravonex.Scenario;
-using Bravonex.Scenario.Lib;
 using NovelData;
 using ralviRen;
 using System.Collections;

@@ -1,5 +1,4 @@
 using Bravonex;
-using Bravonex.Configuration;
 using NovelUI;
 using UnityEngine;
 

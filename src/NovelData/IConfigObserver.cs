@@ -1,6 +1,3 @@
-using Bravonex.Lib.Extensions;
-using Bravonex.Lib.Extensions.Protocol;
-
 namespace NovelData
 {
     /// <summary>

@@ -1,13 +1,5 @@
 using UnityEngine;
 using System;
-
-using Bravonex.Helper.Global;
-using Bravonex.Lib.Extensions;
-using Bravonex.Lib.Collection;
-using Bravonex.Lib.Entity.Procedure;
-using Bravonex.Lib.Entity.Procedure.Preprocess;
-using Bravonex.Lib.Math;
-
 namespace NovelUI {
     /// <summary>
     /// Reader control exposing the current scenario and word position.

@@ -1,16 +1,11 @@
 using System.Collections.Generic;
 
 using UnityEngine;
-
-using Bravonex.Lib.Math;
 using Bravonex.Record;
 using Bravonex.Scenario;
 using Bravonex.Class;
 using Bravonex.XML.Scenario;
-using Bravonex.Lib.DLC.PostProcess;
 using Bravonex.Lib.Asset;
-using Bravonex.Lib.Asset.Components;
-
 using BinaryWord = System.Collections.Generic.KeyValuePair<string, byte[]>;
 
 namespace ObjectModel

@@ -1,11 +1,6 @@
 using UnityEngine;
 using Bravonex;
-using Bravonex.Helper.Global;
-using Bravonex.Lib.DLC.PostProcess;
-using Bravonex.Lib.IO;
 using Bravonex.Lib.Asset;
-using Bravonex.Lib.Math;
-
 namespace ObjectModel
 {
     /// <summary>

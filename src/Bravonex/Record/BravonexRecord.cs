@@ -3,7 +3,6 @@ using System.Linq;
 using System.Xml.Linq;
 
 using Bravonex.Helper;
-using Bravonex.Represent;
 using Bravonex.Scenario;
 
 using UnityEngine;

@@ -2,8 +2,6 @@ using UnityEngine;
 
 namespace Bravonex.Scenario
 {
-    using Resource;
-
     /// <summary>
     /// Options.
     /// </summary>

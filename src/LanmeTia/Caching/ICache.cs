@@ -2,8 +2,6 @@ using System;
 
 using UnityEngine;
 using Object = UnityEngine.Object;
-using LanmeTia.IO.Asset;
-
 namespace LanmeTia.Caching
 {
     /// <summary>

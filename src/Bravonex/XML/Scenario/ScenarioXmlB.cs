@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using Bravonex.Data;
 using Bravonex.Helper;
 using Bravonex.Lib.Asset;
 using Bravonex.Record;

@@ -6,11 +6,8 @@ using Bravonex.Helper;
 using Bravonex.Lib.Asset;
 using Bravonex.Lib.Xkomachi;
 using Bravonex.Record;
-using Bravonex.Reference;
 using Bravonex.Scenario;
 using Bravonex.Asset;
-using Bravonex.Permission;
-
 namespace Bravonex.XML.Scenario {
     public class Switch : XContentBase {
         private string sceneId;

@@ -8,10 +8,8 @@ using Bravonex.Helper;
 using Bravonex.Lib.Asset;
 using Bravonex.Lib.Xkomachi;
 using Bravonex.Record;
-using Bravonex.Reference;
 using Bravonex.Scenario;
 using Bravonex.Asset;
-using Bravonex.Permission;
 using Object = UnityEngine.Object;
 
 namespace Bravonex.XML.Scenario {

@@ -5,15 +5,11 @@ using System.Xml.Linq;
 using UnityEngine;
 
 using Bravonex;
-using Bravonex.Boot;
-using Bravonex.Backlog;
 using Bravonex.Helper;
 using Bravonex.Lib.Asset;
 using Bravonex.Record;
-using Bravonex.Reference;
 using Bravonex.Scenario;
 using Bravonex.Asset;
-using Bravonex.Permission;
 using Bravonex.Class;
 
 namespace Bravonex.XML.Scenario {

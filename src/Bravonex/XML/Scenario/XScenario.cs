@@ -2,14 +2,7 @@ using System.Collections.Generic;
 using Bravonex.Helper;
 using Bravonex.Class;
 using Bravonex.Scenario;
-using Bravonex.Lib.IO.XML;
-using Bravonex.Lib.IO.MotionAssets;
-using Bravonex.Lib.Collection;
 using Bravonex.Lib.Asset;
-using Bravonex.Lib.Caching;
-using Bravonex.Lib.Extensions;
-using Bravonex.Lib.Future.Network;
-using Bravonex.Lib.Future.Queue;
 using Bravonex.XML.Action;
 
 using BinaryWord = System.Collections.Generic.KeyValuePair<string, byte[]>;

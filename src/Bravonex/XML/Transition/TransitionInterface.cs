@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Bravonex.Helper;
 using Bravonex.Class;
-using Bravonex.Lib.Asset.Transition;
-
 using BinaryWord = System.Collections.Generic.KeyValuePair<string, byte[]>;
 using StringWord = System.Collections.Generic.KeyValuePair<string, string>;
 
