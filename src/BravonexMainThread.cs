@@ -6,6 +6,7 @@ using UnityEngine;
 using Bravonex.Record;
 using Bravonex.Scenario;
 using Bravonex.XML.Scenario;
+using Save = Bravonex.Record.Save;
 
 /// <summary>
 /// The main script thread; it holds the current parser and a stack of scenario records used for

@@ -10,7 +10,7 @@ using Bravonex.Lib.Asset;
 
 
 [RequireComponent(typeof(CanvasRenderer))]
-[RequireComponent(typeof(Image))]
+[RequireComponent(typeof(UnityEngine.UI.Image))]
 public class BravonexTextImage : BravonexBehaviour, Bravonex.Prefabable {
 
     public ActionBehaviour Show(float duration) {

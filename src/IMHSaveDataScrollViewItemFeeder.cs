@@ -111,7 +111,7 @@ public class IMHSaveDataScrollViewItemFeeder : ScrollItemFeeder<IndividualSaveIn
 
 		Action<Texture2D> callback = texture =>
 		{
-			var information = new SaveStructure.IndividualSaveInformation(
+			var information = new NovelData.SaveStructure.IndividualSaveInformation(
 				name, 
 				body,
 				texture

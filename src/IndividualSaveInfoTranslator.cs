@@ -10,7 +10,7 @@ public class IndividualSaveInfoTranslator
 	/// <summary>
 	/// A null information leaves no image and empty strings, which is how empty slots appear.
 	/// </summary>
-	public IndividualSaveInfoTranslator(SaveStructure.IndividualSaveInformation information)
+	public IndividualSaveInfoTranslator(NovelData.SaveStructure.IndividualSaveInformation information)
 	{
 		if(information == null) return;
 

@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using ralviRen;
+using NovelData;
 
 public class NovelUIPanel :
 MonoBehaviour

@@ -10,9 +10,9 @@ public class SettingsPanel : MonoBehaviour {
     [SerializeField] private Slider voiceVolume;
     [SerializeField] private Slider bgmVolume;
     [SerializeField] private Slider seVolume;
-    [SerializeField] private ralviRen.ralviRenButtonSet commentEnable;
-    [SerializeField] private ralviRen.ralviRenButtonSet movieEnable;
-    [SerializeField] private ralviRen.ralviRenButtonSet pushEnable;
+    [SerializeField] private ralviRenButtonSet commentEnable;
+    [SerializeField] private ralviRenButtonSet movieEnable;
+    [SerializeField] private ralviRenButtonSet pushEnable;
     [SerializeField] private InputField name;
 
     [SerializeField] private AudioClip seConfirmation;

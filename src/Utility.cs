@@ -1,4 +1,5 @@
 using UnityEngine;
+using Bravonex.Helper;
 using System.Linq;
 using System;
 using System.Collections.Generic;

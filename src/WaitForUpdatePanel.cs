@@ -2,6 +2,8 @@ using NovelUI;
 using UnityEngine;
 using System.Linq;
 using Bravonex.Lib.Xkomachi;
+using NovelData;
+using ralviRen;
 
 public class WaitForUpdatePanel
 	: MonoBehaviour

@@ -11,6 +11,7 @@ namespace Bravonex
 	using Bravonex.Record;
 	using Bravonex.Class;
 	using Bravonex.XML.Scenario;
+	using Save = Bravonex.Record.Save;
 	
 	public class BacklogManager
 	{

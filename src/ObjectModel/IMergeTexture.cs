@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using Bravonex.Lib.Asset;
-using Bravonex.Lib.Asset.MergedTexture;
+using static Bravonex.Lib.Asset.MergedTexture;
 
 namespace ObjectModel
 {

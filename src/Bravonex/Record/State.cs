@@ -20,7 +20,7 @@ namespace Bravonex.Record
             sounds = new List<Sound>();
             mainSet = new LayerSet();
             // A fresh main set holds a single null entry.
-            mainSet.Add(null);
+            mainSet.Add((string)null);
             localValues = new Bravonex.Lib.Xkomachi.VarTable();
         }
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Bravonex.Helper;
 
 namespace Bravonex.Scenario {
-	public abstract class StepContentBase : ITextStepContent {
+	public abstract class StepContentBase : ITextStepContent, IStepContent {
 		public abstract Helper.ActionBehaviour CreatePlay(Record.State state);
 		public abstract bool Forward(bool onPlay, Record.State state);
 		public abstract bool Backward(Record.State state);

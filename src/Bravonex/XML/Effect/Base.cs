@@ -22,7 +22,7 @@ public class EffectBase{
     /// <summary>
     /// Effects with nothing to load finish at once.
     /// </summary>
-    public virtual void Load(Action onFinish){
+    public virtual void Load(System.Action onFinish){
 	onFinish.Call();
     }
 }

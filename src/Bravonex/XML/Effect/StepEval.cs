@@ -7,7 +7,7 @@ using Helper;
 /// </summary>
 public class StepEval{
     public Func<NovelManager, ICounter> play;
-    public Action forward;
-    public Action backward;
+    public System.Action forward;
+    public System.Action backward;
 }
 }

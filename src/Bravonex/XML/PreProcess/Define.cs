@@ -21,7 +21,7 @@ namespace Bravonex.XML.PreProcess
             this.type = e.AttributeNNStrictString("type");
         }
 
-        public void Eval(ConstantValueTable table, string remoteRoot, Action onFinish)
+        public void Eval(ConstantValueTable table, string remoteRoot, System.Action onFinish)
         {
             switch (this.type)
             {

@@ -21,7 +21,7 @@ namespace Bravonex.XML.PreProcess
             this.encrypted = e.AttributeBool("encrypted", false);
         }
 
-        public void Eval(ConstantValueTable table, string remoteRoot, Action onFinish)
+        public void Eval(ConstantValueTable table, string remoteRoot, System.Action onFinish)
         {
             // encrypted defaults to false and is passed through to the stream asset.
             var asset = CreateStreamXML.New(remoteRoot, this.src, this.encrypted);

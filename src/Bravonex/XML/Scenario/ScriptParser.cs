@@ -112,7 +112,7 @@ namespace Bravonex.XML.Scenario {
 		/// A negative nest skips loading and reports finish at once. Repeated calls only queue
 		/// onFinish while the first load runs.
 		/// </summary>
-		public void Load(int nest, Action onFinish) {
+		public void Load(int nest, System.Action onFinish) {
 			if (nest < 0) {
 				onFinish.Call();
 				return;

@@ -173,7 +173,7 @@ namespace Bravonex.XML.Scenario {
                 }
                 public void Skip() {
                 }
-                public void AddCallBack(Action action) {
+                public void AddCallBack(System.Action action) {
                     this.callback.AddAction(action);
                 }
             }

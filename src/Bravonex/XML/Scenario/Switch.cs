@@ -4,6 +4,7 @@ using UnityEngine;
 using Bravonex;
 using Bravonex.Helper;
 using Bravonex.Lib.Asset;
+using Bravonex.Class;
 using Bravonex.Lib.Xkomachi;
 using Bravonex.Record;
 using Bravonex.Scenario;

@@ -147,7 +147,7 @@ namespace Bravonex.XML.Scenario {
                 private BravonexTextContainer container;
                 private int index;
                 private Callback callback;
-                private Action onReady;
+                private System.Action onReady;
                 private bool isReady;
                 private bool noWait;
 
@@ -175,7 +175,7 @@ namespace Bravonex.XML.Scenario {
 
                 public event Action<int> EachCallback;
 
-                public Action OnReady {
+                public System.Action OnReady {
                     get { return this.onReady; }
                 }
 
@@ -223,7 +223,7 @@ namespace Bravonex.XML.Scenario {
                         });
                     }
                 }
-                public void AddCallBack(Action action) {
+                public void AddCallBack(System.Action action) {
                     this.callback.AddAction(action);
                 }
             }
