@@ -1,7 +1,10 @@
 // Part of the Unity engine stand-in: textures, sprites, materials and the renderers. Nothing is
 // drawn; textures keep their pixels and the rest keep their fields.
 using System;
+using System.Buffers.Binary;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using StbImageSharp;
 
@@ -102,6 +105,52 @@ namespace UnityEngine
 
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
+
+        // An 8-bit RGBA PNG, rows top first.
+        public byte[] EncodeToPNG()
+        {
+            var rows = new MemoryStream();
+            using (var z = new ZLibStream(rows, CompressionLevel.Fastest, true))
+            {
+                for (int y = heightField - 1; y >= 0; y--)
+                {
+                    z.WriteByte(0);
+                    for (int x = 0; x < widthField; x++)
+                    {
+                        var c = pixels[y * widthField + x];
+                        z.Write(new[] { c.r, c.g, c.b, c.a });
+                    }
+                }
+            }
+            var header = new byte[13];
+            BinaryPrimitives.WriteInt32BigEndian(header, widthField);
+            BinaryPrimitives.WriteInt32BigEndian(header.AsSpan(4), heightField);
+            header[8] = 8;
+            header[9] = 6;
+            var png = new MemoryStream();
+            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
+            WritePngChunk(png, "IHDR", header);
+            WritePngChunk(png, "IDAT", rows.ToArray());
+            WritePngChunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        static void WritePngChunk(Stream png, string type, byte[] data)
+        {
+            var body = System.Text.Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
+            var number = new byte[4];
+            BinaryPrimitives.WriteInt32BigEndian(number, data.Length);
+            png.Write(number);
+            png.Write(body);
+            uint crc = 0xFFFFFFFF;
+            foreach (var b in body)
+            {
+                crc ^= b;
+                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+            }
+            BinaryPrimitives.WriteUInt32BigEndian(number, ~crc);
+            png.Write(number);
+        }
     }
 
     public class RenderTexture : Texture
