@@ -146,7 +146,9 @@ public class SaveTests : IDisposable
 		ES2Init.Init();
 		Assert.IsType<ES2_Sprite>(ES2TypeManager.types[typeof(Sprite)]);
 
-		var sprite = Sprite.Create(new Texture2D(8, 4), new Rect(0, 0, 8, 4), new Vector2(0.25f, 0.5f), 4f);
+		var texture = new Texture2D(8, 4);
+		texture.SetPixel(1, 0, Color.red);
+		var sprite = Sprite.Create(texture, new Rect(0, 0, 8, 4), new Vector2(0.25f, 0.5f), 4f);
 		sprite.name = "face";
 		ES2.Save(sprite, "sprites.dat?tag=face");
 		var back = ES2.Load<Sprite>("sprites.dat?tag=face");
@@ -155,5 +157,6 @@ public class SaveTests : IDisposable
 		Assert.Equal(sprite.rect, back.rect);
 		Assert.Equal(sprite.bounds, back.bounds);
 		Assert.Equal(8, back.texture.width);
+		Assert.Equal(Color.red, back.texture.GetPixel(1, 0));
 	}
 }
