@@ -61,7 +61,8 @@ namespace UnityEngine
         internal static void Advance()
         {
             double now = clock.Elapsed.TotalSeconds;
-            deltaField = (float)(now - lastFrame) * timeScale;
+            // The first frame takes no time: what came before it is start-up, not play.
+            deltaField = frameField == 0 ? 0f : (float)(now - lastFrame) * timeScale;
             lastFrame = now;
             timeField += deltaField;
             frameField++;

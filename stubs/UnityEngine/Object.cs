@@ -111,6 +111,8 @@ namespace UnityEngine
             return (T)Cloner.Clone(original);
         }
 
+        internal virtual Object CloneAsset() { return ShallowCopy(); }
+
         internal Object ShallowCopy()
         {
             var copy = (Object)MemberwiseClone();
@@ -131,7 +133,7 @@ namespace UnityEngine
             GameObject go = original as GameObject ?? (original as Component)?.gameObject;
             if (go == null)
             {
-                var copy = original.ShallowCopy();
+                var copy = original.CloneAsset();
                 copy.name = original.name + "(Clone)";
                 return copy;
             }

@@ -89,6 +89,7 @@ namespace UnityEngine
             pendingLevel = null;
             SceneLoader = null;
             Application.loadedLevelNameField = "";
+            Application.openedUrls.Clear();
             Resources.Clear();
             PlayerPrefs.Clear();
             Input.ClearFrame();

@@ -81,6 +81,13 @@ namespace UnityEngine
             }
         }
 
+        internal override Object CloneAsset()
+        {
+            var copy = (Texture2D)ShallowCopy();
+            copy.pixels = (Color32[])pixels.Clone();
+            return copy;
+        }
+
         public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
         public Color[] GetPixels() { return pixels.Select(c => (Color)c).ToArray(); }
         public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, heightField - 1) * widthField + Mathf.Clamp(x, 0, widthField - 1)]; }
@@ -199,6 +206,8 @@ namespace UnityEngine
             foreach (var p in source.floats) floats[p.Key] = p.Value;
             foreach (var p in source.vectors) vectors[p.Key] = p.Value;
         }
+
+        internal override Object CloneAsset() { return new Material(this); }
 
         public Shader shader { get; set; }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }

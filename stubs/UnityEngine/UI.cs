@@ -175,7 +175,6 @@ namespace UnityEngine.UI
             {
                 if (isOnField == value) return;
                 isOnField = value;
-                if (graphic != null) graphic.color = new Color(graphic.color.r, graphic.color.g, graphic.color.b, value ? 1f : 0f);
                 onValueChanged.Invoke(value);
             }
         }
