@@ -55,7 +55,7 @@ namespace UnityEngine
         public static float time { get { return timeField; } }
         public static float deltaTime { get { return deltaField; } }
         public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
-        public static int frameCount { get { return frameField; } }
+        internal static int frameCount { get { return frameField; } }
         public static float timeScale { get; set; } = 1f;
 
         internal static void Advance()
@@ -80,13 +80,9 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Write("", message); }
-        public static void Log(object message, Object context) { Write("", message); }
         public static void LogWarning(object message) { Write("Warning: ", message); }
-        public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
         public static void LogError(object message) { Write("Error: ", message); }
-        public static void LogError(object message, Object context) { Write("Error: ", message); }
         public static void LogException(Exception exception) { Write("Exception: ", exception?.GetType().Name + ": " + exception?.Message + " " + exception?.StackTrace?.Split('\n')[0].Trim()); }
-        public static void LogException(Exception exception, Object context) { LogException(exception); }
 
         static void Write(string prefix, object message)
         {

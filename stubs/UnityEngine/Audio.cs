@@ -6,8 +6,6 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         public float length { get; private set; }
-        public int samples { get; private set; }
-        public int channels { get; private set; }
         public int frequency { get; private set; }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
@@ -15,8 +13,6 @@ namespace UnityEngine
             return new AudioClip
             {
                 name = name,
-                samples = lengthSamples,
-                channels = channels,
                 frequency = frequency,
                 length = frequency > 0 ? (float)lengthSamples / frequency : 0f
             };
@@ -37,9 +33,7 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
 
         double Elapsed { get { return Math.Max(0.0, AudioSettings.dspTime - startDsp); } }
@@ -86,12 +80,6 @@ namespace UnityEngine
         {
             startDsp = double.NaN;
             startOffset = 0f;
-        }
-
-        public void Pause()
-        {
-            startOffset = time;
-            startDsp = double.NaN;
         }
     }
 }

@@ -92,9 +92,7 @@ namespace UnityEngine
                 return null;
             }
             var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
-            var c = StartCoroutine(routine);
-            if (c != null) c.methodName = methodName;
-            return c;
+            return StartCoroutine(routine);
         }
 
         public void StopCoroutine(IEnumerator routine)
@@ -107,17 +105,10 @@ namespace UnityEngine
             if (routine != null && routine.owner == this) routine.Stop();
         }
 
-        public void StopCoroutine(string methodName)
-        {
-            foreach (var c in coroutines.Where(c => c.methodName == methodName).ToArray()) c.Stop();
-        }
-
         public void StopAllCoroutines()
         {
             foreach (var c in coroutines.ToArray()) c.Stop();
         }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }
@@ -134,7 +125,6 @@ namespace UnityEngine
     {
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator routine;
-        internal string methodName;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         int resumeFrame;
         float resumeTime;

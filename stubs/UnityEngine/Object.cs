@@ -67,15 +67,10 @@ namespace UnityEngine
 
         public static Object FindObjectOfType(Type type)
         {
-            return FindObjectsOfType(type).FirstOrDefault();
+            return FindAll(type).FirstOrDefault();
         }
 
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            return (T)FindObjectOfType(typeof(T));
-        }
-
-        public static Object[] FindObjectsOfType(Type type)
+        internal static Object[] FindAll(Type type)
         {
             var found = new List<Object>();
             foreach (var go in GameObject.sceneObjects.ToArray())
@@ -90,20 +85,12 @@ namespace UnityEngine
 
         public static T[] FindObjectsOfType<T>() where T : Object
         {
-            return FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
+            return FindAll(typeof(T)).Cast<T>().ToArray();
         }
 
         public static Object Instantiate(Object original)
         {
             return Cloner.Clone(original);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            var clone = Cloner.Clone(original);
-            Transform t = (clone as GameObject)?.transform ?? (clone as Component)?.transform;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return clone;
         }
 
         public static T Instantiate<T>(T original) where T : Object
@@ -151,7 +138,7 @@ namespace UnityEngine
         static GameObject CreateShells(GameObject src, Transform parent, Dictionary<Object, Object> map, List<KeyValuePair<Component, Component>> pairs)
         {
             var dst = GameObject.CreateBare(src.name, src.transform.GetType());
-            dst.activeSelfField = src.activeSelf;
+            dst.activeSelfField = src.activeSelfField;
             dst.layer = src.layer;
             dst.tag = src.tag;
             map[src] = dst;

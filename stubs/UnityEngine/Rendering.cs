@@ -21,7 +21,6 @@ namespace UnityEngine
         public virtual int height { get { return heightField; } set { heightField = value; } }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; } = 1;
         public IntPtr GetNativeTexturePtr() { return new IntPtr(GetInstanceID()); }
     }
 
@@ -89,32 +88,22 @@ namespace UnityEngine
         }
 
         public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
-        public Color[] GetPixels() { return pixels.Select(c => (Color)c).ToArray(); }
-        public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, heightField - 1) * widthField + Mathf.Clamp(x, 0, widthField - 1)]; }
 
         public void SetPixels(Color[] colors)
         {
             for (int i = 0; i < pixels.Length && i < colors.Length; i++) pixels[i] = colors[i];
         }
 
-        public void SetPixels32(Color32[] colors)
-        {
-            Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length));
-        }
-
-        public void SetPixel(int x, int y, Color color) { pixels[y * widthField + x] = color; }
 
         // Nothing is rendered, so reading the active render target leaves the pixels clear.
         public void ReadPixels(Rect source, int destX, int destY) { }
 
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
     }
 
     public class RenderTexture : Texture
     {
         static readonly List<RenderTexture> temporaries = new List<RenderTexture>();
-        bool created;
 
         public RenderTextureFormat format { get; set; }
         public int depth { get; set; }
@@ -130,9 +119,7 @@ namespace UnityEngine
             this.format = format;
         }
 
-        public bool Create() { created = true; return true; }
-        public bool IsCreated() { return created; }
-        public void Release() { created = false; }
+        public bool Create() { return true; }
         public void DiscardContents() { }
         public void DiscardContents(bool discardColor, bool discardDepth) { }
 
@@ -218,8 +205,7 @@ namespace UnityEngine
         public float GetFloat(string propertyName) { return floats.TryGetValue(propertyName, out var f) ? f : 0f; }
         public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
         public void SetVector(string propertyName, Vector4 vector) { vectors[propertyName] = vector; }
-        public Vector4 GetVector(string propertyName) { return vectors.TryGetValue(propertyName, out var v) ? v : new Vector4(); }
-        public void SetColor(string propertyName, Color color) { vectors[propertyName] = color; }
+        public void SetColor(string propertyName, Color color) { vectors[propertyName] = new Vector4(color.r, color.g, color.b, color.a); }
 
         public Color GetColor(string propertyName)
         {
@@ -256,11 +242,9 @@ namespace UnityEngine
 
         public RenderTexture targetTexture { get; set; }
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public float depth { get; set; }
         public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; }
         public void Render() { }
     }
 
@@ -274,7 +258,6 @@ namespace UnityEngine
             get { return materialsField.Length > 0 ? materialsField[0] : null; }
             set { if (materialsField.Length == 0) materialsField = new Material[1]; materialsField[0] = value; }
         }
-        public Material sharedMaterial { get { return material; } set { material = value; } }
         public Material[] materials { get { return materialsField; } set { materialsField = value ?? new Material[0]; } }
     }
 
@@ -304,7 +287,6 @@ namespace UnityEngine
     {
         public float alpha { get; set; } = 1f;
         public bool blocksRaycasts { get; set; } = true;
-        public bool interactable { get; set; } = true;
     }
 
     public sealed class CanvasRenderer : Component { }
@@ -318,17 +300,14 @@ namespace UnityEngine
     // at once, a bool set false leaves it.
     public sealed class Animator : Behaviour
     {
-        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         string state = "";
 
         public void SetTrigger(string name) { state = name; }
         public void SetBool(string name, bool value)
         {
-            bools[name] = value;
             if (value) state = name;
             else if (state == name) state = "";
         }
-        public bool GetBool(string name) { return bools.TryGetValue(name, out var b) && b; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(state); }
     }
 

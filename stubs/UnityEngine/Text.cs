@@ -12,21 +12,13 @@ namespace UnityEngine
 
     public struct CharacterInfo
     {
-        public int index;
-        public int size;
-        public FontStyle style;
+        internal int index;
+        internal int size;
+        internal FontStyle style;
         public int advance { get; set; }
     }
 
-    public struct UIVertex
-    {
-        public Vector3 position;
-        public Vector3 normal;
-        public Color32 color;
-        public Vector2 uv0;
-        public Vector2 uv1;
-        public Vector4 tangent;
-    }
+    public struct UIVertex { }
 
     // No glyphs are rasterised: requested characters get an advance of the font size (half of it
     // for ASCII) and the font's texture stays blank.
@@ -36,8 +28,6 @@ namespace UnityEngine
 
         public static event Action<Font> textureRebuilt;
 
-        public Font() { }
-        public Font(string name) { this.name = name; }
 
         public Material material { get; set; } = new Material(Shader.Find("UI/Default Font")) { mainTexture = new Texture2D(1, 1) };
         public string[] fontNames { get; set; } = new string[0];

@@ -21,9 +21,6 @@ namespace UnityEngine
         }
 
         public Transform root { get { var t = this; while (t.parentField != null) t = t.parentField; return t; } }
-        public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
-
         public void SetParent(Transform newParent) { SetParent(newParent, true); }
 
         public void SetParent(Transform newParent, bool worldPositionStays)
@@ -71,8 +68,6 @@ namespace UnityEngine
 
         public Transform FindChild(string name) { return Find(name); }
 
-        public int GetSiblingIndex() { return parentField != null ? parentField.children.IndexOf(this) : 0; }
-
         public void SetSiblingIndex(int index)
         {
             if (parentField == null) return;
@@ -83,12 +78,6 @@ namespace UnityEngine
 
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-        public bool IsChildOf(Transform parent)
-        {
-            for (var t = this; t != null; t = t.parentField) if (t == parent) return true;
-            return false;
-        }
 
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
@@ -108,7 +97,7 @@ namespace UnityEngine
         void ActivateRecursive()
         {
             foreach (var mb in gameObject.components.OfType<MonoBehaviour>().ToArray()) mb.Activate();
-            foreach (var c in children.ToArray()) if (c.gameObject.activeSelf) c.ActivateRecursive();
+            foreach (var c in children.ToArray()) if (c.gameObject.activeSelfField) c.ActivateRecursive();
         }
 
         internal void OnHierarchyDeactivated() { DeactivateRecursive(); }
@@ -116,7 +105,7 @@ namespace UnityEngine
         void DeactivateRecursive()
         {
             foreach (var mb in gameObject.components.OfType<MonoBehaviour>().ToArray()) mb.Deactivate();
-            foreach (var c in children.ToArray()) if (c.gameObject.activeSelf) c.DeactivateRecursive();
+            foreach (var c in children.ToArray()) if (c.gameObject.activeSelfField) c.DeactivateRecursive();
         }
 
         // Coordinates: local values are kept, world values are derived through the parents.
@@ -141,12 +130,6 @@ namespace UnityEngine
             set { localRotationField = parentField == null ? value : Quaternion.Inverse(parentField.rotation) * value; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 lossyScale
         {
             get { return parentField == null ? localScaleField : Vector3.Scale(parentField.lossyScale, localScaleField); }
@@ -158,7 +141,7 @@ namespace UnityEngine
             set { localPosition = parentField == null ? value : parentField.InverseTransformPoint(value); }
         }
 
-        public Vector3 TransformPoint(Vector3 p)
+        internal Vector3 TransformPoint(Vector3 p)
         {
             Vector3 world = rotation * Vector3.Scale(lossyScale, p) + position;
             return world;
@@ -207,8 +190,8 @@ namespace UnityEngine
             get
             {
                 Rect pr = ParentRect;
-                float ax = Mathf.Lerp(anchorMinField.x, anchorMaxField.x, pivotField.x);
-                float ay = Mathf.Lerp(anchorMinField.y, anchorMaxField.y, pivotField.y);
+                float ax = anchorMinField.x + (anchorMaxField.x - anchorMinField.x) * pivotField.x;
+                float ay = anchorMinField.y + (anchorMaxField.y - anchorMinField.y) * pivotField.y;
                 return new Vector2(pr.xMin + ax * pr.width, pr.yMin + ay * pr.height);
             }
         }

@@ -19,8 +19,6 @@ namespace UnityEngine.UI
         }
 
         public RectTransform rectTransform { get { return transform as RectTransform; } }
-        public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>(); } }
-        public bool raycastTarget { get; set; } = true;
 
         public virtual Color color { get { return colorField; } set { colorField = value; } }
         public virtual Material defaultMaterial { get { return SharedDefaultMaterial; } }
@@ -28,9 +26,6 @@ namespace UnityEngine.UI
         public virtual Texture mainTexture { get { return null; } }
 
         public virtual void SetNativeSize() { }
-        public virtual void SetAllDirty() { }
-        public virtual void SetVerticesDirty() { }
-        public virtual void SetMaterialDirty() { }
 
         // Fills the vertex list the graphic draws; nothing is drawn here, so nothing is added.
         protected virtual void OnFillVBO(List<UIVertex> vbo) { }
@@ -40,36 +35,26 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
 
         public Sprite sprite { get; set; }
-        public Sprite overrideSprite { get; set; }
-        public Type type { get; set; }
-        public bool preserveAspect { get; set; }
-        public float fillAmount { get; set; } = 1f;
 
-        public override Texture mainTexture
-        {
-            get { var s = overrideSprite ?? sprite; return s != null ? s.texture : null; }
-        }
+        public override Texture mainTexture { get { return sprite != null ? sprite.texture : null; } }
 
         public override void SetNativeSize()
         {
-            var s = overrideSprite ?? sprite;
-            if (s != null && rectTransform != null) rectTransform.sizeDelta = s.rect.size;
+            if (sprite != null && rectTransform != null) rectTransform.sizeDelta = sprite.rect.size;
         }
     }
 
     public class RawImage : MaskableGraphic
     {
         public Texture texture { get; set; }
-        public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public override Texture mainTexture { get { return texture; } }
 
         public override void SetNativeSize()
         {
             if (texture != null && rectTransform != null)
-                rectTransform.sizeDelta = new Vector2(texture.width * uvRect.width, texture.height * uvRect.height);
+                rectTransform.sizeDelta = new Vector2(texture.width, texture.height);
         }
     }
 
@@ -85,8 +70,6 @@ namespace UnityEngine.UI
         public HorizontalWrapMode horizontalOverflow { get; set; }
         public VerticalWrapMode verticalOverflow { get; set; }
         public bool supportRichText { get; set; } = true;
-        public float lineSpacing { get; set; } = 1f;
-        public bool resizeTextForBestFit { get; set; }
 
         public override Texture mainTexture
         {
@@ -97,28 +80,8 @@ namespace UnityEngine.UI
     [Serializable]
     public struct ColorBlock
     {
-        public Color normalColor { get; set; }
-        public Color highlightedColor { get; set; }
-        public Color pressedColor { get; set; }
         public Color disabledColor { get; set; }
-        public float colorMultiplier { get; set; }
-        public float fadeDuration { get; set; }
 
-        public static ColorBlock defaultColorBlock
-        {
-            get
-            {
-                return new ColorBlock
-                {
-                    normalColor = Color.white,
-                    highlightedColor = new Color(0.96f, 0.96f, 0.96f, 1f),
-                    pressedColor = new Color(0.78f, 0.78f, 0.78f, 1f),
-                    disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f),
-                    colorMultiplier = 1f,
-                    fadeDuration = 0.1f
-                };
-            }
-        }
     }
 
     [Serializable]
@@ -135,29 +98,22 @@ namespace UnityEngine.UI
         public enum Transition { None, ColorTint, SpriteSwap, Animation }
 
         public bool interactable { get; set; } = true;
-        public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
+        public ColorBlock colors { get; set; }
         public SpriteState spriteState { get; set; }
         public Transition transition { get; set; } = Transition.ColorTint;
-        public Graphic targetGraphic { get; set; }
-        public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
-
-        public bool IsInteractable() { return interactable && isActiveAndEnabled; }
+        public Image image { get; set; }
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
 
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (IsInteractable()) onClick.Invoke();
-        }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler
+    public class Toggle : Selectable
     {
         [Serializable]
         public class ToggleEvent : UnityEvent<bool> { }
@@ -165,8 +121,6 @@ namespace UnityEngine.UI
         bool isOnField;
 
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-        public Graphic graphic { get; set; }
-        public ToggleGroup group { get; set; }
 
         public bool isOn
         {
@@ -179,16 +133,8 @@ namespace UnityEngine.UI
             }
         }
 
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (IsInteractable()) isOn = !isOn;
-        }
     }
 
-    public class ToggleGroup : UIBehaviour
-    {
-        public bool allowSwitchOff { get; set; }
-    }
 
     public class Slider : Selectable
     {
@@ -198,58 +144,30 @@ namespace UnityEngine.UI
         float valueField;
 
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-        public float minValue { get; set; }
-        public float maxValue { get; set; } = 1f;
-        public bool wholeNumbers { get; set; }
 
         public float value
         {
             get { return valueField; }
             set
             {
-                float v = Mathf.Clamp(value, minValue, maxValue);
-                if (wholeNumbers) v = Mathf.Round(v);
-                if (valueField == v) return;
-                valueField = v;
-                onValueChanged.Invoke(v);
+                if (valueField == value) return;
+                valueField = value;
+                onValueChanged.Invoke(value);
             }
         }
 
-        public float normalizedValue
-        {
-            get { return Mathf.Approximately(minValue, maxValue) ? 0f : Mathf.InverseLerp(minValue, maxValue, value); }
-            set { this.value = Mathf.Lerp(minValue, maxValue, value); }
-        }
     }
 
     public class InputField : Selectable
     {
         [Serializable]
         public class SubmitEvent : UnityEvent<string> { }
-        [Serializable]
-        public class OnChangeEvent : UnityEvent<string> { }
 
         string textField = "";
 
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        public Text textComponent { get; set; }
-        public Graphic placeholder { get; set; }
-        public int characterLimit { get; set; }
 
-        public string text
-        {
-            get { return textField; }
-            set
-            {
-                string v = value ?? "";
-                if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
-                if (textField == v) return;
-                textField = v;
-                if (textComponent != null) textComponent.text = v;
-                onValueChanged.Invoke(v);
-            }
-        }
+        public string text { get { return textField; } set { textField = value ?? ""; } }
     }
 
     [RequireComponent(typeof(RectTransform))]
@@ -263,18 +181,13 @@ namespace UnityEngine.UI
         float horizontalPosition, verticalPosition = 1f;
 
         public RectTransform content { get; set; }
-        public RectTransform viewport { get; set; }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
         public MovementType movementType { get; set; } = MovementType.Elastic;
-        public float elasticity { get; set; } = 0.1f;
-        public bool inertia { get; set; } = true;
-        public float decelerationRate { get; set; } = 0.135f;
-        public float scrollSensitivity { get; set; } = 1f;
         public Vector2 velocity { get; set; }
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 
-        public Vector2 normalizedPosition
+        Vector2 normalizedPosition
         {
             get { return new Vector2(horizontalPosition, verticalPosition); }
             set { horizontalPosition = value.x; verticalPosition = value.y; onValueChanged.Invoke(value); }
@@ -297,14 +210,11 @@ namespace UnityEngine.UI
     public abstract class LayoutGroup : UIBehaviour
     {
         public RectOffset padding { get; set; } = new RectOffset();
-        public TextAnchor childAlignment { get; set; }
     }
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         public float spacing { get; set; }
-        public bool childForceExpandWidth { get; set; } = true;
-        public bool childForceExpandHeight { get; set; } = true;
     }
 
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
@@ -312,25 +222,17 @@ namespace UnityEngine.UI
 
     public class GridLayoutGroup : LayoutGroup
     {
-        public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
-        public Vector2 spacing { get; set; }
     }
 
     [RequireComponent(typeof(RectTransform))]
     public class LayoutElement : UIBehaviour
     {
         public float minWidth { get; set; } = -1f;
-        public float minHeight { get; set; } = -1f;
-        public float preferredWidth { get; set; } = -1f;
-        public float preferredHeight { get; set; } = -1f;
-        public float flexibleWidth { get; set; } = -1f;
-        public float flexibleHeight { get; set; } = -1f;
     }
 
     public class Shadow : UIBehaviour
     {
         public Color effectColor { get; set; } = new Color(0f, 0f, 0f, 0.5f);
-        public Vector2 effectDistance { get; set; } = new Vector2(1f, -1f);
     }
 
     public class Outline : Shadow { }

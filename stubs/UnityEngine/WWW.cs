@@ -16,11 +16,9 @@ namespace UnityEngine
         string errorText;
         Texture2D textureField;
 
-        public string url { get; private set; }
 
         public WWW(string url)
         {
-            this.url = url;
             task = Task.Run(() => Fetch(url));
         }
 
@@ -54,7 +52,6 @@ namespace UnityEngine
         }
 
         public bool isDone { get { return task.IsCompleted; } }
-        public float progress { get { return isDone ? 1f : 0f; } }
 
         void Wait() { task.Wait(); }
 
