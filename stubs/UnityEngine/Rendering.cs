@@ -17,8 +17,8 @@ namespace UnityEngine
     public class Texture : Object
     {
         internal int widthField, heightField;
-        public virtual int width { get { return widthField; } set { widthField = value; } }
-        public virtual int height { get { return heightField; } set { heightField = value; } }
+        public int width { get { return widthField; } }
+        public int height { get { return heightField; } }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; }
         public IntPtr GetNativeTexturePtr() { return new IntPtr(GetInstanceID()); }
