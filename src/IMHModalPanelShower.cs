@@ -5,7 +5,6 @@ using NovelData;
 using ralviRen;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public class IMHModalPanelShower : MonoBehaviour
