@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using Bravonex.Lib.Asset;
+
+namespace Bravonex.Helper
+{
+	/// <summary>
+	/// The asset cache: one container per asset id, kept while any instance of it is alive.
+	/// </summary>
+	public class BravonexAssetHogeHoge
+	{
+		static readonly BravonexAssetHogeHoge instance = new BravonexAssetHogeHoge();
+
+		public static BravonexAssetHogeHoge Instance { get { return instance; } }
+
+		Dictionary<string, AssetContainer> containers = new Dictionary<string, AssetContainer>();
+
+		/// <summary>
+		/// Loads waiting for their download.
+		/// </summary>
+		internal int waiting;
+
+		public bool Waiting
+		{
+			get { return waiting > 0; }
+		}
+
+		public AssetFactory<T> CreateFactoryByStorategy<T>(IAssetStorategy<T> storategy) where T : class
+		{
+			return new AssetFactory<T>(storategy);
+		}
+
+		public AssetFactory<T> CreateFactoryByIStorategy<T>(IAssetStorategy<T> storategy) where T : class
+		{
+			return CreateFactoryByStorategy(storategy);
+		}
+
+		/// <summary>
+		/// Forgets every container, so the next instances load their assets anew.
+		/// </summary>
+		public void Clear()
+		{
+			containers.Clear();
+		}
+
+		internal AssetContainer<T> Find<T>(IAssetStorategy<T> storategy) where T : class
+		{
+			AssetContainer container;
+			if (!containers.TryGetValue(storategy.Id, out container))
+			{
+				container = new AssetContainer<T>(storategy);
+				containers.Add(storategy.Id, container);
+			}
+			return (AssetContainer<T>)container;
+		}
+
+		internal void Remove(AssetContainer container)
+		{
+			AssetContainer current;
+			if (containers.TryGetValue(container.Id, out current) && current == container)
+			{
+				containers.Remove(container.Id);
+			}
+		}
+	}
+}

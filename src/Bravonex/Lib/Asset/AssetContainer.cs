@@ -1,0 +1,132 @@
+using System.Collections.Generic;
+using Bravonex.Helper;
+
+namespace Bravonex.Lib.Asset
+{
+	/// <summary>
+	/// The cached state of one asset id: its reference count and the assets it depends on.
+	/// </summary>
+	abstract class AssetContainer
+	{
+		protected int references;
+		protected List<AssetContainer> dependencies = new List<AssetContainer>();
+
+		public abstract string Id { get; }
+
+		public void DependsOn(AssetContainer other)
+		{
+			other.references++;
+			dependencies.Add(other);
+		}
+
+		public abstract void Release();
+	}
+
+	/// <summary>
+	/// Loads the asset for its first instance: from the local file, or after a high priority
+	/// download when the file is not there yet.
+	/// </summary>
+	class AssetContainer<T> : AssetContainer where T : class
+	{
+		IAssetStorategy<T> storategy;
+		List<AssetInstance<T>> waiting = new List<AssetInstance<T>>();
+		bool loaded;
+		T asset;
+
+		public AssetContainer(IAssetStorategy<T> storategy)
+		{
+			this.storategy = storategy;
+		}
+
+		public override string Id
+		{
+			get { return storategy.Id; }
+		}
+
+		public AssetInstance<T> Create()
+		{
+			references++;
+			var instance = new AssetInstance<T>(this);
+			if (loaded)
+			{
+				instance.Loaded(asset);
+				return instance;
+			}
+
+			waiting.Add(instance);
+			if (waiting.Count == 1)
+			{
+				Load(instance);
+			}
+			return instance;
+		}
+
+		void Load(AssetInstance<T> instance)
+		{
+			storategy.IsOnLocal(exist =>
+			{
+				if (exist)
+				{
+					storategy.Load(instance, Finish);
+					return;
+				}
+
+				var cache = BravonexAssetHogeHoge.Instance;
+				cache.waiting++;
+				storategy.Download(true, () =>
+				{
+					cache.waiting--;
+					storategy.Load(instance, Finish);
+				}, () =>
+				{
+					cache.waiting--;
+					Finish(null);
+				});
+			});
+		}
+
+		void Finish(T asset)
+		{
+			this.asset = asset;
+			loaded = true;
+			var instances = waiting;
+			waiting = new List<AssetInstance<T>>();
+			foreach (var instance in instances)
+			{
+				instance.Loaded(asset);
+			}
+
+			if (references == 0)
+			{
+				Unload();
+			}
+		}
+
+		public override void Release()
+		{
+			if (--references == 0 && loaded)
+			{
+				Unload();
+			}
+		}
+
+		void Unload()
+		{
+			// A release inside the load callbacks may have unloaded it already.
+			if (!loaded) return;
+			loaded = false;
+
+			if (asset != null)
+			{
+				storategy.Unload(asset);
+				asset = null;
+			}
+			foreach (var dependency in dependencies)
+			{
+				dependency.Release();
+			}
+			dependencies.Clear();
+			BravonexAssetHogeHoge.Instance.Remove(this);
+		}
+	}
+}

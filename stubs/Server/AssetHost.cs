@@ -1,0 +1,66 @@
+// Stand-in for the game's server, written for this repository: the asset host serves the files of
+// a folder over http://127.0.0.1:PORT/, path for path.
+using System;
+using System.IO;
+using System.Net;
+using System.Threading;
+
+namespace Server
+{
+    public class AssetHost
+    {
+        readonly HttpListener listener = new HttpListener();
+        readonly string folder;
+
+        public AssetHost(int port, string folder)
+        {
+            this.folder = folder;
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        }
+
+        public void Start()
+        {
+            listener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        public void Stop()
+        {
+            listener.Close();
+        }
+
+        void Serve()
+        {
+            while (true)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = listener.GetContext();
+                }
+                catch (Exception)
+                {
+                    return; // stopped
+                }
+                Answer(context);
+            }
+        }
+
+        void Answer(HttpListenerContext context)
+        {
+            string path = Path.Combine(folder, Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/'));
+            var response = context.Response;
+            if (File.Exists(path))
+            {
+                byte[] bytes = File.ReadAllBytes(path);
+                response.ContentLength64 = bytes.Length;
+                response.OutputStream.Write(bytes, 0, bytes.Length);
+            }
+            else
+            {
+                response.StatusCode = 404;
+            }
+            response.Close();
+        }
+    }
+}
