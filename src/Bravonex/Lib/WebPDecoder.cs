@@ -153,7 +153,7 @@ namespace Bravonex.Lib
       // The buffer is tightly packed at 3 bytes per pixel. Example: 4x2 gives 24 bytes with a
       // stride of 12.
       byte [] output = new byte[width * height * 3];
-      var result = WebPDecodeRGBInto(data, (uint)data.Length, output, (uint)output.Length, width * 3).ToInt32();
+      var result = WebPDecodeRGBInto(data, (uint)data.Length, output, (uint)output.Length, width * 3).ToInt64();
       if(result == 0){
         throw new WebPDecodeException("Decode error.");
       }
@@ -237,7 +237,7 @@ namespace Bravonex.Lib
             handle, (uint)(this.features.width * features.height * ColorBytes),
             this.features.width * ColorBytes);
         }
-        if(result.ToInt32() == 0){
+        if(result.ToInt64() == 0){
           throw new WebPDecodeException("Decode error.");
         }
       } finally {
