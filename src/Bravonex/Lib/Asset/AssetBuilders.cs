@@ -188,7 +188,7 @@ namespace Bravonex.Lib.Asset
 	{
 		public long LoadSize(AudioClip asset)
 		{
-			return (long)(asset.length * 44100 * 2 * 2);
+			return asset.samples * asset.channels * 2;
 		}
 
 		public void Create(WWW data, Action<AudioClip> callback)
