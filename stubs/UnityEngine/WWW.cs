@@ -17,8 +17,11 @@ namespace UnityEngine
         Texture2D textureField;
 
 
+        readonly string url;
+
         public WWW(string url)
         {
+            this.url = url;
             task = Task.Run(() => Fetch(url));
         }
 
@@ -79,6 +82,18 @@ namespace UnityEngine
                 }
                 return textureField;
             }
+        }
+
+        // A RIFF/WAVE file gives its real length; any other format gives a clip of length 0.
+        public AudioClip GetAudioClip(bool threeD)
+        {
+            var b = bytes;
+            string name = Path.GetFileNameWithoutExtension(new Uri(url).LocalPath);
+            bool wave = b.Length >= 44 && Encoding.ASCII.GetString(b, 0, 4) == "RIFF" && Encoding.ASCII.GetString(b, 8, 4) == "WAVE";
+            if (!wave) return AudioClip.Create(name, 0, 1, 0, false);
+            int channels = BitConverter.ToInt16(b, 22), rate = BitConverter.ToInt32(b, 24), bits = BitConverter.ToInt16(b, 34);
+            int samples = (b.Length - 44) / Math.Max(1, channels * bits / 8);
+            return AudioClip.Create(name, samples, channels, rate, false);
         }
 
         public void Dispose() { }
