@@ -125,7 +125,7 @@ namespace NovelUI {
 					true, 
 					this.globalVarTable, 
 					SaveManager.Instance.LoadData(SaveSlot),
-					_onAwake
+					_onAwake, null
 				);
 
 			} else if (Jump == true) {
@@ -136,7 +136,7 @@ namespace NovelUI {
 					indexPath, 
 					true, 
 					this.globalVarTable, 
-					_onAwakeJumpTarget	
+					_onAwakeJumpTarget, null
 				);
 
 			} else {
@@ -146,7 +146,7 @@ namespace NovelUI {
 					indexPath, 
 					true,
 					this.globalVarTable,
-					_onAwake
+					_onAwake, null
 				);
 			}
 		}

@@ -4,7 +4,7 @@ namespace Bravonex.Class {
 	/// table, otherwise it is inherited from the parent, otherwise it is null.
 	/// </summary>
 	public struct WordParams {
-		public WordParams(WordParams? parent, ConstantValueTable table, string style, string charset, string position) {
+		public WordParams(WordParams? parent = null, ConstantValueTable table = null, string style = null, string charset = null, string position = null) {
 			if(style != null) {
 				// A key that is not found yields null here; it does not fall back to the parent's
 				// value.

@@ -6,7 +6,7 @@ using Bravonex.Record;
 
 namespace Bravonex.XML.Scenario
 {
-	public class Wait : XContentBase, IContent
+	public class Wait : XComponentBase
 	{
 		Evaluate<float> duration;
 
