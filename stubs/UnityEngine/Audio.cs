@@ -7,6 +7,8 @@ namespace UnityEngine
     {
         public float length { get; private set; }
         public int frequency { get; private set; }
+        public int samples { get; private set; }
+        public int channels { get; private set; }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
@@ -14,6 +16,8 @@ namespace UnityEngine
             {
                 name = name,
                 frequency = frequency,
+                samples = lengthSamples,
+                channels = channels,
                 length = frequency > 0 ? (float)lengthSamples / frequency : 0f
             };
         }

@@ -130,10 +130,10 @@ namespace UnityEngine
         public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
         public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
 
-        public T[] GetComponentsInChildren<T>()
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var result = new List<T>();
-            foreach (var t in transformField.SelfAndDescendants(false))
+            foreach (var t in transformField.SelfAndDescendants(includeInactive))
                 result.AddRange(t.gameObject.components.OfType<T>());
             return result.ToArray();
         }
@@ -205,7 +205,7 @@ namespace UnityEngine
         public T GetComponent<T>() { return gameObjectField.GetComponent<T>(); }
         public T[] GetComponents<T>() { return gameObjectField.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return gameObjectField.GetComponentInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>() { return gameObjectField.GetComponentsInChildren<T>(); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObjectField.GetComponentsInChildren<T>(includeInactive); }
 
 
         public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)

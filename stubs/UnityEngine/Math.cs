@@ -231,6 +231,7 @@ namespace UnityEngine
         public Vector3 center { get { return m_center; } set { m_center = value; } }
         public Vector3 extents { get { return m_extents; } set { m_extents = value; } }
         public Vector3 size { get { return m_extents * 2f; } set { m_extents = value * 0.5f; } }
+        public Vector3 min { get { return m_center - m_extents; } }
     }
 
     [Serializable]

@@ -289,6 +289,7 @@ namespace UnityEngine
         }
 
         public RenderTexture targetTexture { get; set; }
+        public bool orthographic { get; set; }
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public float depth { get; set; }
