@@ -147,7 +147,9 @@ public class SaveTests : IDisposable
 		Assert.IsType<ES2_Sprite>(ES2TypeManager.types[typeof(Sprite)]);
 
 		var texture = new Texture2D(8, 4);
-		texture.SetPixel(1, 0, Color.red);
+		var colors = new Color[32];
+		colors[1] = Color.red;
+		texture.SetPixels(colors);
 		var sprite = Sprite.Create(texture, new Rect(0, 0, 8, 4), new Vector2(0.25f, 0.5f), 4f);
 		sprite.name = "face";
 		ES2.Save(sprite, "sprites.dat?tag=face");
@@ -157,6 +159,6 @@ public class SaveTests : IDisposable
 		Assert.Equal(sprite.rect, back.rect);
 		Assert.Equal(sprite.bounds, back.bounds);
 		Assert.Equal(8, back.texture.width);
-		Assert.Equal(Color.red, back.texture.GetPixel(1, 0));
+		Assert.Equal(new Color32(255, 0, 0, 255), back.texture.GetPixels32()[1]);
 	}
 }
