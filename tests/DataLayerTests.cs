@@ -75,7 +75,7 @@ public class DataLayerTests
 		layer.AddEffect(new Rain { Key = "__rain__", Color = Color.white });
 		state.MainSet.Add(layer);
 		state.MainSet.Window = new Bravonex.Record.Window { Style = "default" };
-		state.Sounds.Add(new Sound("theme", "bgm/a.ogg", BravonexSoundPlayer.Type.bgm, 0.5f));
+		state.Sounds.Add(new Sound("__bgm__", "bgm/a.ogg", BravonexSoundPlayer.Type.bgm, 0.5f));
 		state.LocalValues["x"] = new IntType(3);
 
 		var xml = new Save(new Point("sc", "s1", 4), state).Write().ToString();

@@ -182,8 +182,8 @@ namespace Bravonex.Record {
         }
 
         public Sound(XElement e) {
-            // The name is read with the strict reader, while src uses the plain non-null reader.
-            name = e.AttributeNNStrictString("name");
+            // Engine names such as __bgm__ are saved too, so neither name nor src is read strictly.
+            name = e.AttributeNNString("name");
             src = e.AttributeNNString("src");
             // The type is stored as its integer value, so reordering the BravonexSoundPlayer.Type
             // members changes the meaning of saved data.
@@ -258,16 +258,16 @@ namespace Bravonex.Record {
             // ToDictionary throws on a duplicate key, so each key may occur only once per kind
             // (position, scale, rotate, blend) in the XML.
             positions = e.Elements("position").ToDictionary(
-                e1 => e1.AttributeNNStrictString("key"),
+                e1 => e1.AttributeNNString("key"),
                 e1 => new Vector2(e1.AttributeFloat("x"), e1.AttributeFloat("y")));
             scales = e.Elements("scale").ToDictionary(
-                e1 => e1.AttributeNNStrictString("key"),
+                e1 => e1.AttributeNNString("key"),
                 e1 => new Vector2(e1.AttributeFloat("x"), e1.AttributeFloat("y")));
             rotates = e.Elements("rotate").ToDictionary(
-                e1 => e1.AttributeNNStrictString("key"),
+                e1 => e1.AttributeNNString("key"),
                 e1 => new Vector3(e1.AttributeFloat("x"), e1.AttributeFloat("y"), e1.AttributeFloat("z")));
             blends = e.Elements("blend").ToDictionary(
-                e1 => e1.AttributeNNStrictString("key"),
+                e1 => e1.AttributeNNString("key"),
                 e1 => {
                     Color col;
                     // An unparsable colour string aborts the whole sprite read instead of falling
