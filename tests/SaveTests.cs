@@ -91,12 +91,16 @@ public class SaveTests : IDisposable
 		for (int w = 3; w <= 7; w++) saves.ReadDone("s", w);
 		saves.ReadDone("s", 8);
 		saves.ReadDone("t", 1);
+		for (int w = 20; w <= 22; w++) saves.ReadDone("ep", w);
+		for (int w = 9; w <= 11; w++) saves.ReadDone("ep", w);
+		for (int w = 5; w <= 9; w++) saves.ReadDone("ep", w);
 		saves.SaveGeneralData();
 
 		Assert.True(saves.IsRead("s", 8));
 		Assert.False(saves.IsRead("s", 13));
 		Assert.Equal(10, saves.ReadCount(id => id == "s"));
-		Assert.Equal(new[] { "s@3@12", "t@1@1" }, ES2.Load<string[]>("General.dat?encrypt=true&password=TEST&tag=readlog"));
+		Assert.Equal(10, saves.ReadCount(id => id == "ep"));
+		Assert.Equal(new[] { "s@3@12", "t@1@1", "ep@20@22", "ep@5@11" }, ES2.Load<string[]>("General.dat?encrypt=true&password=TEST&tag=readlog"));
 	}
 
 	[Fact]

@@ -627,7 +627,7 @@ namespace NovelData
             currentReadingCache = whereScenario.FirstOrDefault(log => log.ContentsWordID(wordID));
 
             //次のReadInfoの始まりのWordIDを収めた変数に、それを収めます。
-            ReadInfo nextReadInfo = whereScenario.FirstOrDefault(log => log.startWordID > wordID);
+            ReadInfo nextReadInfo = whereScenario.Where(log => log.startWordID > wordID).OrderBy(log => log.startWordID).FirstOrDefault();
             if (nextReadInfo == null)
             {
                 nextReadInfoStart = NextReadInfoStartDefault;
