@@ -77,6 +77,13 @@ namespace UnityEngine
             }
         }
 
+        // Ends the run: OnApplicationQuit on every behaviour that has awoken.
+        public static void Quit()
+        {
+            foreach (var mb in behaviours.ToArray())
+                if (mb.awoken && !mb.destroyed) mb.CallMessage("OnApplicationQuit", null);
+        }
+
         // Destroys every object and clears the stand-in's state (for tests).
         public static void Reset()
         {

@@ -1,0 +1,86 @@
+// Part of the start program: the typed commands that act on the scene (Program lists them).
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+namespace Player
+{
+    public static class Commands
+    {
+        public static bool Run(string command, string arg)
+        {
+            switch (command)
+            {
+                case "click":
+                    if (arg == null) Click();
+                    else Click(Find(arg));
+                    return true;
+                case "press":
+                    Press(Find(arg));
+                    return true;
+                case "key":
+                    Key((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+                    return true;
+                case "dump":
+                    Dump();
+                    return true;
+            }
+            return false;
+        }
+
+        // The first active object of that name, or null.
+        public static GameObject Find(string name)
+        {
+            return Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(go => go.name == name);
+        }
+
+        // A mouse click for Input: button 0 down for one frame, up the next.
+        public static void Click()
+        {
+            Input.SetMouseButtonDown(0);
+            PlayerLoop.Frame();
+            Input.SetMouseButtonUp(0);
+            PlayerLoop.Frame();
+        }
+
+        public static void Click(GameObject go)
+        {
+            if (go == null) { Console.WriteLine("no such object"); return; }
+            var button = go.GetComponent<Button>();
+            var toggle = go.GetComponent<Toggle>();
+            if (button != null && button.interactable) button.onClick.Invoke();
+            else if (toggle != null && toggle.interactable) toggle.isOn = !toggle.isOn;
+            PlayerLoop.Frame();
+        }
+
+        public static void Press(GameObject go)
+        {
+            if (go == null) { Console.WriteLine("no such object"); return; }
+            var data = new PointerEventData(null);
+            foreach (var handler in go.GetComponents<IPointerDownHandler>()) handler.OnPointerDown(data);
+            PlayerLoop.Frame();
+            foreach (var handler in go.GetComponents<IPointerUpHandler>()) handler.OnPointerUp(data);
+            PlayerLoop.Frame();
+        }
+
+        public static void Key(KeyCode key)
+        {
+            Input.SetKeyDown(key);
+            PlayerLoop.Frame();
+            Input.SetKeyUp(key);
+            PlayerLoop.Frame();
+        }
+
+        public static void Dump()
+        {
+            foreach (var go in Object.FindObjectsOfType<Transform>().Select(t => t.gameObject))
+            {
+                var text = go.GetComponent<Text>();
+                Console.WriteLine(text == null ? go.name : go.name + ": " + text.text);
+            }
+        }
+    }
+}
