@@ -56,8 +56,8 @@ public class IMHShopPanel : MonoBehaviour
 				foreach (var ite in s.items) {
 					catalog.Items.Add (new LanmeTia.Billing.Catalog.Item (ite.product_id, 
 					                                                   ite.item_type == "consumable" 
-							? LanmeTia.Billing.BillingType.Consumable 
-							: LanmeTia.Billing.BillingType.NonConsumable));
+							? LanmeTia.Billing.BillingType.CONSUMABLE 
+							: LanmeTia.Billing.BillingType.PERSISTENT));
 				}
 				var billing = LanmeTiaBilling.Instance;
 				// Keeps the billing object across scene loads so pending purchases are not lost.
@@ -182,7 +182,7 @@ public class IMHShopPanel : MonoBehaviour
 	void OnStorePurchaseSucceeded (LanmeTia.Billing.Result result, int innerId, System.Action<bool> completion)
 	{
 		Debug.Log (innerId);
-		if (result.State == LanmeTia.Billing.Result.ResultType.Ok) {
+		if (result.State == LanmeTia.Billing.Result.BillingState.SUCCESS) {
 			// Records the pass only after the server accepts the receipt. A null signature is sent
 			// as empty.
 			LanmeTia.Networking.NovelAPI.SendPurchase (result.Item.Id, 0, result.Token, result.Signature ?? string.Empty, s => {

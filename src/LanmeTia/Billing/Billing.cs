@@ -8,11 +8,6 @@ using LanmeTia;
 using LanmeTia.Billing;
 
 namespace LanmeTia.Billing {
-	public enum BillingType {
-		 CONSUMABLE
-		,PERSISTENT
-	}
-
 	public class Item {
 		public readonly BillingType Type;
 		public readonly string Id;
