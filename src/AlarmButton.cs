@@ -16,9 +16,7 @@ public class AlarmButton : MonoBehaviour
 	{
 		if(ES2.Exists(AlarmPanel.AlarmSetFlagTag))
 		{
-			// The alarm time is loaded here as a DateTime, while AlarmPanel saves and reads the
-			// same tag as a long from ToBinary.
-			var cachedTime = ES2.Load<System.DateTime>(AlarmPanel.AlarmSetFlagTag);
+			var cachedTime = System.DateTime.FromBinary(ES2.Load<long>(AlarmPanel.AlarmSetFlagTag));
 			// A past alarm time shows the on sprite here.
 			if(cachedTime < System.DateTime.Now)
 			{
