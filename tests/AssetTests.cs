@@ -39,13 +39,20 @@ public class AssetTests : IDisposable
 			File.Copy(file, copy);
 		}
 
+		host = StartHost(novel, out root);
+	}
+
+	// Starts the server stand-in on a free port of this machine.
+	internal static AssetHost StartHost(string folder, out string root)
+	{
 		var probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
-		host = new AssetHost(port, novel);
+		var host = new AssetHost(port, folder);
 		host.Start();
 		root = "http://127.0.0.1:" + port;
+		return host;
 	}
 
 	public void Dispose()
@@ -55,7 +62,7 @@ public class AssetTests : IDisposable
 		Directory.Delete(folder, true);
 	}
 
-	static void RunUntil(Func<bool> done)
+	internal static void RunUntil(Func<bool> done)
 	{
 		var watch = Stopwatch.StartNew();
 		while (!done())

@@ -25,7 +25,7 @@ public class SaveTests : IDisposable
 	}
 
 	// A new run of the app: the singleton is dropped, so the next Instance reads the files again.
-	static T NewRun<T>()
+	internal static T NewRun<T>()
 	{
 		typeof(T).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		return (T)typeof(T).GetProperty("Instance").GetValue(null);

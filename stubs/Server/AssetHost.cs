@@ -1,5 +1,5 @@
 // Stand-in for the game's server, written for this repository: the asset host serves the files of
-// a folder over http://127.0.0.1:PORT/, path for path.
+// a folder over http://127.0.0.1:PORT/, path for path, and hands /api/ requests to its Api.
 using System;
 using System.IO;
 using System.Net;
@@ -11,6 +11,7 @@ namespace Server
     {
         readonly HttpListener listener = new HttpListener();
         readonly string folder;
+        public readonly Api Api = new Api();
 
         public AssetHost(int port, string folder)
         {
@@ -48,7 +49,13 @@ namespace Server
 
         void Answer(HttpListenerContext context)
         {
-            string path = Path.Combine(folder, Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/'));
+            string local = Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/');
+            if (local.StartsWith("api/"))
+            {
+                Api.Answer(context, local.Substring(4));
+                return;
+            }
+            string path = Path.Combine(folder, local);
             var response = context.Response;
             if (File.Exists(path))
             {
