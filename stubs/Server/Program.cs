@@ -1,5 +1,5 @@
 // Stand-in for the game's server: `Server PORT [FOLDER]` serves FOLDER (by default the sample novel
-// beside the program) on http://127.0.0.1:PORT/ until it is stopped.
+// beside the program) on http://127.0.0.1:PORT/, and the API under /api/, until it is stopped.
 using System;
 using System.IO;
 using System.Threading;
