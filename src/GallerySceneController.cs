@@ -1,5 +1,4 @@
 using System;
-using LanmeTia.Networking;
 using NovelData;
 using ralviRen;
 using UnityEngine;

@@ -1,5 +1,3 @@
-using LanmeTia.Json;
-using LanmeTia.Networking;
 using Bravonex.Lib.Xkomachi;
 using NovelData;
 using ralviRen;

@@ -656,8 +656,11 @@ public class NovelManager : BravonexAssetManager, Prefabable, IImageManager {
 
     #endregion
     
+    public static NovelManager Instance { get; private set; }
+
     protected override void Awake() {
         base.Awake();
+        Instance = this;
         assetWaitCount = 0;
         MessageDuration = 0.1f;
         waitingForAsset = false;

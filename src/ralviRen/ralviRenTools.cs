@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace ralviRen
 {
-	public class ralviRenTools
+	public static class ralviRenTools
 	{
 		/// <summary>
 		/// 子のオブジェクト生成と、共通設定
@@ -10,7 +10,7 @@ namespace ralviRen
 		/// <returns>The child.</returns>
 		/// <param name="parentObject">Parent object.</param>
 		/// <param name="prefab">Prefab.</param>
-		public static GameObject AddChild(GameObject parentObject, GameObject prefab)
+		public static GameObject AddChild(this GameObject parentObject, GameObject prefab)
 		{
 			// 生成
 			var child = UnityEngine.Object.Instantiate(prefab) as GameObject;
