@@ -55,7 +55,7 @@ public class AssetTests : IDisposable
 		Directory.Delete(folder, true);
 	}
 
-	static void RunUntil(Func<bool> done)
+	internal static void RunUntil(Func<bool> done)
 	{
 		var watch = Stopwatch.StartNew();
 		while (!done())

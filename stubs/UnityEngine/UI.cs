@@ -215,10 +215,28 @@ namespace UnityEngine.UI
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         public float spacing { get; set; }
+
+        // Lines the active children up from the top left corner in their own sizes, after the
+        // frame's updates (where the engine rebuilds the layout).
+        internal void Arrange(int axis)
+        {
+            float offset = axis == 0 ? padding.left : padding.top;
+            foreach (Transform t in transform)
+            {
+                var child = t as RectTransform;
+                if (child == null || !child.gameObject.activeInHierarchy) continue;
+                Vector2 size = child.rect.size;
+                child.anchorMin = child.anchorMax = new Vector2(0f, 1f);
+                child.sizeDelta = size;
+                float x = axis == 0 ? offset : padding.left, y = axis == 1 ? offset : padding.top;
+                child.anchoredPosition = new Vector2(x + child.pivot.x * size.x, -y - (1f - child.pivot.y) * size.y);
+                offset += (axis == 0 ? size.x : size.y) + spacing;
+            }
+        }
     }
 
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { void LateUpdate() { Arrange(1); } }
+    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { void LateUpdate() { Arrange(0); } }
 
     public class GridLayoutGroup : LayoutGroup
     {
