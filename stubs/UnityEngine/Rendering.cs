@@ -299,7 +299,8 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        Material[] materialsField = new Material[0];
+        // A new renderer has a default material, as in Unity.
+        Material[] materialsField = { new Material(Shader.Find("Standard")) };
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
         public Material material
