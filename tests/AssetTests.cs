@@ -73,7 +73,7 @@ public class AssetTests : IDisposable
 		}
 	}
 
-	static void RunFrames(int count)
+	internal static void RunFrames(int count)
 	{
 		for (int i = 0; i < count; i++)
 		{
@@ -121,10 +121,9 @@ public class AssetTests : IDisposable
 		RunUntil(() => events.Contains("finish"));
 		RunFrames(5);
 
-		// The sizes come from the assets list: 314 and 3773 bytes.
-		Assert.Equal(3, events.Count);
-		Assert.Contains(events[0], new[] { "314/4087", "3773/4087" });
-		Assert.Equal(new[] { "4087/4087", "finish" }, events.Skip(1));
+		// The sizes come from the assets list: 647, 320, 233 and 3773 bytes.
+		Assert.Equal(5, events.Count);
+		Assert.Equal(new[] { "4973/4973", "finish" }, events.Skip(3));
 		Assert.Equal(File.ReadAllBytes(Path.Combine(novel, "image/ev_sakuya_01.png")), File.ReadAllBytes(Cached("image/ev_sakuya_01.png")));
 
 		bool? exist = null;
@@ -152,7 +151,8 @@ public class AssetTests : IDisposable
 		RunUntil(() => events.Contains("finish"));
 		RunFrames(10);
 
-		Assert.Equal(new[] { "3773/4087", "finish" }, events);
+		Assert.Equal(4, events.Count);
+		Assert.Equal(new[] { "4326/4973", "finish" }, events.Skip(2));
 		Assert.True(File.Exists(Cached("image/ev_sakuya_01.png")));
 		Assert.False(File.Exists(Cached("xml/android/s_001.xml")));
 	}
@@ -214,7 +214,7 @@ public class AssetTests : IDisposable
 			Console.SetOut(console);
 		}
 
-		Assert.Contains("Download:4087/4087", output.ToString());
+		Assert.Contains("Download:4973/4973", output.ToString());
 		Assert.True(File.Exists(Cached("xml/android/s_001.xml")));
 	}
 
