@@ -6,6 +6,7 @@ using LanmeTia.Billing;
 using LanmeTia.Json;
 using LanmeTia.Networking;
 using NovelData;
+using Player;
 using Server;
 using UnityEngine;
 using Xunit;
@@ -45,19 +46,67 @@ public class ApiTests : IDisposable
 		return answer;
 	}
 
+	// Runs frames until a dialog shows (its body is filled a frame after it appears), and gives
+	// its body.
+	static string DialogBody()
+	{
+		AssetTests.RunUntil(() => Commands.Find("Body") != null);
+		PlayerLoop.Frame();
+		return UiTests.TextOf("Body");
+	}
+
+	[Fact]
+	public void RegisterOnAFirstRunSendsTheHardwareAndLaterLetsAnOfflineStartThrough()
+	{
+		bool finished = false;
+		RegisterAPICaller.Call(() => finished = true);
+		AssetTests.RunUntil(() => finished && api.Requests.Count(r => r["call"] == "hardware") == 2);
+		Assert.Contains(SaveManager.Instance.User_ID, api.Users);
+		Assert.Contains("registered", SaveManager.Instance.nonConsumableItems);
+
+		int requests = api.Requests.Count;
+		finished = false;
+		Application.internetReachability = NetworkReachability.NotReachable;
+		RegisterAPICaller.Call(() => finished = true);
+		Assert.True(finished);
+		Assert.Equal(requests, api.Requests.Count);
+	}
+
+	[Fact]
+	public void RegisterStopsWithADialogAtARequiredUpdateAndAtANetworkError()
+	{
+		Scenes.UiRoot();
+		api.RequiredVersion = "99.0";
+		bool finished = false;
+		RegisterAPICaller.Call(() => finished = true);
+		Assert.Equal(Language.Current.LocalizedText("need_update"), DialogBody());
+		Commands.Click(UiTests.ButtonLabelled("OK"));
+		PlayerLoop.Frame();
+		Assert.Equal("Splash", Application.loadedLevelName);
+
+		Scenes.UiRoot();
+		host.Stop();
+		RegisterAPICaller.Call(() => finished = true);
+		Assert.Equal(Language.Current.LocalizedText("dialog_networkerror_body"), DialogBody());
+		Assert.False(finished);
+		Assert.DoesNotContain("registered", SaveManager.Instance.nonConsumableItems);
+	}
+
 	[Fact]
 	public void StartGivesUpdateProgressLimitAndNewsAndCachesThem()
 	{
+		Scenes.UiRoot();
 		api.RequiredVersion = "2.0";
 		api.ProgressLimit = 3;
 		api.News.Add(new { published = 1500000000L, name = "Hello", message = "First news", link = "", icon_link = "" });
 
-		var start = Answer<DataStart>((ok, ng) => NovelAPI.SendStart("en", ok, ng));
+		new GameObject("StartAPI").AddComponent<StartAPI>();
 
+		Assert.Equal("お手数ですが、ストアからアップデートをお願いします！", DialogBody());
+		var start = NovelAPI.CachedDataStart;
 		Assert.True(start.update);
 		Assert.Equal(3, start.progress_limit);
 		Assert.Equal(("Hello", "First news", 1500000000L), (start.news.Single().name, start.news.Single().message, start.news.Single().published));
-		Assert.Same(start, NovelAPI.CachedDataStart);
 	}
 
 	[Fact]

@@ -28,12 +28,12 @@ public class UiTests : IDisposable
 		Directory.Delete(folder, true);
 	}
 
-	static string TextOf(string name)
+	internal static string TextOf(string name)
 	{
 		return Commands.Find(name).GetComponent<Text>().text;
 	}
 
-	static GameObject ButtonLabelled(string label)
+	internal static GameObject ButtonLabelled(string label)
 	{
 		return Object.FindObjectsOfType<Button>().Single(b => b.GetComponentInChildren<Text>()?.text == label).gameObject;
 	}

@@ -97,6 +97,7 @@ namespace UnityEngine
             SceneLoader = null;
             Application.loadedLevelNameField = "";
             Application.openedUrls.Clear();
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Resources.Clear();
             PlayerPrefs.Clear();
             Input.ClearFrame();
