@@ -43,7 +43,14 @@ namespace Server
                 {
                     return; // stopped
                 }
-                Answer(context);
+                try
+                {
+                    Answer(context);
+                }
+                catch (Exception)
+                {
+                    // The client went away, or the host was stopped in the middle of the answer.
+                }
             }
         }
 
