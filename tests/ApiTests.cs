@@ -48,7 +48,7 @@ public class ApiTests : IDisposable
 
 	// Runs frames until a dialog shows (its body is filled a frame after it appears), and gives
 	// its body.
-	static string DialogBody()
+	internal static string DialogBody()
 	{
 		AssetTests.RunUntil(() => Commands.Find("Body") != null);
 		PlayerLoop.Frame();

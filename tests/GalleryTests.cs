@@ -1,0 +1,136 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Bravonex.Helper;
+using Bravonex.Lib.Xkomachi;
+using LanmeTia.Json;
+using LanmeTia.Networking;
+using NovelData;
+using Player;
+using ralviRen;
+using Server;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static AssetTests;
+using Object = UnityEngine.Object;
+
+public class GalleryTests : IDisposable
+{
+	readonly string folder = Path.Combine(Path.GetTempPath(), "gallerytests-" + Guid.NewGuid().ToString("N"));
+	readonly AssetHost host;
+	readonly string root;
+	readonly List<string> levels = new List<string>();
+
+	public GalleryTests()
+	{
+		PlayerLoop.Reset();
+		BravonexAssetHogeHoge.Instance.Clear();
+		Application.persistentDataPath = folder;
+		SaveTests.NewRun<SaveManager>();
+		// A new run of the app: the movie list is asked for anew.
+		typeof(IMHMovieGalleryPanel).GetField("specialDataCache", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		host = StartHost(Path.Combine(AppContext.BaseDirectory, "novel"), out root);
+		Scenes.Port = new Uri(root).Port;
+	}
+
+	public void Dispose()
+	{
+		host.Stop();
+		PlayerLoop.Reset();
+		Directory.Delete(folder, true);
+	}
+
+	// The Gallery scene from the Player, with the API set up as an earlier scene would leave it;
+	// a level it loads is recorded.
+	void StartGallery()
+	{
+		Scenes.Start("Gallery");
+		new GameObject("API").AddComponent<APIInitForTest>();
+		PlayerLoop.SceneLoader = levels.Add;
+		PlayerLoop.Frame();
+	}
+
+	static float PanelRootHeight()
+	{
+		return Commands.Find("PanelRoot").GetComponent<RectTransform>().sizeDelta.y;
+	}
+
+	static T[] All<T>() where T : Component
+	{
+		return Object.FindObjectsOfType<T>().ToArray();
+	}
+
+	[Fact]
+	public void EachTabSwapsItsPanelInAndSnapsTheHeightAndTheTitleButtonFadesToTitle()
+	{
+		StartGallery();
+		// Heights 400, 300 and 200 snap to (floor(h/65)+1)*65+360.
+		RunUntil(() => PanelRootHeight() == 815f);
+		foreach (var (tab, panel, height) in new[] { ("CGButton", "CGPanel", 685f), ("MovieButton", "MoviePanel", 620f), ("CharacterButton", "CharacterPanel", 815f) })
+		{
+			Commands.Click(Commands.Find(tab));
+			RunUntil(() => PanelRootHeight() == height);
+			Assert.Equal(new[] { panel }, All<GalleryPanelBase>().Select(p => p.name.Replace("(Clone)", "")));
+			Assert.False(Commands.Find(tab).GetComponent<Button>().interactable);
+		}
+
+		Commands.Click(Commands.Find("TitleButton"));
+		Assert.Empty(levels);
+		// Each fade skips on a click.
+		foreach (var fading in All<ralviRenScreenFading>()) Commands.Click(fading.gameObject);
+		Assert.Equal(new[] { "Title" }, levels);
+	}
+
+	[Fact]
+	public void CGGalleryListsTheUnlockedVariantsAndTheViewerStepsThroughThem()
+	{
+		var flags = new VarTable();
+		foreach (var key in new[] { "cg_01a", "cg_01c", "cg_01d" }) flags[key] = new BoolType(true);
+		SaveManager.Instance.GlobalVarTableGenerator = flags.ToBytes;
+		SaveManager.Instance.SaveGeneralData();
+		StartGallery();
+		Assert.Null(Commands.Find("OfflineWarning"));
+		Commands.Click(Commands.Find("CGButton"));
+		RunUntil(() => All<CGItem>().Length == 2 && All<CGItem>()[0].GetComponent<Button>().interactable);
+		var items = All<CGItem>();
+		Assert.Equal("3/4", items[0].GetComponentInChildren<Text>().text);
+		Assert.False(items[1].GetComponent<Button>().interactable);
+
+		Commands.Click(items[0].gameObject);
+		RunUntil(() => Commands.Find("FixedCGView(Clone)")?.GetComponent<Image>().sprite != null);
+		Assert.Equal("1\r\n/4", UiTests.TextOf("Index"));
+		Commands.Click(Commands.Find("CGViewPanel(Clone)"));
+		RunUntil(() => Commands.Find("ScrollableCGView(Clone)")?.GetComponentInChildren<Image>().sprite != null);
+		Assert.Equal("3\r\n/4", UiTests.TextOf("Index"));
+		Assert.True(Commands.Find("ScrollableCGView(Clone)").GetComponent<ScrollRect>().vertical);
+		Commands.Click(Commands.Find("CGViewPanel(Clone)"));
+		Assert.Equal(Language.Current.LocalizedText("gallery_download_error"), ApiTests.DialogBody());
+		Assert.Equal("4\r\n/4", UiTests.TextOf("Index"));
+
+		Application.internetReachability = NetworkReachability.NotReachable;
+		Commands.Click(Commands.Find("CharacterButton"));
+		Commands.Click(Commands.Find("CGButton"));
+		Assert.NotNull(Commands.Find("OfflineWarning"));
+		RunUntil(() => All<CGItem>().Length == 2);
+	}
+
+	[Fact]
+	public void MovieGalleryShowsOneItemPerSpecialWithItsIconAndOpensItsLink()
+	{
+		string icon = root + "/image/ev_sakuya_01.png";
+		host.Api.Specials.Add(new { name = "Opening", link = "https://movies.test/opening", icon });
+		host.Api.Specials.Add(new { name = "Ending", link = "https://movies.test/ending", icon });
+		StartGallery();
+		Commands.Click(Commands.Find("MovieButton"));
+		RunUntil(() => All<RawImage>().Length == 2 && All<RawImage>().All(i => i.texture != null));
+
+		var items = All<YoutubeItem>();
+		Assert.Equal(new[] { "Opening", "Ending" }, items.Select(i => i.GetComponentInChildren<Text>().text));
+		Assert.Equal(48, items[1].GetComponentInChildren<RawImage>().texture.height);
+		Commands.Click(items[1].gameObject);
+		Assert.Equal(new[] { "https://movies.test/ending" }, Application.openedUrls);
+	}
+}
