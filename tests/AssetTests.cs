@@ -187,45 +187,6 @@ public class AssetTests : IDisposable
 		Assert.NotNull(manager.GetImage("ev_sakuya_01"));
 	}
 
-	[Fact]
-	public void GalleryExampleShowsTheImage()
-	{
-		var go = new GameObject("Gallery");
-		var renderer = go.AddComponent<SpriteRenderer>();
-		SetFields(go.AddComponent<GalleryExampleController>());
-
-		RunUntil(() => renderer.sprite != null);
-		Assert.Equal(64, renderer.sprite.texture.width);
-	}
-
-	[Fact]
-	public void DownloadAllExampleDownloadsEverything()
-	{
-		var output = new StringWriter();
-		var console = Console.Out;
-		Console.SetOut(output);
-		try
-		{
-			SetFields(new GameObject("Download").AddComponent<DownloadAllExample>());
-			RunUntil(() => output.ToString().Contains("Download finish."));
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
-
-		Assert.Contains("Download:4973/4973", output.ToString());
-		Assert.True(File.Exists(Cached("xml/android/s_001.xml")));
-	}
-
-	// What the scene would fill in the inspector.
-	void SetFields(MonoBehaviour example)
-	{
-		var type = example.GetType();
-		type.GetField("remoteRoot", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(example, root);
-		type.GetField("indexPath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(example, Index);
-	}
-
 	[DllImport("libwebp.so.7")]
 	static extern UIntPtr WebPEncodeLosslessRGBA(byte[] rgba, int width, int height, int stride, out IntPtr output);
 

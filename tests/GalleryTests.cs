@@ -8,6 +8,7 @@ using Bravonex.Lib.Xkomachi;
 using LanmeTia.Json;
 using LanmeTia.Networking;
 using NovelData;
+using NovelUI;
 using Player;
 using ralviRen;
 using Server;
@@ -40,6 +41,7 @@ public class GalleryTests : IDisposable
 	{
 		host.Stop();
 		PlayerLoop.Reset();
+		BaseNovelController.Jump = false;
 		Directory.Delete(folder, true);
 	}
 
@@ -132,5 +134,51 @@ public class GalleryTests : IDisposable
 		Assert.Equal(48, items[1].GetComponentInChildren<RawImage>().texture.height);
 		Commands.Click(items[1].gameObject);
 		Assert.Equal(new[] { "https://movies.test/ending" }, Application.openedUrls);
+	}
+
+	[Fact]
+	public void AChapterButtonJumpsToItsScenarioInTheNovelScene()
+	{
+		var selector = Scenes.ChapterSelect(null);
+		PlayerLoop.SceneLoader = levels.Add;
+		PlayerLoop.Frame();
+		selector.OnTwinsButton();
+		PlayerLoop.Frame();
+
+		Commands.Click(UiTests.ButtonLabelled("asa_003"));
+		Assert.True(BaseNovelController.Jump);
+		Assert.False(BaseNovelController.Load);
+		Assert.Equal("asa_003", BaseNovelController.JumpScenarioName);
+		Assert.Equal(new[] { "Novel" }, levels);
+	}
+
+	[Fact]
+	public void TheExampleScenesShowTheImageDownloadAllAndInitialiseTheAPI()
+	{
+		var output = new StringWriter();
+		var console = Console.Out;
+		Console.SetOut(output);
+		try
+		{
+			Scenes.Start("GalleryExampleController");
+			RunUntil(() => All<SpriteRenderer>().Single().sprite != null);
+			Assert.Equal(64, All<SpriteRenderer>().Single().sprite.rect.width);
+
+			Scenes.Start("DownloadAllExample");
+			RunUntil(() => output.ToString().Contains("Download finish."));
+			Assert.Contains("Download:4973/4973", output.ToString());
+			Assert.True(File.Exists(Path.Combine(folder, "cache/xml/android/s_001.xml")));
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+
+		Scenes.Start("APIInitForTest");
+		DataSpecial special = null;
+		NovelAPI.SendCheckGallary(s => special = s, null);
+		RunUntil(() => special != null);
+		var request = host.Api.Requests.Single();
+		Assert.Equal((SaveManager.Instance.User_ID, "1", "1.0"), (request["user_id"], request["novel_id"], request["version"]));
 	}
 }
