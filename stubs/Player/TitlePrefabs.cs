@@ -206,7 +206,7 @@ namespace Player
         }
 
         // Settings/SettingsPanel: the sliders, the on/off toggles and the name, reset, the language
-        // dialog, and a text and a picture that follow the language.
+        // dialog, and a picture that follows the language.
         public static GameObject SettingsPanelToggle()
         {
             var panel = SettingsRoot("SettingsPanel", out var toggles);
@@ -242,7 +242,6 @@ namespace Player
             panel.AddComponent<VerticalLayoutGroup>();
             switches = UiObject("Switches", panel, new Vector2(800f, 60f));
             switches.AddComponent<HorizontalLayoutGroup>();
-            LocalizedLabel("Caption", panel, "setting_reset");
             var picture = UiObject("LanguagePicture", panel, new Vector2(100f, 60f));
             picture.AddComponent<Image>();
             var sprite = picture.AddComponent<LocalizedSprite>();

@@ -58,6 +58,7 @@ namespace Player
             discount.SetActive(false);
             var alarmIcon = UiObject("AlarmIcon", ui, new Vector2(40f, 40f));
             alarmIcon.AddComponent<Image>();
+            alarmIcon.SetActive(false);
             var share = UiObject("Share", ui, new Vector2(400f, 80f)).AddComponent<ShareUnlock>();
             var fb = UiButton("Facebook", share.gameObject, "Facebook");
             fb.onClick.AddListener(share.OnFbButton);
