@@ -257,7 +257,11 @@ public class TitleTests : IDisposable
 	{
 		ConfigCenter.Instance.SetFloatField(ConfigCenter.BGMVolume, 0.25f);
 		Scenes.UiRoot();
-		IMHModalPanelShower.Show(Scenes.SettingsPanelToggle(), "Settings");
+		// The title's menu loads the settings panel from Resources, as the Title scene has it.
+		Resources.Register("Settings/SettingsPanel", Scenes.SettingsPanelToggle());
+		IMHModalPanelShower.Show(Scenes.TitlePopupMenu(), "Menu");
+		PlayerLoop.Frame();
+		Click("Settings");
 		var bgm = Commands.Find("bgmVolume").GetComponent<Slider>();
 		Assert.Equal(0.25f, bgm.value);
 		Commands.Find("voiceVolume").GetComponent<Slider>().value = 0.5f;
