@@ -121,9 +121,9 @@ public class AssetTests : IDisposable
 		RunUntil(() => events.Contains("finish"));
 		RunFrames(5);
 
-		// The sizes come from the assets list: 647, 320, 233 and 3773 bytes.
-		Assert.Equal(5, events.Count);
-		Assert.Equal(new[] { "4973/4973", "finish" }, events.Skip(3));
+		// The sizes come from the assets list: 7503 bytes in 11 files.
+		Assert.Equal(12, events.Count);
+		Assert.Equal(new[] { "7503/7503", "finish" }, events.Skip(10));
 		Assert.Equal(File.ReadAllBytes(Path.Combine(novel, "image/ev_sakuya_01.png")), File.ReadAllBytes(Cached("image/ev_sakuya_01.png")));
 
 		bool? exist = null;
@@ -151,8 +151,8 @@ public class AssetTests : IDisposable
 		RunUntil(() => events.Contains("finish"));
 		RunFrames(10);
 
-		Assert.Equal(4, events.Count);
-		Assert.Equal(new[] { "4326/4973", "finish" }, events.Skip(2));
+		Assert.Equal(11, events.Count);
+		Assert.Equal(new[] { "6856/7503", "finish" }, events.Skip(9));
 		Assert.True(File.Exists(Cached("image/ev_sakuya_01.png")));
 		Assert.False(File.Exists(Cached("xml/android/s_001.xml")));
 	}
@@ -214,7 +214,7 @@ public class AssetTests : IDisposable
 			Console.SetOut(console);
 		}
 
-		Assert.Contains("Download:4973/4973", output.ToString());
+		Assert.Contains("Download:7503/7503", output.ToString());
 		Assert.True(File.Exists(Cached("xml/android/s_001.xml")));
 	}
 

@@ -10,6 +10,7 @@ namespace Player
         {
             // The sample's charset names this font; glyphs are not drawn here.
             Resources.Register("Fonts/default", new Font());
+            RainPrefabs();
 
             var example = new GameObject("NovelExample").AddComponent<NovelExampleController>();
             FillField(example, "remoteRoot", LocalRoot);
