@@ -266,7 +266,7 @@ namespace Bravonex.Helper
 
 		public bool IsReady
 		{
-			get { return this.callFront.Status; }
+			get { return true; }
 		}
 		public bool HasEnded
 		{
@@ -292,7 +292,7 @@ namespace Bravonex.Helper
 
 		public void AddOnReady(Action action)
 		{
-			this.callFront.AddAction(action);
+			action.Call();
 		}
 
 		public void AddCallBack(Action action)
@@ -308,7 +308,7 @@ namespace Bravonex.Helper
 
 		public void Update()
 		{
-			// Time starts at 0, so the first Update only advances the clock; ready fires from the
+			// Time starts at 0, so the first Update only advances the clock; the front fires from the
 			// second frame on.
 			if(this.current >= this.duration)
 			{
