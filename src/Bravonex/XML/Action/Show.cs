@@ -50,7 +50,7 @@ public class Show:BaseAction,ActionInterface{
     public StepEval Eval(Record.Sprite current,IImageManager manager,ConstantValueTable table){
 	return new StepEval{
 	    play    = (s)=>s.Show(GetImage(manager,table)),
-	    forward = (l)=>l.Image = xImage
+	    forward = (l)=>l.Image = xImage ?? table.FindImage(imageName)
 	};
     }
 }
