@@ -104,9 +104,13 @@ namespace UnityEngine
 
     public static class Handheld
     {
+        // Not Unity API: the movies handed to the player, with how each may be ended.
+        public static readonly List<KeyValuePair<string, FullScreenMovieControlMode>> Played = new List<KeyValuePair<string, FullScreenMovieControlMode>>();
+
         public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode)
         {
             Debug.Log("PlayFullScreenMovie " + path);
+            Played.Add(new KeyValuePair<string, FullScreenMovieControlMode>(path, controlMode));
             return true;
         }
     }

@@ -97,6 +97,7 @@ namespace UnityEngine
             SceneLoader = null;
             Application.loadedLevelNameField = "";
             Application.openedUrls.Clear();
+            Handheld.Played.Clear();
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Resources.Clear();
             PlayerPrefs.Clear();
