@@ -167,7 +167,7 @@ public class TitleTests : IDisposable
 			RunUntil(() => Commands.Find("Progress") != null);
 			var progress = Commands.Find("Progress").GetComponent<Text>();
 			RunUntil(() => SaveManager.Instance.nonConsumableItems.Contains("2.0-downloaded"));
-			Assert.Equal("4,973 / 4,973", progress.text);
+			Assert.Equal("7,503 / 7,503", progress.text);
 			Assert.Equal(84, File.ReadAllBytes(Path.Combine(folder, "cache/xml/android/index.xml"))[304]);
 			PlayerLoop.Frame();
 			Assert.Null(Commands.Find("PreDownload"));
@@ -175,7 +175,7 @@ public class TitleTests : IDisposable
 			Click("Validate");
 			Assert.Equal(Language.Current.LocalizedText("dialog_predownload_validated"), DialogBody());
 			Answer("OK");
-			File.Delete(Directory.GetFiles(Path.Combine(folder, "cache"), "*.png", SearchOption.AllDirectories).Single());
+			File.Delete(Path.Combine(folder, "cache/image/ev_sakuya_01.png"));
 			Click("Validate");
 			Assert.Equal(Language.Current.LocalizedText("dialog_predownload_notvalidated"), DialogBody());
 			Answer("Cancel");
