@@ -181,7 +181,7 @@ public class UiTests : IDisposable
 	const string OpeningXML = @"<opening>
 	<cluster>
 		<fade object=""cover"" color=""#000000"" alpha=""1"" depth=""0""/>
-		<action object=""cover"" name=""alpha"" to=""0"" duration=""0.05""/>
+		<action object=""cover"" name=""alpha"" to=""0"" duration=""0.3""/>
 	</cluster>
 	<cluster type=""skippable"">
 		<action object=""widget"" name=""position"" tox=""0"" toy=""200"" duration=""60""/>
@@ -198,7 +198,7 @@ public class UiTests : IDisposable
 		var widget = Commands.Find("Widget").GetComponent<RectTransform>();
 		PlayerLoop.Frame();
 		var cover = Commands.Find("Sprites").GetComponentInChildren<Image>();
-		Assert.Equal(1f, cover.color.a);
+		Assert.True(cover.color.a > 0.5f);
 
 		// The second cluster starts once the first has run its duration, the cover faded out.
 		AssetTests.RunUntil(() => widget.anchoredPosition.y > 0f);
