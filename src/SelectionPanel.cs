@@ -31,6 +31,8 @@ public class SelectionPanel : MonoBehaviour {
 				Destroy(gameObject);
 			});
 			go.GetComponentInChildren<SelectionItem>().text.text = _option.Text;
+			// A disabled option shows, but its button cannot be pressed.
+			if (!_option.Enabled) go.GetComponent<SelectionItem>().Disable();
 			
 			selectionItems.Add(go);
 		}

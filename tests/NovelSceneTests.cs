@@ -2,15 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Bravonex;
 using Bravonex.Helper;
+using Bravonex.Lib.Xkomachi;
+using LanmeTia.GameObjects;
 using NovelData;
+using NovelData.SaveStructure;
 using NovelUI;
 using Player;
+using ralviRen;
 using Server;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static AssetTests;
+using Object = UnityEngine.Object;
 
 public class NovelSceneTests : IDisposable
 {
@@ -43,17 +48,17 @@ public class NovelSceneTests : IDisposable
 
 	static NovelManager Novel { get { return MultiLanguageNovelController.Instance.Novel; } }
 
-	// Composes the Novel scene and runs it to the first word; later scene loads are recorded, and a
-	// reloaded Novel is composed again.
-	void Start(string text = "Good morning.")
+	// Composes the scene and runs it to that text; later scene loads are recorded, and a reloaded
+	// Novel is composed again.
+	void Start(string text = "Good morning.", string scene = "Novel")
 	{
-		Scenes.Start("Novel");
+		Scenes.Start(scene);
 		PlayerLoop.SceneLoader = name =>
 		{
 			loaded.Add(name);
 			if (name == "Novel") Scenes.Compose(name);
 		};
-		WaitFor(text);
+		if (scene == "Novel") WaitFor(text);
 	}
 
 	static void WaitFor(string text)
@@ -61,12 +66,332 @@ public class NovelSceneTests : IDisposable
 		RunUntil(() => MultiLanguageNovelController.Instance.Novel != null && Novel.Text == text);
 	}
 
+	// A tap on the story, then frames until that text shows.
+	static void Next(string text)
+	{
+		Tap();
+		WaitFor(text);
+	}
+
+	static void Tap()
+	{
+		Commands.Press(Commands.Find("Tap"));
+	}
+
+	static void Click(string name)
+	{
+		Commands.Click(Commands.Find(name));
+	}
+
+	// Frames until a button of that label shows (a dialog's comes a frame after it), then a click.
+	static void Answer(string label)
+	{
+		RunUntil(() => Object.FindObjectsOfType<Button>().Any(b => b.GetComponentInChildren<Text>()?.text == label));
+		Commands.Click(UiTests.ButtonLabelled(label));
+	}
+
+	// A click on the newest fading screen ends its fade at once.
+	static void SkipFade()
+	{
+		RunUntil(() => Object.FindObjectsOfType<ralviRenScreenFading>().Any());
+		Commands.Click(Object.FindObjectsOfType<ralviRenScreenFading>().Last().gameObject);
+	}
+
+	static void WaitUntilShown(string name)
+	{
+		RunUntil(() => Commands.Find(name) != null);
+		PlayerLoop.Frame();
+	}
+
+	// Loads Novel again; at the end of the frame the scene is composed anew.
+	static void Reload()
+	{
+		Application.LoadLevel("Novel");
+		PlayerLoop.Frame();
+	}
+
+	static bool AutoSaved { get { return SaveManager.Instance.IsIndividualDataExist(SaveManager.AutoSaveLoadNumber); } }
+
+	void DeleteAutoSave()
+	{
+		File.Delete(Path.Combine(folder, SaveManager.AutoSaveFileName));
+	}
+
 	[Fact]
-	public void ANewGamePlaysTheSampleFromItsFirstWord()
+	public void ANewGamePlaysFromTheFirstWordLoadResumesASlotAndJumpStartsTheNamedScenarioWithTheUserName()
 	{
 		Start();
 		Assert.Equal("Morning", Novel.Label);
 		Assert.Equal(1, Novel.WordId);
 		Assert.Equal("Sakuya", Novel.Speaker);
+
+		Next("Shall we go out?");
+		SaveManager.Instance.SaveIndividualData(4, Novel.Save(), new IndividualSaveInformation(Novel.Speaker, Novel.Text, new Texture2D(4, 2)));
+		BaseNovelController.Load = true;
+		BaseNovelController.SaveSlot = 4;
+		Reload();
+		WaitFor("Shall we go out?");
+		Assert.False(BaseNovelController.Load);
+
+		ConfigCenter.Instance.SetStringField(ConfigCenter.UserName, "Mika");
+		BaseNovelController.Jump = true;
+		BaseNovelController.JumpScenarioName = "s_010";
+		Reload();
+		WaitFor("A letter for Mika.");
+		Assert.Equal("Letter", Novel.Label);
+	}
+
+	[Fact]
+	public void APressAdvancesSkipAutoAndHideWindowFollowTheGatekeeperAndTheMenuAutosavesClosesAndAsksBeforeTitle()
+	{
+		Start();
+		Next("Shall we go out?");
+
+		// In a new game, skip runs to the choice, which stops it.
+		Reload();
+		WaitFor("Good morning.");
+		Click("Skip");
+		WaitUntilShown("SelectionPanel(Clone)");
+		Assert.False(Novel.IsSkipping);
+		Assert.Equal("Shall we go out?", Novel.Text);
+		Answer("To the park");
+		WaitFor("The park is quiet today.");
+
+		// Auto plays on until a tap, which only stops it.
+		Novel.AutoDuration = 0.2f;
+		Click("Auto");
+		Assert.NotNull(Commands.Find("AutoPlaying"));
+		WaitFor("Ducks swim on the pond.");
+		Tap();
+		Assert.Null(Commands.Find("AutoPlaying"));
+		Assert.False(Novel.IsAutoPlaying);
+
+		// The window hides until a tap, which shows it again.
+		Click("HideWindow");
+		Assert.False(Novel.WindowVisible);
+		Tap();
+		Assert.True(Novel.WindowVisible);
+		RunFrames(20);
+		Assert.Equal("Ducks swim on the pond.", Novel.Text);
+
+		// The menu autosaves as it opens (once the sidebar has slid out after the last button);
+		// the next tap closes it.
+		RunUntil(() => !Object.FindObjectsOfType<TweenPosition>().Any(t => t.enabled));
+		DeleteAutoSave();
+		Click("MenuButton");
+		Assert.True(AutoSaved);
+		var sidebar = Commands.Find("Sidebar").GetComponent<RectTransform>();
+		RunUntil(() => sidebar.anchoredPosition == new Vector2(490f, 0f));
+		Tap();
+		RunUntil(() => sidebar.anchoredPosition == new Vector2(800f, 0f));
+		Assert.Equal("Ducks swim on the pond.", Novel.Text);
+
+		Click("Title");
+		Assert.DoesNotContain("Title", loaded);
+		Answer("OK");
+		SkipFade();
+		RunUntil(() => loaded.Contains("Title"));
+	}
+
+	[Fact]
+	public void TheChoicesOfferTheVisibleOptionsTheDisabledOneNotClickableAndFollowTheClickedOne()
+	{
+		Start();
+		Next("Shall we go out?");
+		Tap();
+		WaitUntilShown("SelectionPanel(Clone)");
+
+		var items = Commands.Find("SelectionPanel(Clone)").GetComponentsInChildren<SelectionItem>();
+		Assert.Equal(new[] { "To the park", "Back to bed" }, items.Select(i => i.text.text));
+		Assert.Equal(new[] { true, false }, items.Select(i => i.button.interactable));
+		Commands.Click(items[1].gameObject);
+		Assert.NotNull(Commands.Find("SelectionPanel(Clone)"));
+		Commands.Click(items[0].gameObject);
+		WaitFor("The park is quiet today.");
+		Assert.Null(Commands.Find("SelectionPanel(Clone)"));
+	}
+
+	[Fact]
+	public void AutosavesOnTheTimerOnPauseOnTheMemoryWarningAndAtEachScenarioStartAndContinueResumesThere()
+	{
+		Start();
+		Next("Shall we go out?");
+
+		// 300 seconds of play pass in a moment.
+		DeleteAutoSave();
+		Time.timeScale = 10000f;
+		RunUntil(() => AutoSaved);
+		Time.timeScale = 1f;
+
+		DeleteAutoSave();
+		Commands.Run("pause", null);
+		Assert.True(AutoSaved);
+		Commands.Run("resume", null);
+
+		DeleteAutoSave();
+		Commands.Run("send", "MemoryWarningReceiver DidReceiveMemoryWarning low");
+		Assert.True(AutoSaved);
+		Answer("OK");
+
+		DeleteAutoSave();
+		Tap();
+		Answer("To the park");
+		WaitFor("The park is quiet today.");
+		Assert.True(AutoSaved);
+
+		BaseNovelController.Load = true;
+		BaseNovelController.SaveSlot = SaveManager.AutoSaveLoadNumber;
+		Reload();
+		WaitFor("The park is quiet today.");
+	}
+
+	[Fact]
+	public void WordsReadGoToTheReadLogTheScenarioStartIsSentAndAGatedScenarioShowsTheWaitPanelWithTheTextOfThePassportsAndFlags()
+	{
+		Start();
+		Next("Shall we go out?");
+		Assert.True(SaveManager.Instance.IsRead("s_001", 1));
+		Assert.True(SaveManager.Instance.IsRead("s_001", 2));
+		Assert.False(SaveManager.Instance.IsRead("s_002", 1));
+		RunUntil(() => host.Api.Requests.Any(r => r["call"] == "read" && r["scenario_id"] == "s_001"));
+
+		// Nothing bought: the store is offered.
+		BaseNovelController.Jump = true;
+		BaseNovelController.JumpScenarioName = "s_011";
+		Reload();
+		WaitUntilShown("WaitForUpdatePanel(Clone)");
+		Assert.StartsWith("Thank you for playing!\r\n\r\nAdditional heroines", UiTests.TextOf("Message"));
+		Assert.NotNull(Commands.Find("RouteSelect"));
+		Assert.Null(Commands.Find("Shop"));
+		Answer("OK");
+
+		// Something bought and every route cleared: thanks.
+		SaveManager.Instance.nonConsumableItems.Add("registered");
+		var flags = new VarTable(SaveManager.Instance.GlobalVarTable);
+		foreach (var flag in new[] { "小鳥", "あげは", "天音", "亜紗", "夜瑠" }) flags[flag + "ルートクリアフラグ"] = new IntType(1);
+		SaveManager.Instance.GlobalVarTableGenerator = () => flags.ToBytes();
+		SaveManager.Instance.SaveGeneralData();
+		BaseNovelController.Jump = true;
+		Reload();
+		WaitUntilShown("WaitForUpdatePanel(Clone)");
+		Assert.Contains("May your heart never lose its", UiTests.TextOf("Message"));
+	}
+
+	[Fact]
+	public void SavesToASlotWithItsThumbnailAndLoadsIt()
+	{
+		Start();
+		Click("Save");
+		WaitUntilShown("SaveLoadPanel(Clone)");
+		var slot = Object.FindObjectsOfType<Button>().Where(b => b.name == "Slot(Clone)").ElementAt(2).gameObject;
+		Commands.Click(slot);
+		Answer("OK");
+		RunUntil(() => SaveManager.Instance.IsIndividualDataExist(2));
+		PlayerLoop.Frame();
+		Assert.Equal("Sakuya\r\nGood morning.", slot.GetComponentInChildren<Text>("Body").text);
+		Assert.Equal((240, 135), (slot.GetComponentInChildren<Image>("Image").sprite.texture.width, slot.GetComponentInChildren<Image>("Image").sprite.texture.height));
+		Assert.True(File.Exists(Path.Combine(folder, "SaveSS002.png")));
+		Click("Close");
+		RunUntil(() => Commands.Find("SaveLoadPanel(Clone)") == null);
+
+		Next("Shall we go out?");
+		Click("Load");
+		WaitUntilShown("SaveLoadPanel(Clone)");
+		Commands.Click(Object.FindObjectsOfType<Button>().Where(b => b.name == "Slot(Clone)").ElementAt(2).gameObject);
+		Answer("OK");
+		SkipFade();
+		RunUntil(() => loaded.Contains("Novel"));
+		WaitFor("Good morning.");
+	}
+
+	[Fact]
+	public void TheBacklogListsTheLinesReadNewestLastAndTheOlderViewJumpsBackToOne()
+	{
+		Start();
+		Next("Shall we go out?");
+		Click("Backlog");
+		WaitUntilShown("BacklogItem(Clone)");
+		Assert.Equal(new[] { "Sakuya\r\nGood morning.", "Sakuya\r\nShall we go out?" },
+			Commands.Find("Backlog(Clone)").GetComponentsInChildren<Text>().Select(t => t.text));
+
+		Start(scene: "NovelController");
+		var controller = Object.FindObjectsOfType<NovelController>().Single();
+		RunUntil(() => controller.Novel != null && controller.Novel.Text == "Good morning.");
+		Tap();
+		RunUntil(() => controller.Novel.Text == "Shall we go out?");
+		Click("Backlog");
+		RunUntil(() => Object.FindObjectsOfType<Button>().Count(b => b.name == "BackLogItem(Clone)") == 2);
+		Commands.Click(Object.FindObjectsOfType<Button>().Single(b => b.GetComponent<Text>()?.text == "Sakuya\r\nGood morning.").gameObject);
+		RunUntil(() => controller.Novel.Text == "Good morning." && Commands.Find("BackLog(Clone)") == null);
+	}
+
+	[Fact]
+	public void CommentsShowOverTheirWordTheToggleHidesThemAPostReachesTheServerAndAReportMutesOne()
+	{
+		// The first scenario has started when the controller asks for its comments, by the scenario's id.
+		host.Api.Comments.Add(new Api.Comment { comment_id = 1, scenario_id = "sample", word_id = 2, body = "Hello!", style = "0,1,1" });
+		Start();
+		RunUntil(() => host.Api.Requests.Any(r => r["call"] == "comment"));
+		RunFrames(10);
+		Next("Shall we go out?");
+		Func<bool> shown = () => Object.FindObjectsOfType<CommentText>().Any(c => c.GetComponent<Text>().text == "Hello!");
+		RunUntil(shown);
+
+		Click("CommentEnable");
+		Assert.False(shown());
+		Click("CommentEnable");
+
+		Click("Comment");
+		WaitUntilShown("CommentInputPanel(Clone)");
+		Commands.Run("type", "CommentInput Nice!");
+		Click("Send");
+		RunUntil(() => host.Api.Comments.Any(c => c.body == "Nice!"));
+		Assert.Equal(2, host.Api.Comments.Single(c => c.body == "Nice!").word_id);
+
+		Commands.Click(Object.FindObjectsOfType<Text>().Single(t => t.name == "CommentCell(Clone)" && t.text == "Hello!").gameObject);
+		Answer("OK");
+		RunUntil(() => host.Api.Muted.Contains(1));
+	}
+
+	[Fact]
+	public void ASwitchToTitleSavesAndGoesThereAndAnotherSceneShowsTheWaitPanel()
+	{
+		BaseNovelController.Jump = true;
+		BaseNovelController.JumpScenarioName = "s_010";
+		Start("A letter for .");
+		var general = Path.Combine(folder, SaveManager.GeneralSaveFileName);
+		File.Delete(general);
+		Tap();
+		SkipFade();
+		RunUntil(() => loaded.Contains("Title"));
+		Assert.True(File.Exists(general));
+
+		Reload();
+		WaitFor("Good morning.");
+		Next("Shall we go out?");
+		Tap();
+		Answer("To the park");
+		WaitFor("The park is quiet today.");
+		Next("Ducks swim on the pond.");
+		Tap();
+		WaitUntilShown("WaitForUpdatePanel(Clone)");
+		Assert.Equal(new[] { "Title", "Novel" }, loaded);
+	}
+
+	[Fact]
+	public void ALanguageChangeInTheSettingsAutosavesAndReloadsTheNovelThere()
+	{
+		Start();
+		Next("Shall we go out?");
+		Click("Settings");
+		WaitUntilShown("SettingsPanel(Clone)");
+		Click("Language");
+		Answer("English");
+		DeleteAutoSave();
+		Click("Close");
+		RunUntil(() => loaded.Contains("Novel"));
+		Assert.True(AutoSaved);
+		Assert.Equal("en", ConfigCenter.Instance.GetStringField(ConfigCenter.Language));
+		WaitFor("Shall we go out?");
 	}
 }

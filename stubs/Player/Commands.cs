@@ -27,6 +27,19 @@ namespace Player
                 case "dump":
                     Dump();
                     return true;
+                case "type":
+                    string[] words = arg.Split(new[] { ' ' }, 2);
+                    Type(Find(words[0]), words.Length > 1 ? words[1] : "");
+                    return true;
+                case "send":
+                    string[] parts = arg.Split(new[] { ' ' }, 3);
+                    Send(Find(parts[0]), parts[1], parts.Length > 2 ? parts[2] : null);
+                    return true;
+                case "pause":
+                case "resume":
+                    PlayerLoop.Pause(command == "pause");
+                    PlayerLoop.Frame();
+                    return true;
             }
             return false;
         }
@@ -71,6 +84,24 @@ namespace Player
             Input.SetKeyDown(key);
             PlayerLoop.Frame();
             Input.SetKeyUp(key);
+            PlayerLoop.Frame();
+        }
+
+        // Text typed into an InputField, then the end of the edit.
+        public static void Type(GameObject go, string text)
+        {
+            if (go == null) { Console.WriteLine("no such object"); return; }
+            var field = go.GetComponent<InputField>();
+            field.text = text;
+            field.onEndEdit.Invoke(text);
+            PlayerLoop.Frame();
+        }
+
+        // A message from the native side to a named object (as the phone sends a memory warning).
+        public static void Send(GameObject go, string message, string arg)
+        {
+            if (go == null) { Console.WriteLine("no such object"); return; }
+            go.BroadcastMessage(message, arg, SendMessageOptions.RequireReceiver);
             PlayerLoop.Frame();
         }
 

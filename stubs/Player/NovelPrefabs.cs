@@ -112,6 +112,7 @@ namespace Player
 
             var style = UiObject("CommentStyle", go, new Vector2(600f, 100f));
             var view = style.AddComponent<CommentStyleView>();
+            FillField(panel, "commentStyleView", view);
             FillField(view, "colorSeletion", ButtonSet(style, "Color", 3));
             FillField(view, "sizeSelection", ButtonSet(style, "Size", 3));
             FillField(view, "positionSelection", ButtonSet(style, "Position", 3));

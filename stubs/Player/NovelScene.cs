@@ -5,7 +5,6 @@ using System;
 using System.Linq;
 using System.Xml.Linq;
 using NovelUI;
-using ralviRen;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -19,14 +18,13 @@ namespace Player
             var story = root.transform.Find("Story").gameObject;
             var novel = UiObject("Novel", story, Vector2.zero);
             Stretch(novel);
-            // Awake reads nothing, but the fields are filled before the components run, as a scene's are.
-            novel.SetActive(false);
             var controller = novel.AddComponent<MultiLanguageNovelController>();
-            FillField(controller, "selectionPanelPrefab", SelectionPanel());
-            FillField(novel.AddComponent<IMHSelectionReceiver>(), "selectionPanelPrefab", SelectionPanel());
-            FillField(novel.GetComponent<IMHSelectionReceiver>(), "novelController", controller);
+            var selectionPanel = SelectionPanel();
+            FillField(controller, "selectionPanelPrefab", selectionPanel);
+            var receiver = novel.AddComponent<IMHSelectionReceiver>();
+            FillField(receiver, "selectionPanelPrefab", selectionPanel);
+            FillField(receiver, "novelController", controller);
             FillField(novel.AddComponent<AutoSaveController>(), "novelController", controller);
-            novel.SetActive(true);
             NovelControls(root, controller);
 
             var events = new GameObject("Events");
@@ -42,7 +40,7 @@ namespace Player
             FillField(comments, "panelPrefab", CommentPanel());
             FillField(comments, "novelController", controller);
 
-            var menu = root.transform.Find("Menu").gameObject;
+            var menu = NovelMenu(root);
             var panel = menu.AddComponent<NovelUIPanel>();
             FillField(panel, "menuButton", root.transform.Find("MenuButton").GetComponent<Button>());
             FillField(panel, "sidebar", menu.transform.Find("Sidebar").GetComponent<RectTransform>());
@@ -62,8 +60,10 @@ namespace Player
             commentEnable.onClick.AddListener(commentEnable.gameObject.AddComponent<CommentEnableButton>().OnClick);
         }
 
-        // The UI root with the API set up (the Splash does that before Title), the story view the
-        // novel's canvas follows, the preview image of the backlog, and the font of the sample.
+        // The UI root with the API set up (the Splash does that before Title), the story view that
+        // the novel's canvas follows, the preview image of the backlog, the area that takes the
+        // taps on the story (under the novel's own panels, which come after it), and the font of
+        // the sample.
         static GameObject NovelRoot()
         {
             PointSettingsAtHost();
@@ -84,25 +84,27 @@ namespace Player
             var preview = UiObject("TemporaryImage", story, new Vector2(1280f, 720f));
             preview.AddComponent<RawImage>().color = Color.clear;
             preview.AddComponent<NovelTemporaryImage>();
+            var tap = UiObject("Tap", story, Vector2.zero);
+            Stretch(tap);
+            tap.AddComponent<Image>().color = Color.clear;
+            tap.AddComponent<OnPressListener>();
             return root;
         }
 
-        // The taps on the story, the gatekeeper, the menu button and the sidebar that its tweens
-        // slide in, and the marks of auto play and of a download.
+        // The gatekeeper with its marks of auto play and of a download; the story view follows the
+        // controller's novel.
         static void NovelControls(GameObject root, BaseNovelController controller)
         {
             FillField(root.transform.Find("Story/NovelView").GetComponent<NovelRectTransformAdjuster>(), "novelController", controller);
-            var screen = UiObject("Tap", root.transform.Find("Story").gameObject, Vector2.zero);
-            Stretch(screen);
-            screen.AddComponent<Image>().color = Color.clear;
-            screen.AddComponent<OnPressListener>();
-            screen.transform.SetSiblingIndex(1);
-
             var gatekeeper = new GameObject("Gatekeeper").AddComponent<NovelProceedingGatekeeper>();
             FillField(gatekeeper, "novelController", controller);
-            FillField(gatekeeper, "autoImage", Mark(root, "Auto"));
+            FillField(gatekeeper, "autoImage", Mark(root, "AutoPlaying"));
             FillField(gatekeeper, "downloadingIndicate", Mark(root, "Downloading"));
+        }
 
+        // The menu button, and the menu with the sidebar that its tweens slide in.
+        static GameObject NovelMenu(GameObject root)
+        {
             var menuButton = UiObject("MenuButton", root, new Vector2(80f, 80f));
             menuButton.SetActive(false);
             menuButton.GetComponent<RectTransform>().anchoredPosition = new Vector2(590f, 310f);
@@ -110,7 +112,7 @@ namespace Player
             menuButton.AddComponent<Button>();
             Slide(menuButton, new Vector2(590f, 310f), new Vector2(720f, 310f));
             menuButton.AddComponent<TweenAlpha>().enabled = false;
-            FillField(menuButton.GetComponent<TweenAlpha>(), "duration", 0.2f);
+            FillField(menuButton.GetComponent<TweenAlpha>(), "duration", 0.1f);
             menuButton.AddComponent<MenuButton>();
             menuButton.SetActive(true);
 
@@ -120,6 +122,7 @@ namespace Player
             sidebar.GetComponent<RectTransform>().anchoredPosition = new Vector2(800f, 0f);
             sidebar.AddComponent<VerticalLayoutGroup>();
             Slide(sidebar, new Vector2(800f, 0f), new Vector2(490f, 0f));
+            return menu;
         }
 
         // A tween of the anchored position that waits, disabled, for its owner to start it.
@@ -129,7 +132,7 @@ namespace Player
             tween.enabled = false;
             FillField(tween, "from", from);
             FillField(tween, "to", to);
-            FillField(tween, "duration", 0.2f);
+            FillField(tween, "duration", 0.1f);
         }
 
         static GameObject Mark(GameObject root, string name)

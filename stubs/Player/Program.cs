@@ -4,6 +4,9 @@
 //   press NAME     pointer down, then up, on that object's handlers
 //   key CODE       a key press (a KeyCode name)
 //   wait SECONDS   frames for that long before the next command
+//   type NAME TEXT text typed into that InputField, then the end of the edit
+//   send NAME MESSAGE [ARG]  a native message to that object (e.g. DidReceiveMemoryWarning)
+//   pause, resume  the app goes to the background and comes back (OnApplicationPause)
 //   dump           the active objects with their Text
 //   quit           OnApplicationQuit, then the end
 // Usage: Player [Scene] [PORT]   (default Splash; PORT is the asset host's on this machine)

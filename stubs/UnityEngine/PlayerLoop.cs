@@ -80,8 +80,20 @@ namespace UnityEngine
         // Ends the run: OnApplicationQuit on every behaviour that has awoken.
         public static void Quit()
         {
+            SendToAll("OnApplicationQuit", null);
+        }
+
+        // The app goes to the background (true) or comes back (false): OnApplicationPause on every
+        // behaviour that has awoken.
+        public static void Pause(bool paused)
+        {
+            SendToAll("OnApplicationPause", paused);
+        }
+
+        static void SendToAll(string message, object arg)
+        {
             foreach (var mb in behaviours.ToArray())
-                if (mb.awoken && !mb.destroyed) mb.CallMessage("OnApplicationQuit", null);
+                if (mb.awoken && !mb.destroyed) mb.CallMessage(message, arg);
         }
 
         // Destroys every object and clears the stand-in's state (for tests).
