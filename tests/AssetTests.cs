@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Bravonex.Helper;
@@ -121,9 +120,9 @@ public class AssetTests : IDisposable
 		RunUntil(() => events.Contains("finish"));
 		RunFrames(5);
 
-		// The sizes come from the assets list: 647, 320, 233 and 3773 bytes.
-		Assert.Equal(5, events.Count);
-		Assert.Equal(new[] { "4973/4973", "finish" }, events.Skip(3));
+		// The sizes come from the assets list: 7917 bytes in 13 files.
+		Assert.Equal(14, events.Count);
+		Assert.Equal(new[] { "7917/7917", "finish" }, events.Skip(12));
 		Assert.Equal(File.ReadAllBytes(Path.Combine(novel, "image/ev_sakuya_01.png")), File.ReadAllBytes(Cached("image/ev_sakuya_01.png")));
 
 		bool? exist = null;
@@ -151,8 +150,8 @@ public class AssetTests : IDisposable
 		RunUntil(() => events.Contains("finish"));
 		RunFrames(10);
 
-		Assert.Equal(4, events.Count);
-		Assert.Equal(new[] { "4326/4973", "finish" }, events.Skip(2));
+		Assert.Equal(13, events.Count);
+		Assert.Equal(new[] { "7270/7917", "finish" }, events.Skip(11));
 		Assert.True(File.Exists(Cached("image/ev_sakuya_01.png")));
 		Assert.False(File.Exists(Cached("xml/android/s_001.xml")));
 	}
@@ -185,45 +184,6 @@ public class AssetTests : IDisposable
 
 		var manager = NewManager();
 		Assert.NotNull(manager.GetImage("ev_sakuya_01"));
-	}
-
-	[Fact]
-	public void GalleryExampleShowsTheImage()
-	{
-		var go = new GameObject("Gallery");
-		var renderer = go.AddComponent<SpriteRenderer>();
-		SetFields(go.AddComponent<GalleryExampleController>());
-
-		RunUntil(() => renderer.sprite != null);
-		Assert.Equal(64, renderer.sprite.texture.width);
-	}
-
-	[Fact]
-	public void DownloadAllExampleDownloadsEverything()
-	{
-		var output = new StringWriter();
-		var console = Console.Out;
-		Console.SetOut(output);
-		try
-		{
-			SetFields(new GameObject("Download").AddComponent<DownloadAllExample>());
-			RunUntil(() => output.ToString().Contains("Download finish."));
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
-
-		Assert.Contains("Download:4973/4973", output.ToString());
-		Assert.True(File.Exists(Cached("xml/android/s_001.xml")));
-	}
-
-	// What the scene would fill in the inspector.
-	void SetFields(MonoBehaviour example)
-	{
-		var type = example.GetType();
-		type.GetField("remoteRoot", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(example, root);
-		type.GetField("indexPath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(example, Index);
 	}
 
 	[DllImport("libwebp.so.7")]

@@ -385,7 +385,7 @@ public class NovelSceneTests : IDisposable
 		Next("Shall we go out?");
 		Click("Settings");
 		WaitUntilShown("SettingsPanel(Clone)");
-		Click("Language");
+		Click("LanguageButton");
 		Answer("English");
 		DeleteAutoSave();
 		Click("Close");

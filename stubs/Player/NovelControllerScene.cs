@@ -23,8 +23,8 @@ namespace Player
             FillField(receiver, "novelController", controller);
             NovelControls(root, controller);
 
-            UiObject("Loading", root, new Vector2(200f, 40f)).AddComponent<Text>().gameObject.AddComponent<LoadingIndicator>();
-            ShowerButton(root, "Backlog", BackLog());
+            UiText("Loading", root, "").gameObject.AddComponent<LoadingIndicator>();
+            ModalButton(UiButton("Backlog", root, "Backlog"), BackLog(), "Backlog");
         }
 
         // The endless backlog: items are made under "Reserve", moved onto "Content", and scrolled by

@@ -1,6 +1,5 @@
 // Part of the start program: the prefabs of the Novel scene (the choices, the wait-for-update panel,
-// the save and load list, the comments, the backlogs, the settings), each composed by its own
-// function.
+// the comments, the backlog), each composed by its own function.
 using ralviRen;
 using UnityEngine;
 using UnityEngine.UI;
@@ -32,48 +31,19 @@ namespace Player
             Stretch(go);
             go.AddComponent<Image>();
             var panel = go.AddComponent<WaitForUpdatePanel>();
-            FillField(panel, "saveLoadPanelPrefab", NovelSaveLoadPanel());
-            FillField(panel, "text", UiObject("Message", go, new Vector2(800f, 400f)).AddComponent<Text>());
-            var waiting = UiObject("WaitForUpdate", go, new Vector2(800f, 60f));
-            waiting.AddComponent<Text>().text = "Wait for the next update!";
-            FillField(panel, "waitForUpdateTextObject", waiting);
+            FillField(panel, "saveLoadPanelPrefab", SaveLoadPanel());
+            FillField(panel, "text", UiText("Message", go, ""));
+            FillField(panel, "waitForUpdateTextObject", UiText("WaitForUpdate", go, "Wait for the next update!").gameObject);
             FillField(panel, "specialTexture", new Texture2D(240, 135));
-            FillField(panel, "shopButtonObject", PanelButton(go, "Shop", panel.OnTitleButton));
-            FillField(panel, "routeSelectButtonObject", PanelButton(go, "RouteSelect", panel.OnTitleButton));
-            PanelButton(go, "ToTitle", panel.OnTitleButton).SetActive(true);
-            PanelButton(go, "SaveData", panel.OnSaveButton).SetActive(true);
+            var shop = UiButton("Shop", go, "Shop");
+            shop.onClick.AddListener(panel.OnTitleButton);
+            FillField(panel, "shopButtonObject", Hidden(shop.gameObject));
+            var routes = UiButton("RouteSelect", go, "Routes");
+            routes.onClick.AddListener(panel.OnTitleButton);
+            FillField(panel, "routeSelectButtonObject", Hidden(routes.gameObject));
+            UiButton("ToTitle", go, "Title").onClick.AddListener(panel.OnTitleButton);
+            UiButton("SaveData", go, "Save").onClick.AddListener(panel.OnSaveButton);
             return AsPrefab(go);
-        }
-
-        // An inactive button with its name on it.
-        static GameObject PanelButton(GameObject parent, string name, UnityEngine.Events.UnityAction onClick)
-        {
-            var go = UiObject(name, parent, new Vector2(200f, 60f));
-            go.AddComponent<Image>();
-            go.AddComponent<Button>().onClick.AddListener(onClick);
-            UiObject("Text", go, new Vector2(200f, 60f)).AddComponent<Text>().text = name;
-            go.SetActive(false);
-            return go;
-        }
-
-        // The ten save slots on a list, each a button with its thumbnail, number, date and text.
-        public static GameObject NovelSaveLoadPanel()
-        {
-            var panel = PrefabRoot("SaveLoadPanel", new Vector2(1000f, 600f));
-            var content = UiObject("Content", panel, new Vector2(1000f, 1500f));
-            panel.AddComponent<ScrollRect>().content = content.GetComponent<RectTransform>();
-            var feeder = panel.AddComponent<IMHSaveDataScrollViewItemFeeder>();
-            feeder.Container = content.AddComponent<VerticalLayoutGroup>();
-            FillField(feeder, "noDataTexture", new Texture2D(240, 135));
-
-            var slot = PrefabRoot("Slot", new Vector2(1000f, 150f));
-            slot.AddComponent<Image>();
-            slot.AddComponent<Button>();
-            UiObject("Image", slot, new Vector2(240f, 135f)).AddComponent<Image>();
-            foreach (var name in new[] { "Title", "Date", "Body", "Number" })
-                UiObject(name, slot, new Vector2(600f, 40f)).AddComponent<Text>();
-            feeder.ItemPrefab = AsPrefab(slot);
-            return AsPrefab(panel);
         }
 
         // The panel over the story where comments run, in the palette of IMHCommentColor.
@@ -107,7 +77,7 @@ namespace Player
             var row = UiObject("InputRow", go, new Vector2(600f, 60f));
             row.AddComponent<LayoutElement>();
             FillField(panel, "commentInputField", UiObject("CommentInput", row, new Vector2(500f, 60f)).AddComponent<InputField>());
-            PanelButton(row, "Send", panel.OnCommentSendButton).SetActive(true);
+            UiButton("Send", row, "Send").onClick.AddListener(panel.OnCommentSendButton);
             FillField(panel, "myCommentColor", Color.yellow);
 
             var style = UiObject("CommentStyle", go, new Vector2(600f, 100f));
@@ -146,24 +116,6 @@ namespace Player
             FillField(controller, "backlogItemPrefab", AsPrefab(item));
             FillField(controller, "messageHeightFixer", 80f);
             return AsPrefab(backlog);
-        }
-
-        // The sliders and switches of ConfigCenter, the player's name, and the language and reset
-        // buttons.
-        public static GameObject NovelSettingsPanel()
-        {
-            var go = PrefabRoot("SettingsPanel", new Vector2(1000f, 600f));
-            go.AddComponent<VerticalLayoutGroup>();
-            var panel = go.AddComponent<SettingsPanel>();
-            foreach (var name in new[] { "autoPlay", "messageSpeed", "windowOpacity", "voiceVolume", "bgmVolume", "seVolume" })
-                FillField(panel, name, UiObject(name, go, new Vector2(600f, 40f)).AddComponent<Slider>());
-            foreach (var name in new[] { "commentEnable", "movieEnable", "pushEnable" })
-                FillField(panel, name, ButtonSet(go, name, 2));
-            FillField(panel, "name", UiObject("Name", go, new Vector2(600f, 40f)).AddComponent<InputField>());
-            FillField(panel, "seConfirmation", AudioClip.Create("confirmation", 4410, 1, 44100, false));
-            PanelButton(go, "Language", panel.OnLauguageChangeButton).SetActive(true);
-            PanelButton(go, "Reset", panel.OnResetButton).SetActive(true);
-            return AsPrefab(go);
         }
 
         // The canvas that the comment window puts its dialogs on.

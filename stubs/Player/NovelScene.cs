@@ -1,9 +1,8 @@
-// Part of the start program: the Novel scene, which the Title scene loads. MultiLanguageNovelController
-// reads the sample novel from the asset host that the localization's remoteroot names; the scene's
-// objects read taps, run the menu, the choices, the autosaves, the comments and the backlog.
+// Part of the start program: the Novel scene, which Title loads. MultiLanguageNovelController reads
+// the sample novel from the asset host that the localization's remoteroot names (Scenes.Port); the
+// scene's objects take the taps, run the menu, the choices, the autosaves, the comments and the
+// backlog.
 using System;
-using System.Linq;
-using System.Xml.Linq;
 using NovelUI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -42,34 +41,34 @@ namespace Player
 
             var menu = NovelMenu(root);
             var panel = menu.AddComponent<NovelUIPanel>();
-            FillField(panel, "menuButton", root.transform.Find("MenuButton").GetComponent<Button>());
-            FillField(panel, "sidebar", menu.transform.Find("Sidebar").GetComponent<RectTransform>());
-            FillField(panel, "closeMenu", AudioClip.Create("close_menu", 4410, 1, 44100, false));
-            FillField(panel, "saveloadPanelPrefab", NovelSaveLoadPanel());
             var sidebar = menu.transform.Find("Sidebar").gameObject;
-            SidebarButton(sidebar, "Save").onClick.AddListener(() => panel.OnSaveLoadButton(true));
-            SidebarButton(sidebar, "Load").onClick.AddListener(() => panel.OnSaveLoadButton(false));
-            SidebarButton(sidebar, "Skip").onClick.AddListener(panel.OnSkipButton);
-            SidebarButton(sidebar, "Auto").onClick.AddListener(panel.OnAutoButton);
-            SidebarButton(sidebar, "HideWindow").onClick.AddListener(panel.OnHideWindowButton);
-            SidebarButton(sidebar, "Title").onClick.AddListener(panel.OnTitleButton);
-            ShowerButton(sidebar, "Backlog", PastOnlyBacklog());
-            ShowerButton(sidebar, "Settings", NovelSettingsPanel());
-            SidebarButton(sidebar, "Comment").onClick.AddListener(comments.ShowCommentWindow);
-            var commentEnable = SidebarButton(sidebar, "CommentEnable");
+            FillField(panel, "menuButton", root.transform.Find("MenuButton").GetComponent<Button>());
+            FillField(panel, "sidebar", sidebar.GetComponent<RectTransform>());
+            FillField(panel, "closeMenu", BlankClip("close_menu"));
+            FillField(panel, "saveloadPanelPrefab", SaveLoadPanel());
+            UiButton("Save", sidebar, "Save").onClick.AddListener(() => panel.OnSaveLoadButton(true));
+            UiButton("Load", sidebar, "Load").onClick.AddListener(() => panel.OnSaveLoadButton(false));
+            UiButton("Skip", sidebar, "Skip").onClick.AddListener(panel.OnSkipButton);
+            UiButton("Auto", sidebar, "Auto").onClick.AddListener(panel.OnAutoButton);
+            UiButton("HideWindow", sidebar, "Hide").onClick.AddListener(panel.OnHideWindowButton);
+            UiButton("Title", sidebar, "Title").onClick.AddListener(panel.OnTitleButton);
+            ModalButton(UiButton("Backlog", sidebar, "Backlog"), PastOnlyBacklog(), "Backlog");
+            ModalButton(UiButton("Settings", sidebar, "Settings"), SettingsPanel(), "Settings");
+            UiButton("Comment", sidebar, "Comment").onClick.AddListener(comments.ShowCommentWindow);
+            var commentEnable = UiButton("CommentEnable", sidebar, "Comments on/off");
             commentEnable.onClick.AddListener(commentEnable.gameObject.AddComponent<CommentEnableButton>().OnClick);
         }
 
-        // The UI root with the API set up (the Splash does that before Title), the story view that
-        // the novel's canvas follows, the preview image of the backlog, the area that takes the
-        // taps on the story (under the novel's own panels, which come after it), and the font of
-        // the sample.
+        // The UI root with the API set up (Splash does that before Title), the story view that the
+        // novel's canvas follows, the preview image of the backlog, the area that takes the taps on
+        // the story (under the novel's own panels, which come after it), and what the sample's
+        // words and effects load from Resources.
         static GameObject NovelRoot()
         {
-            PointSettingsAtHost();
+            APIInitForTest();
             Resources.Register("Fonts/default", new Font());
+            RainPrefabs();
             Resources.Register("BlankCanvas", BlankCanvas());
-            new GameObject("API").AddComponent<APIInitForTest>();
             var root = UiRoot();
             var camera = new GameObject("Main Camera").AddComponent<Camera>();
             camera.tag = "MainCamera";
@@ -98,8 +97,14 @@ namespace Player
             FillField(root.transform.Find("Story/NovelView").GetComponent<NovelRectTransformAdjuster>(), "novelController", controller);
             var gatekeeper = new GameObject("Gatekeeper").AddComponent<NovelProceedingGatekeeper>();
             FillField(gatekeeper, "novelController", controller);
-            FillField(gatekeeper, "autoImage", Mark(root, "AutoPlaying"));
-            FillField(gatekeeper, "downloadingIndicate", Mark(root, "Downloading"));
+            FillField(gatekeeper, "autoImage", Hidden(UiText("AutoPlaying", root, "Auto").gameObject));
+            FillField(gatekeeper, "downloadingIndicate", Hidden(UiText("Downloading", root, "Downloading").gameObject));
+        }
+
+        static GameObject Hidden(GameObject go)
+        {
+            go.SetActive(false);
+            return go;
         }
 
         // The menu button, and the menu with the sidebar that its tweens slide in.
@@ -133,44 +138,6 @@ namespace Player
             FillField(tween, "from", from);
             FillField(tween, "to", to);
             FillField(tween, "duration", 0.1f);
-        }
-
-        static GameObject Mark(GameObject root, string name)
-        {
-            var mark = UiObject(name, root, new Vector2(100f, 40f));
-            mark.AddComponent<Text>().text = name;
-            mark.SetActive(false);
-            return mark;
-        }
-
-        static Button SidebarButton(GameObject sidebar, string name)
-        {
-            var go = UiObject(name, sidebar, new Vector2(300f, 60f));
-            go.AddComponent<Image>();
-            UiObject("Text", go, new Vector2(300f, 60f)).AddComponent<Text>().text = name;
-            return go.AddComponent<Button>();
-        }
-
-        // A button that shows that prefab on the modal panel, with its name as the title.
-        static void ShowerButton(GameObject parent, string name, GameObject prefab)
-        {
-            var go = SidebarButton(parent, name).gameObject;
-            var shower = go.AddComponent<IMHModalPanelShower>();
-            FillField(shower, "showingPanelPrefab", prefab);
-            FillField(shower, "title", name);
-        }
-
-        // The settings name the server on this machine at Port: NovelConstants's API and remote
-        // root, and the localization's remoteroot (Language reads its resource once, so the copy
-        // it has read is pointed there too).
-        static void PointSettingsAtHost()
-        {
-            NovelConstants.Instance.APIBaseUrl = LocalRoot + "api/";
-            NovelConstants.Instance.NovelResourceRemoteRoot = LocalRoot;
-            var localization = XDocument.Parse(Resources.Load<TextAsset>("localization").text);
-            foreach (var text in localization.Descendants("translation").Where(t => (string)t.Attribute("key") == "remoteroot").Elements())
-                text.Value = LocalRoot;
-            FillField(Language.Current, "localizationElements", localization.Descendants("translation").ToList());
         }
     }
 }
