@@ -86,8 +86,8 @@ public class NovelSceneTests : IDisposable
 	// Frames until a button of that label shows (a dialog's comes a frame after it), then a click.
 	static void Answer(string label)
 	{
-		RunUntil(() => Object.FindObjectsOfType<Button>().Any(b => b.GetComponentInChildren<Text>()?.text == label));
-		Commands.Click(UiTests.ButtonLabelled(label));
+		RunUntil(() => Commands.Labelled(label) != null);
+		Commands.Click(Commands.Labelled(label));
 	}
 
 	// A click on the newest fading screen ends its fade at once.

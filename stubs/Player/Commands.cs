@@ -16,7 +16,7 @@ namespace Player
             {
                 case "click":
                     if (arg == null) Click();
-                    else Click(Find(arg));
+                    else Click(Find(arg) ?? Labelled(arg));
                     return true;
                 case "press":
                     Press(Find(arg));
@@ -48,6 +48,12 @@ namespace Player
         public static GameObject Find(string name)
         {
             return Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(go => go.name == name);
+        }
+
+        // The first active button whose text is that label (a dialog's buttons share one name), or null.
+        public static GameObject Labelled(string label)
+        {
+            return Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.GetComponentInChildren<Text>()?.text == label)?.gameObject;
         }
 
         // A mouse click for Input: button 0 down for one frame, up the next.

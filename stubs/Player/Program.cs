@@ -1,6 +1,7 @@
 // The start program, a stand-in for the Unity player: it composes the named scene (Scenes), runs
 // frames, and reads typed commands from standard input, one a line:
-//   click [NAME]   a Button's onClick or a Toggle's flip; alone, a mouse click for Input
+//   click [NAME]   a Button's onClick or a Toggle's flip (NAME may be a button's label); alone,
+//                  a mouse click for Input
 //   press NAME     pointer down, then up, on that object's handlers
 //   key CODE       a key press (a KeyCode name)
 //   wait SECONDS   frames for that long before the next command
