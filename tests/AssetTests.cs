@@ -120,9 +120,9 @@ public class AssetTests : IDisposable
 		RunUntil(() => events.Contains("finish"));
 		RunFrames(5);
 
-		// The sizes come from the assets list: 7503 bytes in 11 files.
-		Assert.Equal(12, events.Count);
-		Assert.Equal(new[] { "7503/7503", "finish" }, events.Skip(10));
+		// The sizes come from the assets list: 7917 bytes in 13 files.
+		Assert.Equal(14, events.Count);
+		Assert.Equal(new[] { "7917/7917", "finish" }, events.Skip(12));
 		Assert.Equal(File.ReadAllBytes(Path.Combine(novel, "image/ev_sakuya_01.png")), File.ReadAllBytes(Cached("image/ev_sakuya_01.png")));
 
 		bool? exist = null;
@@ -150,8 +150,8 @@ public class AssetTests : IDisposable
 		RunUntil(() => events.Contains("finish"));
 		RunFrames(10);
 
-		Assert.Equal(11, events.Count);
-		Assert.Equal(new[] { "6856/7503", "finish" }, events.Skip(9));
+		Assert.Equal(13, events.Count);
+		Assert.Equal(new[] { "7270/7917", "finish" }, events.Skip(11));
 		Assert.True(File.Exists(Cached("image/ev_sakuya_01.png")));
 		Assert.False(File.Exists(Cached("xml/android/s_001.xml")));
 	}

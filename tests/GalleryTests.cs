@@ -166,7 +166,7 @@ public class GalleryTests : IDisposable
 
 			Scenes.Start("DownloadAllExample");
 			RunUntil(() => output.ToString().Contains("Download finish."));
-			Assert.Contains("Download:7503/7503", output.ToString());
+			Assert.Contains("Download:7917/7917", output.ToString());
 			Assert.True(File.Exists(Path.Combine(folder, "cache/xml/android/s_001.xml")));
 		}
 		finally

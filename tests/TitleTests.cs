@@ -167,7 +167,7 @@ public class TitleTests : IDisposable
 			RunUntil(() => Commands.Find("Progress") != null);
 			var progress = Commands.Find("Progress").GetComponent<Text>();
 			RunUntil(() => SaveManager.Instance.nonConsumableItems.Contains("2.0-downloaded"));
-			Assert.Equal("7,503 / 7,503", progress.text);
+			Assert.Equal("7,917 / 7,917", progress.text);
 			Assert.Equal(84, File.ReadAllBytes(Path.Combine(folder, "cache/xml/android/index.xml"))[304]);
 			PlayerLoop.Frame();
 			Assert.Null(Commands.Find("PreDownload"));

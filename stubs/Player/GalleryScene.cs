@@ -1,7 +1,11 @@
 // Part of the start program: the Gallery scene, its three tab panels and the CG viewer, reading the
 // gallery index from the asset host on this machine (Scenes.Port) through NovelConstants.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -25,11 +29,14 @@ namespace Player
             LabelledButton("TitleButton", gallery).onClick.AddListener(controller.OnTitleButton);
         }
 
-        // The game's settings name the asset host and its API on this machine at Port.
+        // The game's settings name the asset host and its API on this machine at Port, and so does
+        // the localization's remoteroot (Language reads its resource once, so in the copy it has read).
         public static void PointSettingsAtHost()
         {
             NovelConstants.Instance.NovelResourceRemoteRoot = LocalRoot;
             NovelConstants.Instance.APIBaseUrl = LocalRoot + "api/";
+            var translations = (IEnumerable<XElement>)typeof(Language).GetField("localizationElements", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Language.Current);
+            foreach (var text in translations.Where(t => (string)t.Attribute("key") == "remoteroot").Elements()) text.Value = LocalRoot;
         }
 
         // The CG tab: the thumbnail grid (the panel is its own content), the offline warning over
