@@ -45,12 +45,10 @@ public class GalleryTests : IDisposable
 		Directory.Delete(folder, true);
 	}
 
-	// The Gallery scene from the Player, with the API set up as an earlier scene would leave it;
-	// a level it loads is recorded.
+	// The Gallery scene from the Player; a level it loads is recorded.
 	void StartGallery()
 	{
 		Scenes.Start("Gallery");
-		new GameObject("API").AddComponent<APIInitForTest>();
 		PlayerLoop.SceneLoader = levels.Add;
 		PlayerLoop.Frame();
 	}

@@ -13,9 +13,11 @@ namespace Player
 {
     public static partial class Scenes
     {
+        // With the API set up, as Splash leaves it for the scenes after it.
         public static void Gallery()
         {
             PointSettingsAtHost();
+            APIInitForTest();
             var root = UiRoot();
             var gallery = UiObject("Gallery", root, new Vector2(1280f, 720f));
             var controller = gallery.AddComponent<GallerySceneController>();
