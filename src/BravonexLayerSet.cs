@@ -125,10 +125,11 @@ public class BravonexLayerSet : BravonexBehaviour, Prefabable
 	/// <param name="onFinish">On finish.</param>
 	public virtual void Load(LayerSet layerSet, ConstantValueTable table, Action onFinish)
 	{
-		// Existing layers and the text window are cleared before rebuilding.
+		// Existing layers and the text window are cleared before rebuilding. The text window is the
+		// live screen's: only the manager's own set rebuilds it, never SnapState's throwaway set.
 		Utility.DestroyChildren(gameObject);
 
-		if (Manager.TextContainer != null)
+		if (Manager.TextContainer != null && Manager.LayerSet == this)
 		{
 			Manager.TextContainer.DestorySelf();
 		}
@@ -173,7 +174,7 @@ public class BravonexLayerSet : BravonexBehaviour, Prefabable
 			}
 			
 			// Window照明処理。
-			if (layerSet.Window != null)
+			if (layerSet.Window != null && Manager.LayerSet == this)
 			{
 				var conCon = Prefab<BravonexTextContainer>
 						.Create("Text Container", Manager.MainCanvas.gameObject);

@@ -314,9 +314,25 @@ public class NovelSceneTests : IDisposable
 		Assert.Equal(new[] { "Sakuya\r\nGood morning.", "Sakuya\r\nShall we go out?" },
 			Commands.Find("Backlog(Clone)").GetComponentsInChildren<Text>().Select(t => t.text));
 
+		JumpBackInTheOlderView(1f);
+	}
+
+	// The backlog's preview of a line leaves the live message in place, so the jump can finish the
+	// word that is still being typed out.
+	[Fact]
+	public void TheOlderViewJumpsBackWhileTheWordIsStillTypedOut()
+	{
+		JumpBackInTheOlderView(0f);
+	}
+
+	// The NovelController scene reads to the second line at that message speed; a tap on the first
+	// line of the endless backlog jumps back to it.
+	void JumpBackInTheOlderView(float messageSpeed)
+	{
 		Start(scene: "NovelController");
 		var controller = Object.FindObjectsOfType<NovelController>().Single();
 		RunUntil(() => controller.Novel != null && controller.Novel.Text == "Good morning.");
+		ConfigCenter.Instance.SetFloatField(ConfigCenter.MessageSpeed, messageSpeed);
 		Tap();
 		RunUntil(() => controller.Novel.Text == "Shall we go out?");
 		Click("Backlog");
