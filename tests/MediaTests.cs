@@ -10,7 +10,8 @@ using Xunit;
 using static AssetTests;
 
 // Plays the sample novel's street (s_004) through NovelManager: a background, a WebP sprite and
-// an anime, acts, rain, a quake, a transition, BGM, a sound, a voice and a movie.
+// an anime, acts, rain, a quake, a transition, BGM, a sound, a voice and a movie; and its film
+// (s_012), a movie image.
 public class MediaTests : IDisposable
 {
 	const string Index = "xml/android/index.xml";
@@ -241,6 +242,34 @@ public class MediaTests : IDisposable
 		novel.Skip();
 		RunUntil(() => Handheld.Played.Count == 2);
 		Assert.Equal(new KeyValuePair<string, FullScreenMovieControlMode>(movie, FullScreenMovieControlMode.CancelOnInput), Handheld.Played[1]);
+	}
+
+	[Fact]
+	public void AMovieImageTakesTheWebmSizeShowsAndEndsAfterItsDurationAndAFileThatIsNotWebmNeverShows()
+	{
+		NovelManager.New(root, Index, new VarTable(), (n, initial) => { Watch(n); return "s_012"; }, null);
+		RunUntil(() => words.Count == 1);
+		var start = Time.time;
+		var film = Image("film");
+		var decoder = film.GetComponent<FFmpegMovieDecoder>();
+		Assert.Equal(new Vector2(64, 32), new Vector2(decoder.Width, decoder.Height));
+		var graphic = film.GetComponent<BravonexFFmepgMovieGraphic>();
+		Assert.Equal(new Vector2(64, 32), graphic.Size);
+		Assert.Equal(new Rect(0, 0, 64, 64), graphic.Sprite.rect);
+		bool end = false;
+		decoder.OnEnd += () => end = true;
+		Assert.False(end);
+		RunUntil(() => end);
+		Assert.True(Time.time - start > 0.1f);
+
+		// The decoder takes no file without a video size: the image gets no picture and the act waits.
+		EndWord();
+		RunUntil(() => Image("broken") != null && Image("broken").GetComponent<FFmpegMovieDecoder>() != null);
+		RunFrames(5);
+		var broken = Image("broken");
+		Assert.Equal(0, broken.GetComponent<FFmpegMovieDecoder>().Width);
+		Assert.Null(broken.GetComponent<BravonexFFmepgMovieGraphic>().Sprite);
+		Assert.Single(words);
 	}
 
 	[Fact]
