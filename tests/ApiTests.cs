@@ -11,28 +11,16 @@ using Server;
 using UnityEngine;
 using Xunit;
 
-public class ApiTests : IDisposable
+public class ApiTests : HostedTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), "apitests-" + Guid.NewGuid().ToString("N"));
-	readonly AssetHost host;
 	readonly Api api;
 
 	public ApiTests()
 	{
-		PlayerLoop.Reset();
-		Application.persistentDataPath = folder;
 		SaveTests.NewRun<SaveManager>();
-		host = AssetTests.StartHost(folder, out var root);
 		api = host.Api;
 		NovelConstants.Instance.APIBaseUrl = root + "/api/";
 		new GameObject("API").AddComponent<APIInitForTest>();
-	}
-
-	public void Dispose()
-	{
-		host.Stop();
-		PlayerLoop.Reset();
-		Directory.Delete(folder, true);
 	}
 
 	// Makes one call and runs frames until its answer arrives; an error answer fails the test.

@@ -18,31 +18,21 @@ using Xunit;
 using static AssetTests;
 using Object = UnityEngine.Object;
 
-public class GalleryTests : IDisposable
+public class GalleryTests : HostedTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), "gallerytests-" + Guid.NewGuid().ToString("N"));
-	readonly AssetHost host;
-	readonly string root;
 	readonly List<string> levels = new List<string>();
 
 	public GalleryTests()
 	{
-		PlayerLoop.Reset();
-		BravonexAssetHogeHoge.Instance.Clear();
-		Application.persistentDataPath = folder;
 		SaveTests.NewRun<SaveManager>();
 		// A new run of the app: the movie list is asked for anew.
 		typeof(IMHMovieGalleryPanel).GetField("specialDataCache", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		host = StartHost(Path.Combine(AppContext.BaseDirectory, "novel"), out root);
-		Scenes.Port = new Uri(root).Port;
 	}
 
-	public void Dispose()
+	public override void Dispose()
 	{
-		host.Stop();
-		PlayerLoop.Reset();
+		base.Dispose();
 		BaseNovelController.Jump = false;
-		Directory.Delete(folder, true);
 	}
 
 	// The Gallery scene from the Player; a level it loads is recorded.

@@ -12,33 +12,19 @@ using static AssetTests;
 // Plays the sample novel's street (s_004) through NovelManager: a background, a WebP sprite and
 // an anime, acts, rain, a quake, a transition, BGM, a sound, a voice and a movie; and its film
 // (s_012), a movie image.
-public class MediaTests : IDisposable
+public class MediaTests : HostedTest
 {
 	const string Index = "xml/android/index.xml";
 	// The tint of the act, #ff8080ff.
 	static readonly Color Tinted = new Color(0x80 / 255f, 0x80 / 255f, 1, 1);
-	readonly string folder = Path.Combine(Path.GetTempPath(), "mediatests-" + Guid.NewGuid().ToString("N"));
-	readonly AssetHost host;
-	readonly string root;
 	readonly List<string> words = new List<string>();
 	int ended;
 	NovelManager novel;
 
 	public MediaTests()
 	{
-		PlayerLoop.Reset();
-		BravonexAssetHogeHoge.Instance.Clear();
-		Application.persistentDataPath = folder;
 		Resources.Register("Fonts/default", new Font());
 		Player.Scenes.RainPrefabs();
-		host = StartHost(Path.Combine(AppContext.BaseDirectory, "novel"), out root);
-	}
-
-	public void Dispose()
-	{
-		host.Stop();
-		PlayerLoop.Reset();
-		Directory.Delete(folder, true);
 	}
 
 	void Watch(NovelManager n)

@@ -17,33 +17,18 @@ using Xunit;
 using static AssetTests;
 using Object = UnityEngine.Object;
 
-public class NovelSceneTests : IDisposable
+public class NovelSceneTests : HostedTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), "novelscenetests-" + Guid.NewGuid().ToString("N"));
-	readonly AssetHost host;
 	readonly List<string> loaded = new List<string>();
 
 	public NovelSceneTests()
 	{
-		PlayerLoop.Reset();
-		BravonexAssetHogeHoge.Instance.Clear();
-		Application.persistentDataPath = folder;
 		SaveTests.NewRun<SaveManager>();
 		SaveTests.NewRun<ConfigCenter>();
 		// Words show whole at once.
 		ConfigCenter.Instance.SetFloatField(ConfigCenter.MessageSpeed, 1f);
 		BaseNovelController.Load = false;
 		BaseNovelController.Jump = false;
-
-		host = StartHost(Path.Combine(AppContext.BaseDirectory, "novel"), out var root);
-		Scenes.Port = new Uri(root).Port;
-	}
-
-	public void Dispose()
-	{
-		host.Stop();
-		PlayerLoop.Reset();
-		Directory.Delete(folder, true);
 	}
 
 	static NovelManager Novel { get { return MultiLanguageNovelController.Instance.Novel; } }

@@ -11,29 +11,14 @@ using UnityEngine;
 using Xunit;
 using static AssetTests;
 
-public class NovelTests : IDisposable
+public class NovelTests : HostedTest
 {
 	const string Index = "xml/android/index.xml";
-	readonly string folder = Path.Combine(Path.GetTempPath(), "noveltests-" + Guid.NewGuid().ToString("N"));
-	readonly AssetHost host;
-	readonly string root;
 	readonly List<string> events = new List<string>();
 
 	public NovelTests()
 	{
-		PlayerLoop.Reset();
-		BravonexAssetHogeHoge.Instance.Clear();
-		Application.persistentDataPath = folder;
 		Resources.Register("Fonts/default", new Font());
-
-		host = StartHost(Path.Combine(AppContext.BaseDirectory, "novel"), out root);
-	}
-
-	public void Dispose()
-	{
-		host.Stop();
-		PlayerLoop.Reset();
-		Directory.Delete(folder, true);
 	}
 
 	NovelManager novel;
@@ -203,7 +188,6 @@ public class NovelTests : IDisposable
 		Console.SetOut(output);
 		try
 		{
-			Player.Scenes.Port = new Uri(root).Port;
 			Player.Scenes.Start("NovelExample");
 			RunUntil(() => (novel = UnityEngine.Object.FindObjectsOfType<NovelManager>().FirstOrDefault()) != null && novel.Text == "Good morning.");
 			RunUntil(() => { Player.Commands.Click(); return output.ToString().Contains("select detected."); });

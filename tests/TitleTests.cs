@@ -11,31 +11,17 @@ using Xunit;
 using static AssetTests;
 using Object = UnityEngine.Object;
 
-public class TitleTests : IDisposable
+public class TitleTests : HostedTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), "titletests-" + Guid.NewGuid().ToString("N"));
-	readonly AssetHost host;
 	readonly Api api;
-	readonly string root;
 
 	public TitleTests()
 	{
-		PlayerLoop.Reset();
-		Application.persistentDataPath = folder;
 		SaveTests.NewRun<SaveManager>();
 		SaveTests.NewRun<ConfigCenter>();
-		host = StartHost(Path.Combine(AppContext.BaseDirectory, "novel"), out root);
 		api = host.Api;
-		Scenes.Port = new Uri(root).Port;
 		NovelConstants.Instance.APIBaseUrl = root + "/api/";
 		new GameObject("API").AddComponent<APIInitForTest>();
-	}
-
-	public void Dispose()
-	{
-		host.Stop();
-		PlayerLoop.Reset();
-		Directory.Delete(folder, true);
 	}
 
 	// Runs frames until a dialog shows (its body is filled a frame after it appears), and gives
