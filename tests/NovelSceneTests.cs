@@ -326,20 +326,38 @@ public class NovelSceneTests : HostedTest
 		RunUntil(() => controller.Novel.Text == "Good morning." && Commands.Find("BackLog(Clone)") == null);
 	}
 
+	// Loads Novel at the start of that script, then frames until its comments have been asked for.
+	void JumpTo(string script, string text)
+	{
+		int asked = host.Api.Requests.Count(r => r["call"] == "comment");
+		BaseNovelController.Jump = true;
+		BaseNovelController.JumpScenarioName = script;
+		Reload();
+		WaitFor(text);
+		RunUntil(() => host.Api.Requests.Count(r => r["call"] == "comment") > asked);
+		RunFrames(10);
+	}
+
+	static bool CommentShown(string body)
+	{
+		return Object.FindObjectsOfType<CommentText>().Any(c => c.GetComponent<Text>().text == body);
+	}
+
 	[Fact]
-	public void CommentsShowOverTheirWordTheToggleHidesThemAPostReachesTheServerAndAReportMutesOne()
+	public void CommentsShowOverTheirWordTheToggleHidesThemAPostComesBackInItsOwnScriptAloneAndAReportMutesOne()
 	{
 		// The first scenario has started when the controller asks for its comments, by the scenario's id.
-		host.Api.Comments.Add(new Api.Comment { comment_id = 1, scenario_id = "sample", word_id = 2, body = "Hello!", style = "0,1,1" });
-		Start();
+		host.Api.Comments.Add(new Api.Comment { comment_id = 1, scenario_id = "s_002", word_id = 2, body = "Hello!", style = "0,1,1" });
+		BaseNovelController.Jump = true;
+		BaseNovelController.JumpScenarioName = "s_002";
+		Start("The park is quiet today.");
 		RunUntil(() => host.Api.Requests.Any(r => r["call"] == "comment"));
 		RunFrames(10);
-		Next("Shall we go out?");
-		Func<bool> shown = () => Object.FindObjectsOfType<CommentText>().Any(c => c.GetComponent<Text>().text == "Hello!");
-		RunUntil(shown);
+		Next("Welcome back to the park.");
+		RunUntil(() => CommentShown("Hello!"));
 
 		Click("CommentEnable");
-		Assert.False(shown());
+		Assert.False(CommentShown("Hello!"));
 		Click("CommentEnable");
 
 		Click("Comment");
@@ -347,11 +365,19 @@ public class NovelSceneTests : HostedTest
 		Commands.Run("type", "CommentInput Nice!");
 		Click("Send");
 		RunUntil(() => host.Api.Comments.Any(c => c.body == "Nice!"));
-		Assert.Equal(2, host.Api.Comments.Single(c => c.body == "Nice!").word_id);
 
 		Commands.Click(Object.FindObjectsOfType<Text>().Single(t => t.name == "CommentCell(Clone)" && t.text == "Hello!").gameObject);
 		Answer("OK");
 		RunUntil(() => host.Api.Muted.Contains(1));
+
+		// The post comes back over the park's second word, and not over the morning's.
+		JumpTo("s_002", "The park is quiet today.");
+		Next("Welcome back to the park.");
+		RunUntil(() => CommentShown("Nice!"));
+		JumpTo("s_001", "Good morning.");
+		Next("Shall we go out?");
+		RunFrames(10);
+		Assert.False(CommentShown("Nice!"));
 	}
 
 	[Fact]

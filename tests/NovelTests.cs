@@ -75,7 +75,7 @@ public class NovelTests : HostedTest
 		while (!events.Contains("close")) Next();
 
 		Assert.Equal(new[] { "scenario s_001", "open", "1 Good morning.", "2 Shall we go out?",
-			"scenario s_002", "1 The park is quiet today.", "scenario s_003", "1 Ducks swim on the pond.",
+			"scenario s_002", "open", "1 The park is quiet today.", "scenario s_003", "1 Ducks swim on the pond.",
 			"event name=photo,place=pond", "close" }, events);
 	}
 
@@ -87,8 +87,8 @@ public class NovelTests : HostedTest
 		Assert.Equal(new[] { "To the park", "Back to bed" }, options.Select(o => o.Text));
 		Assert.Equal(new[] { true, false }, options.Select(o => o.Enabled));
 		options[0].Call();
-		RunUntil(() => events.Count == 6);
-		Assert.Equal(new[] { "scenario s_002", "1 The park is quiet today." }, events.Skip(4));
+		RunUntil(() => events.Count == 7);
+		Assert.Equal(new[] { "scenario s_002", "open", "1 The park is quiet today." }, events.Skip(4));
 	}
 
 	[Fact]
@@ -103,7 +103,7 @@ public class NovelTests : HostedTest
 
 		options[0].Call();
 		while (!events.Contains("switch NovelExample")) Next();
-		Assert.Equal(new[] { "1 The park is quiet today.", "2 Welcome back to the park.", "scenario s_003",
+		Assert.Equal(new[] { "open", "1 The park is quiet today.", "2 Welcome back to the park.", "scenario s_003",
 			"1 Ducks swim on the pond.", "event name=photo,place=pond", "close", "switch NovelExample" }, events.Skip(5));
 	}
 
@@ -160,7 +160,7 @@ public class NovelTests : HostedTest
 	{
 		PlayToTheSelect();
 		options[0].Call();
-		RunUntil(() => events.Count == 6);
+		RunUntil(() => events.Count == 7);
 
 		var backlog = novel.CallBacklog();
 		BacklogManager.IBackwardLog morning = null;
