@@ -145,7 +145,8 @@ public class BravonexLayerSet : BravonexBehaviour, Prefabable
 				// Loads sprites.
 				foreach (var s in layer.Sprites)
 				{
-					var sprite = new SpriteAttribute(s.Name, s.SortingIndex, gameLayer);
+					// The record keeps the order; play sorts at three times it (Sprite.CreatePlay).
+					var sprite = new SpriteAttribute(s.Name, s.SortingIndex * 3, gameLayer);
 					sprite.Origin = s.Origin;
 					s.WriteTo(sprite.Variables);
 				

@@ -198,6 +198,8 @@ public class MediaTests : HostedTest
 		Assert.Equal(new Rect(0, 0, 12, 20), SpriteRect(sakuya));
 		Near(new Vector2(-1.4f, 0.1f), sakuya.transform.localPosition);
 		Assert.Equal(Tinted, Tint(sakuya));
+		// Order 1 sorts at 3, as in play.
+		Assert.Equal(3, sakuya.GetComponent<SpriteRenderer>().sortingOrder);
 		Assert.Null(Image("sparkle"));
 		Assert.NotNull(novel.transform.Find("__rain__"));
 		Assert.Equal(0.5f, Audio("step").volume, 4);
