@@ -95,14 +95,24 @@ public class AssetTests : IDisposable
 	}
 
 	[Fact]
-	public void NewLoadsTheIndexAndGetImageGivesTheSprite()
+	public void NewLoadsTheIndexAndGetImageGivesTheSpriteAskingWithOneSlashAfterTheRootWithOrWithoutItsOwn()
 	{
-		var manager = NewManager();
+		BravonexAssetManager manager = null;
+		foreach (var at in new[] { root + "/", root })
+		{
+			BravonexAssetHogeHoge.Instance.Clear();
+			if (Directory.Exists(Cached(""))) Directory.Delete(Cached(""), true);
+			host.Paths.Clear();
+			manager = null;
+			BravonexAssetManager.New(at, Index, true, m => manager = m);
+			RunUntil(() => manager != null);
 
-		var instance = manager.GetImage("ev_sakuya_01").Create();
-		RunUntil(() => instance.Asset != null);
-		Assert.Equal(64, instance.Asset.rect.width);
-		Assert.Equal(48, instance.Asset.rect.height);
+			var instance = manager.GetImage("ev_sakuya_01").Create();
+			RunUntil(() => instance.Asset != null);
+			Assert.Equal(64, instance.Asset.rect.width);
+			Assert.Equal(48, instance.Asset.rect.height);
+			Assert.Contains("/image/ev_sakuya_01.png", host.Paths);
+		}
 
 		var e = Assert.Throws<Exception>(() => manager.GetImage("no_such_key"));
 		Assert.Equal("No such image:no_such_key", e.Message);

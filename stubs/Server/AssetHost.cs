@@ -1,6 +1,8 @@
 // Stand-in for the game's server, written for this repository: the asset host serves the files of
-// a folder over http://127.0.0.1:PORT/, path for path, and hands /api/ requests to its Api.
+// a folder over http://127.0.0.1:PORT/, path for path, and hands /api/ requests to its Api. Every
+// path asked for is kept in Paths, as it came.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Threading;
@@ -12,6 +14,7 @@ namespace Server
         readonly HttpListener listener = new HttpListener();
         readonly string folder;
         public readonly Api Api = new Api();
+        public readonly List<string> Paths = new List<string>();
 
         public AssetHost(int port, string folder)
         {
@@ -56,6 +59,7 @@ namespace Server
 
         void Answer(HttpListenerContext context)
         {
+            Paths.Add(context.Request.RawUrl);
             string local = Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/');
             if (local.StartsWith("api/"))
             {

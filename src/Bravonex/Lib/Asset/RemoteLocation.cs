@@ -3,7 +3,8 @@ using UnityEngine;
 namespace Bravonex.Lib.Asset
 {
 	/// <summary>
-	/// A file of the asset host: fetched from root/path and kept at persistentDataPath/cache/path.
+	/// A file of the asset host: fetched from root/path, with one slash whether or not the root
+	/// ends in one, and kept at persistentDataPath/cache/path.
 	/// </summary>
 	public class RemoteLocation : Location
 	{
@@ -18,7 +19,7 @@ namespace Bravonex.Lib.Asset
 
 		public string SourceURL
 		{
-			get { return root + "/" + path; }
+			get { return root.TrimEnd('/') + "/" + path; }
 		}
 
 		public string LocalPath
