@@ -731,7 +731,7 @@ public class NovelManager : BravonexAssetManager, Prefabable, IImageManager {
     private BravonexSkip skipPlayer;
     
     void AssignRecord() {
-
+        state.LocalValues.AddValueChangedCallback(LocalValueChanged);
     }
 
     /// <summary>

@@ -29,7 +29,12 @@ public class AssetTests : IDisposable
 		Application.persistentDataPath = Path.Combine(folder, "data");
 
 		// The host serves a copy of the sample novel, so a test may change its files.
-		novel = Path.Combine(folder, "novel");
+		novel = CopySample(Path.Combine(folder, "novel"));
+		host = StartHost(novel, out root);
+	}
+
+	internal static string CopySample(string novel)
+	{
 		var sample = Path.Combine(AppContext.BaseDirectory, "novel");
 		foreach (var file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
 		{
@@ -37,8 +42,7 @@ public class AssetTests : IDisposable
 			Directory.CreateDirectory(Path.GetDirectoryName(copy));
 			File.Copy(file, copy);
 		}
-
-		host = StartHost(novel, out root);
+		return novel;
 	}
 
 	// Starts the server stand-in on a free port of this machine.

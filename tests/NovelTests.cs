@@ -156,6 +156,42 @@ public class NovelTests : HostedTest
 	}
 
 	[Fact]
+	public void ASaveAfterALocalStoreThatNoWordFollowsResumesAtTheLineAfterIt()
+	{
+		// A copy of the sample whose morning stores a local value and offers its choice at once.
+		var copy = CopySample(Path.Combine(folder, "novel"));
+		File.WriteAllText(Path.Combine(copy, "xml/android/s_001.xml"), @"<scenario>
+	<window style=""default""/>
+	<word id=""1"" style=""default"" charset=""default"">Good morning.</word>
+	<eval><store name=""greeted""><bool value=""true""/></store></eval>
+	<select><option target=""s_002"">To the park</option><option invisible=""greeted"">Who are you?</option></select>
+</scenario>");
+		var own = StartHost(copy, out var at);
+		try
+		{
+			NovelManager.New(at, Index, new VarTable(), Watch, null);
+			RunUntil(() => events.Contains("1 Good morning."));
+			Next();
+			Assert.NotNull(options);
+			var data = novel.SaveByte();
+			// The window is line 0, the word 1, the eval 2 and the select 3.
+			Assert.Equal(3, new Bravonex.Record.Point(System.Xml.Linq.XDocument.Parse(System.Text.Encoding.Unicode.GetString(data)).Root).ContentId);
+			UnityEngine.Object.Destroy(novel.gameObject);
+
+			events.Clear();
+			options = null;
+			NovelManager.Load(at, Index, new VarTable(), data, Watch, null);
+			RunUntil(() => options != null || events.Contains("1 Good morning."));
+			Assert.DoesNotContain("1 Good morning.", events);
+			Assert.Equal(new[] { "To the park" }, options.Select(o => o.Text));
+		}
+		finally
+		{
+			own.Stop();
+		}
+	}
+
+	[Fact]
 	public void BacklogListsTheWordsReadAndJumpsBack()
 	{
 		PlayToTheSelect();

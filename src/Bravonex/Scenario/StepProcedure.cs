@@ -239,6 +239,9 @@ namespace Bravonex.Scenario
                 content.OnStep(manager, table);
                 // Loading is notified only for word contents or for the content with id 0.
                 NotifyForward(content, true, content.IsWord || content.ContentId == 0);
+                // The line is the executing one while it moves forward, so a local value change
+                // saves past it.
+                manager.ContentAwake(content.ContentId);
                 content.OnForward(true, state);
                 recordIndex++;
             }
