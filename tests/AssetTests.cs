@@ -87,8 +87,13 @@ public class AssetTests : IDisposable
 
 	BravonexAssetManager NewManager()
 	{
+		return NewManager(root);
+	}
+
+	BravonexAssetManager NewManager(string at)
+	{
 		BravonexAssetManager manager = null;
-		BravonexAssetManager.New(root, Index, true, m => manager = m);
+		BravonexAssetManager.New(at, Index, true, m => manager = m);
 		RunUntil(() => manager != null);
 		return manager;
 	}
@@ -107,9 +112,7 @@ public class AssetTests : IDisposable
 			BravonexAssetHogeHoge.Instance.Clear();
 			if (Directory.Exists(Cached(""))) Directory.Delete(Cached(""), true);
 			host.Paths.Clear();
-			manager = null;
-			BravonexAssetManager.New(at, Index, true, m => manager = m);
-			RunUntil(() => manager != null);
+			manager = NewManager(at);
 
 			var instance = manager.GetImage("ev_sakuya_01").Create();
 			RunUntil(() => instance.Asset != null);
