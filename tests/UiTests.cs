@@ -61,6 +61,22 @@ public class UiTests : IDisposable
 	}
 
 	[Fact]
+	public void ASecondTapWhileTheDialogClosesRunsTheButtonOnce()
+	{
+		int pressed = 0;
+		Action dismissed = null;
+		new ralviRenDialogBuilder().SetBody("Quit?").AddButton("OK", () => { pressed++; return true; })
+			.SetDismissAnimation((dialog, done) => dismissed += done).Build();
+		PlayerLoop.Frame();
+
+		Commands.Click(ButtonLabelled("OK"));
+		Commands.Click(ButtonLabelled("OK"));
+		dismissed();
+
+		Assert.Equal(1, pressed);
+	}
+
+	[Fact]
 	public void ScreensFadeAndBlockAndTheModalPanelOpensWithItsTitleAndCloses()
 	{
 		var finished = new List<string>();

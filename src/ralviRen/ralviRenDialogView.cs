@@ -23,6 +23,8 @@ namespace ralviRen
 
         List<Action> onDestroy = new List<Action>();
 
+        bool isDismissing;
+
         public static ralviRenDialogView Create(GameObject parentObject, GameObject prefab, ralviRenDialogBuilder builder)
         {
             var view = ralviRenTools.AddChild(parentObject, prefab).GetComponent<ralviRenDialogView>();
@@ -85,6 +87,12 @@ namespace ralviRen
 
         void Dismiss(Action completion)
         {
+            // A second tap while the dismiss animation runs is ignored, so only one click action runs.
+            if (isDismissing)
+            {
+                return;
+            }
+            isDismissing = true;
             builder.dismissAnimation(gameObject, () =>
             {
                 completion();
