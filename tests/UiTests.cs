@@ -61,7 +61,7 @@ public class UiTests : IDisposable
 	}
 
 	[Fact]
-	public void ASecondTapWhileTheDialogClosesRunsTheButtonOnce()
+	public void ASecondTapOnAClosingDialogOrASkippedFadeRunsItsCallbackOnce()
 	{
 		int pressed = 0;
 		Action dismissed = null;
@@ -74,6 +74,14 @@ public class UiTests : IDisposable
 		dismissed();
 
 		Assert.Equal(1, pressed);
+
+		// A click skips the fade-out; its scheduled end then passes.
+		var fading = ralviRenScreenFading.Create(ralviRenRoot.Root).SkipOnClick().OnFadingFinish(() => pressed++);
+		fading.FadeOut(0.05f);
+		Commands.Click(fading.gameObject);
+		AssetTests.RunFrames(50);
+
+		Assert.Equal(2, pressed);
 	}
 
 	[Fact]

@@ -15,6 +15,7 @@ public class ralviRenScreenFading : MonoBehaviour
 {
 	private Action onFadingFinish;
 	private bool isFadeIn;
+	private bool isFinished;
 
 	// 作成
 	public static ralviRenScreenFading Create(GameObject rootObject)
@@ -43,7 +44,7 @@ public class ralviRenScreenFading : MonoBehaviour
 	// 画面クリックでスキップ可能にする
 	public ralviRenScreenFading SkipOnClick()
 	{
-		// A click can call Finish before the scheduled one, so the callback may run twice.
+		// A click calls Finish before the scheduled one, which then does nothing.
 		this.GetComponent<ralviRenTouchBlockScreen>().OnClick.AddListener(() => this.Finish());
 		return this;
 	}
@@ -95,6 +96,11 @@ public class ralviRenScreenFading : MonoBehaviour
 	// フェードイン・アウトの終了処理
 	private void Finish()
 	{
+		if (this.isFinished)
+		{
+			return;
+		}
+		this.isFinished = true;
 		if (this.isFadeIn)
 		{
 			// A finished fade-in removes the overlay; a fade-out keeps it opaque over the screen.
@@ -107,7 +113,7 @@ public class ralviRenScreenFading : MonoBehaviour
 			this.GetComponent<Image>().color = color;
 		}
 
-		// The callback runs on every Finish call, including from a skip click.
+		// The callback runs once, on the first Finish call, whether from a skip click or the schedule.
 		if (onFadingFinish != null){
 			onFadingFinish();
 		}
