@@ -111,7 +111,7 @@ public class ralviRenScrollSnap : MonoBehaviour, IPointerUpHandler, IPointerDown
 		// 十分に近づけば終了
 		if (Mathf.Abs(diff) < 1)
 		{
-			this.GetComponent<ScrollRect>().movementType = initialMovementType;
+			this.scrollRect.movementType = initialMovementType;
 			this.snap = false;
 			return;
 		}

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Player;
 using ralviRen;
 using UnityEngine;
@@ -176,6 +177,29 @@ public class UiTests : IDisposable
 
 		Assert.Equal(1, page);
 		Assert.Equal("b", content.Cast<Transform>().ElementAt(page).Find("Title").GetComponent<Text>().text);
+	}
+
+	[Fact]
+	public void AScrollSnapAroundItsScrollViewRestoresTheViewsMovementAfterTheSnap()
+	{
+		var view = Scenes.SnapScrollView();
+		var scrollRect = view.GetComponent<ScrollRect>();
+		Object.Destroy(view.GetComponent<ralviRenScrollSnap>());
+		for (int i = 0; i < 3; i++) Object.Instantiate(Scenes.ListItem()).transform.SetParent(scrollRect.content, false);
+		var picker = new GameObject("Picker");
+		view.transform.SetParent(picker.transform, false);
+		var snap = picker.AddComponent<ralviRenScrollSnap>();
+		typeof(ralviRenScrollSnap).GetField("scrollRect", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(snap, scrollRect);
+		typeof(ralviRenScrollSnap).GetField("isHorizontal", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(snap, false);
+		PlayerLoop.Frame();
+		PlayerLoop.Frame();
+
+		scrollRect.content.anchoredPosition = new Vector2(0f, 130f);
+		Commands.Press(picker);
+		AssetTests.RunUntil(() => Mathf.Abs(scrollRect.content.anchoredPosition.y - 100f) < 1f);
+		PlayerLoop.Frame();
+
+		Assert.Equal(ScrollRect.MovementType.Elastic, scrollRect.movementType);
 	}
 
 	[Fact]
