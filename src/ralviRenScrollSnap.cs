@@ -62,7 +62,7 @@ public class ralviRenScrollSnap : MonoBehaviour, IPointerUpHandler, IPointerDown
 	{
 		// Waits one frame so the layout has positioned the children before they are measured.
 		yield return 0;
-		this.scrollRect = this.scrollRect ?? this.GetComponent<ScrollRect>();
+		this.scrollRect = this.scrollRect != null ? this.scrollRect : this.GetComponent<ScrollRect>();
 
 		this.centerOfElements =
 			this.scrollRect.content.GetComponentsInChildren<RectTransform>()
