@@ -86,8 +86,7 @@ public class TweenBezierPosition: TweenPosition
 	// ベジェ曲線の距離を計算し、保持する
 	private void CalcBezierDistance()
 	{
-		// A straight path from==to gives Distance 0, and the division below then fills the table
-		// with NaN.
+		// A path of no length (from==to, no control points) gets evenly spaced fractions instead.
 		this.distances = new float[TweenBezierPosition.n+1];
 		var p = from;
 		this.distances[0] = 0;
@@ -101,7 +100,7 @@ public class TweenBezierPosition: TweenPosition
 		this.Distance = this.distances[TweenBezierPosition.n];
 		for (var i=0; i<TweenBezierPosition.n+1; ++i)
 		{
-			this.distances[i] /= this.Distance;
+			this.distances[i] = this.Distance > 0 ? this.distances[i] / this.Distance : (float)i / TweenBezierPosition.n;
 		}
 	}
 

@@ -149,6 +149,17 @@ public class UiTests : IDisposable
 		Assert.Equal(new Vector2(100f, 0f), curved.GetComponent<RectTransform>().anchoredPosition);
 	}
 
+	[Fact]
+	public void ABezierTweenToWhereTheObjectStandsKeepsItThere()
+	{
+		var still = new GameObject("Still");
+		still.AddComponent<RectTransform>().anchoredPosition = new Vector2(30f, 40f);
+		TweenBezierPosition.Begin(still, 60f, new Vector2(30f, 40f), new Vector2[0]);
+		AssetTests.RunFrames(3);
+
+		Assert.Equal(new Vector2(30f, 40f), still.GetComponent<RectTransform>().anchoredPosition);
+	}
+
 	public class Entry
 	{
 		public string Title;
