@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -99,9 +100,7 @@ public partial class OpeningAnimation : MonoBehaviour {
         if (node.Attribute(tag) == null) {
             return defaultValue;
         }
-        // float.Parse uses the current culture, so "0.5" can fail to parse under a comma-decimal
-        // locale.
-        return float.Parse(node.Attribute(tag).Value);
+        return float.Parse(node.Attribute(tag).Value, CultureInfo.InvariantCulture);
     }
 
     private int ParseIntAttribute(XElement node, string tag, int defaultValue) {
@@ -187,7 +186,7 @@ public partial class OpeningAnimation : MonoBehaviour {
     }
 
     private void Action(XElement element, GameObject targetObject, bool isSkipMode) {
-        float duration = float.Parse(element.Attribute("duration").Value);
+        float duration = float.Parse(element.Attribute("duration").Value, CultureInfo.InvariantCulture);
         AnimationCurve curve = null;
         // Any "curve" attribute, whatever its value, selects ease-out; curve is never passed on to
         // the tweens below.
@@ -198,7 +197,7 @@ public partial class OpeningAnimation : MonoBehaviour {
         }
         switch (element.Attribute("name").Value) {
         case "alpha":
-            float toAlpha = float.Parse(element.Attribute("to").Value);
+            float toAlpha = float.Parse(element.Attribute("to").Value, CultureInfo.InvariantCulture);
             // Skip mode sets the end value at once instead of tweening.
             if (!isSkipMode) {
                 TweenAlpha.Begin(targetObject, duration, toAlpha);
@@ -223,7 +222,7 @@ public partial class OpeningAnimation : MonoBehaviour {
         case "position":
             // Only tox and toy are read; the z from the Vector3 is dropped when it becomes a
             // Vector2.
-            Vector2 to = new Vector3(float.Parse(element.Attribute("tox").Value), float.Parse(element.Attribute("toy").Value));
+            Vector2 to = new Vector3(float.Parse(element.Attribute("tox").Value, CultureInfo.InvariantCulture), float.Parse(element.Attribute("toy").Value, CultureInfo.InvariantCulture));
             if (!isSkipMode) {
                 TweenPosition.Begin(targetObject, duration, to);
             } else {
@@ -231,7 +230,7 @@ public partial class OpeningAnimation : MonoBehaviour {
             }
             break;
         case "scale":
-            Vector3 toScale = new Vector3(float.Parse(element.Attribute("tox").Value), float.Parse(element.Attribute("toy").Value), 1f);
+            Vector3 toScale = new Vector3(float.Parse(element.Attribute("tox").Value, CultureInfo.InvariantCulture), float.Parse(element.Attribute("toy").Value, CultureInfo.InvariantCulture), 1f);
             if (!isSkipMode) {
                 TweenScale.Begin(targetObject, duration, toScale);
             } else {

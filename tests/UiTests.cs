@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Player;
 using ralviRen;
 using UnityEngine;
@@ -268,5 +270,23 @@ public class UiTests : IDisposable
 		Assert.Equal(new Vector2(0f, 200f), widget.anchoredPosition);
 		AssetTests.RunUntil(() => !opening.GetComponent<Button>().interactable);
 		Assert.False(cover);
+	}
+
+	[Fact]
+	public void TheOpeningReadsItsDecimalsTheSameUnderACommaDecimalLocale()
+	{
+		var culture = Thread.CurrentThread.CurrentCulture;
+		Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			Scenes.Opening(root, new TextAsset(@"<opening><cluster><fade object=""cover"" color=""#000000"" alpha=""0.5"" depth=""0""/></cluster></opening>"));
+			PlayerLoop.Frame();
+
+			Assert.Equal(0.5f, Commands.Find("Sprites").GetComponentInChildren<Image>().color.a);
+		}
+		finally
+		{
+			Thread.CurrentThread.CurrentCulture = culture;
+		}
 	}
 }
