@@ -12,7 +12,7 @@ public partial class OpeningAnimation : MonoBehaviour {
     [SerializeField] private GameObject spriteParent;
     [SerializeField] private GameObject titleComponentWidget;
     /// <summary>
-    /// Top-level nodes of the opening XML in document order; each one is a cluster run as one
+    /// Top-level elements of the opening XML in document order; each one is a cluster run as one
     /// coroutine.
     /// </summary>
     private List<XNode> clusters;
@@ -36,9 +36,8 @@ public partial class OpeningAnimation : MonoBehaviour {
             { "widget", titleComponentWidget }
         };
         var doc = XDocument.Parse(openingXML.text);
-        // Every node counts, comments and text included; StartNextCluster casts each to XElement,
-        // so a non-element node there leads to a null reference.
-        foreach (XNode node in doc.Root.Nodes()) {
+        // Only elements count; comments and text between the clusters are skipped.
+        foreach (XNode node in doc.Root.Elements()) {
             clusters.Add(node);
         }
     }
