@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Threading;
+using Bravonex.Class;
 using Bravonex.Helper;
 using UnityEngine;
 using Xunit;
@@ -12,6 +14,30 @@ public class EngineTests
 		public int RefCount { get; set; }
 		public int Freed;
 		public void OnFree() { Freed++; }
+	}
+
+	// A run of characters 10 wide and 20 high; it records what is shown and animates until skipped.
+	class Piece : ImageMessage, IMessageComponentArray
+	{
+		public readonly string Text;
+		readonly List<string> shown;
+		public Piece(string text, List<string> shown = null) : base(null, text.Length * 10, 20, null) { Text = text; this.shown = shown; }
+		public new IEnumerable<float> GetWidthList() { return Enumerable.Range(1, Text.Length - 1).Select(n => n * 10f); }
+		public new PairOfIMessageComponentArrays SplitArray(int index)
+		{
+			return new PairOfIMessageComponentArrays(new Piece(Text.Substring(0, index), shown), new Piece(Text.Substring(index), shown));
+		}
+		public new ActionBehaviour Populate(GameObject parent, Vector2 position, float duration, int groupId)
+		{
+			shown.Add(Text);
+			return new UpdateCounter { Duration = 10f };
+		}
+		public new void PopulateImmediate(GameObject parent, Vector2 position, int groupId) { shown.Add(Text); }
+	}
+
+	static string Place(IMessageComponentArray array, Vector2 position)
+	{
+		return ((Piece)array).Text + "@" + position.x + "," + position.y;
 	}
 
 	static List<string> Record(IEventCounter counter)
@@ -119,5 +145,20 @@ public class EngineTests
 		{
 			Thread.CurrentThread.CurrentCulture = culture;
 		}
+	}
+
+	[Fact]
+	public void LayoutSplitsBeforeTheCharacterThatCrossesTheEdgeAndWrapsToTheIndentOnce()
+	{
+		var area = new Rect(0, 0, 100, 100);
+		IMessageComponentArray[] pieces = { new Piece("ab"), new IndentOpenMessage(), new Piece("cdefghijkl"), new IndentCloseMessage() };
+		var expected = new[] { "ab@0,0", "cdefghi@20,0", "jkl@20,20" };
+
+		var iterator = new MessageGenerator(area, 3).CreateIterator();
+		Assert.Equal(expected, iterator.AllcateMessages(pieces).Select(p => Place(p.array, p.position)));
+		var allocator = new MessageAllocator(area, 3);
+		Assert.Equal(expected, allocator.Allocate(pieces).Select(p => Place(p.array, p.position)));
+		// A replay, as after a font change, starts again at the top.
+		Assert.Equal(expected, allocator.ReAllocate().Select(p => Place(p.array, p.position)));
 	}
 }

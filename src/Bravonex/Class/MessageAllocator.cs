@@ -55,9 +55,8 @@ namespace Bravonex.Class
         {
             get
             {
-                // The innermost indent is added to the position, so a wrapped line that starts at
-                // that indent is offset twice.
-                return new Vector2(pointer.x + rootArea.x + indents.LastOrDefault(), pointer.y + rootArea.y);
+                // pointer.x already starts a wrapped line at the innermost indent.
+                return new Vector2(pointer.x + rootArea.x, pointer.y + rootArea.y);
             }
         }
 
@@ -78,9 +77,10 @@ namespace Bravonex.Class
         public IEnumerable<ComponentPosition> ReAllocate()
         {
             // Caches are cleared before the replay so that widths are measured again, for example
-            // after a font change.
+            // after a font change, and the replay starts again from the top of the first page.
             var oldRawList = rawList;
             rawList = new List<IMessageComponentArray>();
+            Clear();
             foreach (var arr in oldRawList)
             {
                 arr.ClearCache();
@@ -184,15 +184,15 @@ namespace Bravonex.Class
             }
             int overCount = 0;
             var widthList = array.GetWidthList().ToArray();
-            // overCount ends as one more than the number of widths that fit before the first one
-            // that overflows.
+            // overCount ends as the number of widths that fit before the first one that overflows;
+            // a line that holds nothing yet keeps at least one, so the remainder always moves on.
             foreach (float width in widthList)
             {
-                overCount++;
-                if (width + pointer.x >= rootArea.width)
+                if (width + pointer.x >= rootArea.width && (overCount > 0 || currentLine.Count > 0))
                 {
                     break;
                 }
+                overCount++;
             }
 
             // If no split point lies before the end, the piece is placed whole and overflows the
@@ -207,8 +207,8 @@ namespace Bravonex.Class
             var pairOfArrays = array.SplitArray(overCount);
             currentLine.Add(pairOfArrays.First);
             result.Add(new ComponentPosition(pairOfArrays.First, CurrentPosition, line / maxLines));
-            // The pointer advances by the width at overCount, which the list defines as the width
-            // of the first part.
+            // The pointer advances by the width at overCount, the first part and the character that
+            // overflows, so the remainder starts a new line.
             pointer.x += widthList[overCount];
             // The remainder is laid out recursively, and it usually triggers a wrap because the
             // pointer now sits near the edge.

@@ -65,9 +65,8 @@ namespace Bravonex.Class
 
 			Vector2 CurrentPosition {
 				get {
-					// indents holds x offsets already relative to the area, so the innermost open
-					// indent is added on top of the pointer.
-					return new Vector2 (pointer.x + generator.rootArea.x + indents.LastOrDefault (), pointer.y + generator.rootArea.y);
+					// pointer.x already starts a wrapped line at the innermost open indent.
+					return new Vector2 (pointer.x + generator.rootArea.x, pointer.y + generator.rootArea.y);
 				}
 			}
 
@@ -147,13 +146,14 @@ namespace Bravonex.Class
 						//現在の行に収まりきらない文字列の分割
 						int i = 0;
 						// Each entry is the running width up to that character. i counts the
-						// characters that fit before the one that crosses the width.
+						// characters that fit before the one that crosses the width; a line that
+						// holds nothing yet keeps at least one, so the remainder always moves on.
 						float[] widthList = array.GetWidthList ().ToArray ();
 						foreach (var width in widthList) {
-							i++;
-							if (width + pointer.x >= generator.rootArea.width) {
+							if (width + pointer.x >= generator.rootArea.width && (i > 0 || currentLine.Count > 0)) {
 								break;
 							}
+							i++;
 						}
 
 						// If no split point crosses the width, the whole piece goes on this line
