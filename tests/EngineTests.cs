@@ -161,4 +161,25 @@ public class EngineTests
 		// A replay, as after a font change, starts again at the top.
 		Assert.Equal(expected, allocator.ReAllocate().Select(p => Place(p.array, p.position)));
 	}
+
+	[Fact]
+	public void SkipShowsEachPieceOnceAcrossAPageAndAtTheEnd()
+	{
+		var shown = new List<string>();
+		IMessageComponentArray[] pieces = { new Piece("ab", shown), new BreakMessage(20), new Piece("cd", shown) };
+		var generator = new MessageGenerator(new Rect(0, 0, 100, 100), 1);
+		var pages = generator.CreateActionByGroup(generator.CreateIterator().AllcateMessages(pieces), new GameObject("text"), 1f).GetEnumerator();
+
+		Assert.True(pages.MoveNext());
+		pages.Current.Update();
+		// The skip shows the first page and starts the second page's first piece.
+		pages.Current.Skip();
+		Assert.True(pages.Current.HasEnded);
+		Assert.True(pages.MoveNext());
+		pages.Current.Skip();
+
+		Assert.True(pages.Current.HasEnded);
+		Assert.False(pages.MoveNext());
+		Assert.Equal(new[] { "ab", "cd" }, shown);
+	}
 }

@@ -272,24 +272,25 @@ namespace Bravonex.Class
 						currentAction = null;
 					}
 
-					do {
+					while (hasNext) {
 						var e = iterator.Current;
 						var p = new Vector2 (e.position.x, -e.position.y);
 						this.groupId = e.groupId;
 						if (this.groupId != currentGroupId) {
 							currentAction = e.array.Populate (CreateDiv (e.groupId), p, duration, e.groupId);
+							hasNext = this.iterator.MoveNext ();
 							break;
 						}
 						
 						e.array.PopulateImmediate (CreateDiv (e.groupId), p, e.groupId);
 						hasNext = this.iterator.MoveNext ();
-					} while(hasNext);
+					}
 				}
 
 				if (groupId > currentGroupId) {
 					EachCallback ();
 				}
-				endCallback.Status = !hasNext;
+				endCallback.Status = !hasNext && currentAction == null;
 			}
 
 			GameObject CreateDiv (int groupId)
