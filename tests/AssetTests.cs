@@ -174,6 +174,20 @@ public class AssetTests : IDisposable
 	}
 
 	[Fact]
+	public void DownloadOfAnEmptyFileAnswersWithAnError()
+	{
+		File.WriteAllBytes(Path.Combine(novel, "image/bg_street.png"), new byte[0]);
+		File.WriteAllBytes(Path.Combine(novel, "sound/se_step.wav"), new byte[0]);
+		BravonexThreadTrigger.CreateUnlessExist();
+		var answers = new List<string>();
+		Bravonex.Asset.CreateRaw.New(root, "image/bg_street.png").Download(true, () => answers.Add("raw"), () => answers.Add("raw error"));
+		Bravonex.Asset.CreateAudio.New(root, "sound/se_step.wav").Download(true, () => answers.Add("audio"), () => answers.Add("audio error"));
+
+		RunUntil(() => answers.Count == 2);
+		Assert.Equal(new[] { "audio error", "raw error" }, answers.OrderBy(a => a));
+	}
+
+	[Fact]
 	public void StopDownloadEmptiesTheQueue()
 	{
 		var manager = NewManager();

@@ -56,13 +56,17 @@ namespace Bravonex.Lib.Asset
             BravonexAssetDownloadQueue.Item item = new BravonexAssetDownloadQueue.Item();
             item.url = url;
             // Callback fires only after the bytes are written; an empty response writes nothing
-            // and neither callback nor onError is called.
+            // and calls onError.
             item.onFinish = (www) =>
             {
                 var data = www.bytes;
                 if (data.Length > 0)
                 {
                     BravonexStorageManager.Instance.WriteAllBytes(path, data, callback);
+                }
+                else
+                {
+                    onError.Call();
                 }
             };
             item.onError = (message) =>

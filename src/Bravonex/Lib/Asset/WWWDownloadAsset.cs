@@ -40,10 +40,11 @@ namespace Bravonex.Lib.Asset
       item.onFinish = (www) =>
       {
         byte[] bytes = www.bytes;
-        // An empty body is not written and the callback is not called, so the caller waits without
-        // a success or error signal for that case.
+        // An empty body is not written and counts as an error.
         if (bytes.Length > 0) {
           BravonexStorageManager.Instance.WriteAllBytes(path, bytes, callback);
+        } else {
+          onError.Call();
         }
       };
       item.onError = (string message) =>
