@@ -35,6 +35,21 @@ public class DataLayerTests
 	}
 
 	[Fact]
+	public void XkomachiEvaluatesEachOperandOnce()
+	{
+		var local = new VarTable();
+		var system = new XSystem(new VarTable(), local);
+		// Each evaluation of step adds one to n.
+		var step = "<store name='n'><plus><load name='n'/><int value='1'/></plus></store>";
+
+		Assert.Equal(1, ((IIntType)Eval(system, "<plus>" + step + "<int value='0'/></plus>")).ToInt());
+		Assert.Equal(2, ((IIntType)Eval(system, "<mul>" + step + "<int value='1'/></mul>")).ToInt());
+		Assert.True(((IBoolType)Eval(system, "<or><less><int value='0'/>" + step + "</less></or>")).ToBool());
+		Assert.True(((IBoolType)Eval(system, "<and><less><int value='0'/>" + step + "</less></and>")).ToBool());
+		Assert.Equal(4, ((IIntType)local.at("n")).ToInt());
+	}
+
+	[Fact]
 	public void XkomachiRejectsUnknownTagsAndBadArguments()
 	{
 		var system = new XSystem(new VarTable(), new VarTable());

@@ -9,7 +9,7 @@ namespace Bravonex.Lib.Xkomachi{
       tokens = e.Elements().Select(e1 => Parser.Parse(e1, system)).ToArray();
     }
     public Object Eval(){
-      var token = tokens.Select(t => t.Eval() as IBoolType);
+      var token = tokens.Select(t => t.Eval() as IBoolType).ToArray();
       if(token.Any(x => x == null))
         throw new InvaludArgument();
       // Aggregate with no seed throws on an empty element. Every operand is evaluated before the

@@ -9,7 +9,7 @@ namespace Bravonex.Lib.Xkomachi{
       tokens = e.Elements().Select(e1 => Parser.Parse(e1, system)).ToArray();
     }
     public Object Eval(){
-      var tokenValues = tokens.Select(t => t.Eval() as IIntType);
+      var tokenValues = tokens.Select(t => t.Eval() as IIntType).ToArray();
       if(tokenValues.Any(x => x == null))
         throw new InvaludArgument();
       // Multiplication wraps silently on overflow. An empty element throws, because there is no
