@@ -225,12 +225,12 @@ namespace Bravonex.Lib.Asset
             var source = UnityEngine.RenderTexture.GetTemporary((int)(size.x), (int)(size.y), 0, RenderTextureFormat.ARGB32);
 
             var current = UnityEngine.RenderTexture.active;
-            // The new temporary texture is cleared to transparent, then the previous render target
-            // is restored.
+            // The new temporary texture's old contents are discarded and it is cleared to
+            // transparent, then the previous render target is restored.
+            source.DiscardContents(true, true);
             UnityEngine.Graphics.SetRenderTarget(source);
             UnityEngine.GL.Clear(true, true, UnityEngine.Color.clear);
             UnityEngine.Graphics.SetRenderTarget(current);
-            source.DiscardContents(true, true);
 
 
             foreach (var m in methods)
