@@ -78,6 +78,11 @@ namespace Bravonex.Lib.Asset
                 int height = baseSprite.texture.height;
 
                 var temp = RenderTexture.GetTemporary(width, height, 0, RenderTextureFormat.ARGB32);
+                // With no blend the base texture is copied as it is.
+                if (blends.Length == 0)
+                {
+                    Graphics.Blit(baseSprite.texture, temp);
+                }
                 // The first blend reads the base texture; each later blend reads the previous
                 // temporary texture, which is then released.
                 foreach (var action in blends.Take(1))
