@@ -110,6 +110,9 @@ namespace Bravonex.Lib.RenderedFont
     void HogeFont.Dispose()
     {
       Dispose();
+      if (subTexture != null) {
+        UnityEngine.Object.Destroy(subTexture);
+      }
     }
 
     Font HogeFont.Font
