@@ -277,5 +277,8 @@ public class AssetTests : IDisposable
 		}
 
 		Assert.Throws<WebPDecodeException>(() => new WebPDecoder(new byte[] { 1, 2, 3, 4 }));
+		// A file with alpha cut short after its header fails as one without alpha does.
+		var cut = Encode(rgba, 3, 2, true);
+		Assert.Throws<WebPDecodeException>(() => new WebPDecoder(cut.Take(cut.Length - 4).ToArray()));
 	}
 }

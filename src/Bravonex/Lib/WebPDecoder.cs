@@ -160,13 +160,12 @@ namespace Bravonex.Lib
       return output;
     }
 
-    /// <summary>
-    /// Unlike the RGB variant, this ignores the native result, so a failed decode returns a
-    /// zero-filled buffer without raising an error.
-    /// </summary>
     public static byte [] WebPDecodeRGBAInto(byte [] data, int width, int height) {
       byte [] output = new byte[width * height * 4];
-      WebPDecodeRGBAInto(data, (uint)data.Length, output, (uint)output.Length, width * 4);
+      var result = WebPDecodeRGBAInto(data, (uint)data.Length, output, (uint)output.Length, width * 4).ToInt64();
+      if(result == 0){
+        throw new WebPDecodeException("Decode error.");
+      }
       return output;
     }
 
