@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
+using System.Xml.Linq;
 using Bravonex.Helper;
 using UnityEngine;
 using Xunit;
+using Scenario = Bravonex.XML.Scenario;
 
 public class EngineTests
 {
@@ -119,5 +121,13 @@ public class EngineTests
 		{
 			Thread.CurrentThread.CurrentCulture = culture;
 		}
+	}
+
+	[Fact]
+	public void SteppingBackAtTheStartOfTheListStaysThere()
+	{
+		var step = new Bravonex.Scenario.StepProcedure(new Bravonex.Record.State(), null, null);
+		Assert.Null(step.StepBackwardIf(content => true));
+		Assert.Equal(0, step.RecordIndex);
 	}
 }

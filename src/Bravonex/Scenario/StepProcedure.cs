@@ -327,10 +327,10 @@ namespace Bravonex.Scenario
             }
             ++recordIndex;
             ++playIndex;
-            if (recordIndex >= 0)
+            if (recordIndex > 0)
             {
-                // current is the content that failed the condition; it stays null when the
-                // condition was never tried.
+                // current is the content that failed the condition; at the start of the list no
+                // content failed it.
                 NotifyBackward(current, true);
             }
             return current;
