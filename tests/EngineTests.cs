@@ -130,4 +130,22 @@ public class EngineTests
 		Assert.Null(step.StepBackwardIf(content => true));
 		Assert.Equal(0, step.RecordIndex);
 	}
+
+	[Fact]
+	public void ABlockUndoesItsChildrenLastFirstAndEndsPastThoseWithNothingToPlay()
+	{
+		var state = new Bravonex.Record.State();
+		state.MainSet.Find(null).Add(new Bravonex.Record.Sprite("sakuya", 1));
+		var block = new Scenario.Block(XElement.Parse("<block><act target='sakuya'><move x='100'/></act><act target='sakuya'><move x='200'/></act></block>")).CreateStep(null, null);
+		block.ForwardWrapper(false, state);
+		block.BackwardWrapper(state);
+		Assert.Empty(state.MainSet.Find(null).Find("sakuya").Positions);
+
+		// Stepped and not played, the acts have nothing to play: an update passes each.
+		block.ForwardWrapper(false, state);
+		var play = block.CreatePlay(state);
+		play.Update();
+		play.Update();
+		Assert.True(play.HasEnded);
+	}
 }

@@ -74,11 +74,12 @@ namespace Bravonex.XML.Scenario
             }
 
             /// <summary>
-            /// Children are undone in forward order, unlike Skip, which reverses them.
+            /// Children are undone in reverse, as in Skip, so a later child's change is removed
+            /// before an earlier one on the same data.
             /// </summary>
             public override bool Backward(Record.State state)
             {
-                foreach(var step in steps)
+                foreach(var step in steps.Reverse())
                 {
                     step.BackwardWrapper(state);
                 }
@@ -129,16 +130,19 @@ namespace Bravonex.XML.Scenario
 
                 public void Update()
                 {
-                    // A child that returned no play leaves current null, and Update stops
-                    // advancing from then on.
-                    if(HasEnded == true || current == null)
+                    // A child that returned no play leaves current null, and the next update
+                    // moves past it.
+                    if(HasEnded == true)
                     {
                         return;
                     }
 
-                    current.Update();
+                    if(current != null)
+                    {
+                        current.Update();
+                    }
 
-                    if(current.HasEnded == true)
+                    if(current == null || current.HasEnded == true)
                     {
                         callback.Status         = !iterator.MoveNext();
                         if(callback.Status == false)
