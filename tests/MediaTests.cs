@@ -2,12 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Bravonex.Helper;
 using Bravonex.Lib.Xkomachi;
 using Server;
 using UnityEngine;
 using Xunit;
 using static AssetTests;
+using Scenario = Bravonex.XML.Scenario;
 
 // Plays the sample novel's street (s_004) through NovelManager: a background, a WebP sprite and
 // an anime, acts, rain, a quake, a transition, BGM, a sound, a voice and a movie; and its film
@@ -144,6 +146,32 @@ public class MediaTests : HostedTest
 		novel.Next();
 		Near(new Vector2(-1.4f, 0.1f), sakuya.transform.localPosition);
 		Assert.Equal(Tinted, Tint(sakuya));
+	}
+
+	[Fact]
+	public void StepsTakenAgainOrOntoANewLayerUndoOnlyTheirOwnChangeAndATransitionPlaysOntoIt()
+	{
+		Street();
+		var state = new Bravonex.Record.State();
+		// Taken again where its layer and sprite already are, the step leaves them when undone.
+		var layer = new Scenario.Layer(XElement.Parse("<layer name='pond'><sprite name='bg' order='0'/></layer>")).CreateStep(novel, null);
+		layer.ForwardWrapper(false, state);
+		layer.ForwardWrapper(false, state);
+		layer.BackwardWrapper(state);
+		Assert.NotNull(state.MainSet.Find("pond")?.Find("bg"));
+
+		// A transition onto a name that no layer has undoes to the layer it started from, and plays.
+		var transition = new Scenario.Transition(XElement.Parse("<transition layer='pond' target='sky' duration='10'><fade/></transition>")).CreateStep(novel, null);
+		transition.ForwardWrapper(false, state);
+		transition.BackwardWrapper(state);
+		Assert.NotNull(state.MainSet.Find("pond"));
+		Assert.Null(state.MainSet.Find("sky"));
+		layer.CreatePlay(state);
+		transition.ForwardWrapper(true, state);
+		var play = transition.CreatePlay(state);
+		RunUntil(() => { play.Update(); return play.HasEnded; });
+		Assert.NotNull(novel.LayerSet.FindLayer("sky"));
+		Assert.NotNull(novel.LayerSet.MainLayer);
 	}
 
 	[Fact]

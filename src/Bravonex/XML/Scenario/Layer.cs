@@ -53,8 +53,8 @@ namespace Bravonex.XML.Scenario
 				Record.Layer recordLayer = state.MainSet.Find(layer.name);
 				// Records whether this step created the layer so Backward removes only layers it
 				// added.
-				if (recordLayer == null) {
-					newLayer = true;
+				newLayer = recordLayer == null;
+				if (newLayer) {
 					state.MainSet.Add(layer.name);
 				}
 				foreach(IStepContent step in steps) {

@@ -74,6 +74,7 @@ namespace Bravonex.XML.Scenario {
                 var phi = this.sprite.order.Eval();
                 var _sprite = this.FindRecordSprite(state);
                 if (_sprite != null) {
+                    this.newSprite = false;
                     this.prevPos = _sprite.Origin;
                     this.prevIndex = _sprite.SortingIndex;
                     // An existing sprite keeps its sorting index when no order is given.

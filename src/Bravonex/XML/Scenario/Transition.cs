@@ -70,6 +70,7 @@ namespace Bravonex.XML.Scenario
 				// Duration is given in milliseconds and stored in seconds, e.g. 1500 gives 1.5.
 				duration = transition.duration.Eval() * 0.001f;
 				Record.Layer prevLayer = state.MainSet.Find(transition.target);
+				this.prevLayer = null;
 				if (prevLayer != null) {
 					// The replaced target is cloned before removal so Backward can restore it
 					// under its own name.
@@ -88,10 +89,12 @@ namespace Bravonex.XML.Scenario
 						throw new System.Exception("No such layer was found: " + transition.layer);
 					}
 					this.target = ls.FindLayer(transition.target);
-					// The live layers swap names too; the old target is marked "__trashed__" until
-					// the effect ends.
-					this.layer.name = this.target.name;
-					this.target.name = "__trashed__";
+					// The live layers swap names too; the old target, if any, is marked "__trashed__"
+					// until the effect ends.
+					this.layer.name = transition.target ?? BravonexLayerSet.MainLayerName;
+					if (this.target != null) {
+						this.target.name = "__trashed__";
+					}
 				}
 				return true;
 			}
@@ -101,7 +104,9 @@ namespace Bravonex.XML.Scenario
 				// saved target.
 				Record.Layer nextLayer = state.MainSet.Find(transition.target);
 				nextLayer.Name = transition.layer;
-				state.MainSet.Add(prevLayer.Clone());
+				if (prevLayer != null) {
+					state.MainSet.Add(prevLayer.Clone());
+				}
 				return true;
 			}
 			public override ActionBehaviour CreatePlay(Record.State state)
@@ -111,14 +116,20 @@ namespace Bravonex.XML.Scenario
 				using (var m = sc.Sync()) {
 					// Each running image transition on the old layer must finish before the synced
 					// counter completes.
-					foreach (ICounter tr in target.AllImages().Select(collectTrans).Where(existTrans)) {
-						tr.AddCallBack(m.Add());
+					if (target != null) {
+						foreach (ICounter tr in target.AllImages().Select(collectTrans).Where(existTrans)) {
+							tr.AddCallBack(m.Add());
+						}
 					}
 				}
 				sc.Duration = duration;
 				// The old layer is destroyed only once the transition and all synced image
 				// transitions have ended.
-				sc.AddCallBack(() => target.DestorySelf());
+				sc.AddCallBack(() => {
+					if (target != null) {
+						target.DestorySelf();
+					}
+				});
 				return sc;
 			}
 		}
