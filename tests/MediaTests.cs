@@ -261,6 +261,18 @@ public class MediaTests : HostedTest
 	}
 
 	[Fact]
+	public void AVideoStepMadeAgainPlaysItsMovieAsOneSeenBefore()
+	{
+		Street();
+		var video = new Scenario.Video(XElement.Parse("<video src='movie/op.mp4'/>"));
+		video.CreateStep(novel, null);
+		video.CreateStep(novel, null).CreatePlay(novel.State);
+		RunUntil(() => Handheld.Played.Count == 1);
+		var movie = Path.Combine(folder, "cache", "movie", "op.mp4");
+		Assert.Equal(new KeyValuePair<string, FullScreenMovieControlMode>(movie, FullScreenMovieControlMode.CancelOnInput), Handheld.Played[0]);
+	}
+
+	[Fact]
 	public void AMovieImageTakesTheWebmSizeShowsAndEndsAfterItsDurationAndAFileThatIsNotWebmNeverShows()
 	{
 		NovelManager.New(root, Index, new VarTable(), (n, initial) => { Watch(n); return "s_012"; }, null);

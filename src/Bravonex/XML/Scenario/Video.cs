@@ -58,7 +58,7 @@ namespace Bravonex.XML.Scenario {
                 if (video.factory == null) {
                     var asset = Bravonex.Asset.CreateRaw.New(manager.RemoteRoot, video.src);
                     video.factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy<byte[]>(asset as global::Bravonex.Lib.Asset.IAssetStorategy<byte[]>);
-                    this.path = asset.Path;
+                    this.path = video.path = asset.Path;
                 } else {
                     this.path = video.path;
                 }
