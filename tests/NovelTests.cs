@@ -155,19 +155,32 @@ public class NovelTests : HostedTest
 		Assert.True(((IBoolType)novel.State.LocalValues["greeted"]).ToBool());
 	}
 
+	// Plays a copy of the sample whose morning is the script given, from the copy's root.
+	void WithMorning(string script, Action<string> play)
+	{
+		var copy = CopySample(Path.Combine(folder, "novel"));
+		File.WriteAllText(Path.Combine(copy, "xml/android/s_001.xml"), script);
+		var own = StartHost(copy, out var at);
+		try
+		{
+			play(at);
+		}
+		finally
+		{
+			own.Stop();
+		}
+	}
+
 	[Fact]
 	public void ASaveAfterALocalStoreThatNoWordFollowsResumesAtTheLineAfterIt()
 	{
 		// A copy of the sample whose morning stores a local value and offers its choice at once.
-		var copy = CopySample(Path.Combine(folder, "novel"));
-		File.WriteAllText(Path.Combine(copy, "xml/android/s_001.xml"), @"<scenario>
+		WithMorning(@"<scenario>
 	<window style=""default""/>
 	<word id=""1"" style=""default"" charset=""default"">Good morning.</word>
 	<eval><store name=""greeted""><bool value=""true""/></store></eval>
 	<select><option target=""s_002"">To the park</option><option invisible=""greeted"">Who are you?</option></select>
-</scenario>");
-		var own = StartHost(copy, out var at);
-		try
+</scenario>", at =>
 		{
 			NovelManager.New(at, Index, new VarTable(), Watch, null);
 			RunUntil(() => events.Contains("1 Good morning."));
@@ -184,11 +197,25 @@ public class NovelTests : HostedTest
 			RunUntil(() => options != null || events.Contains("1 Good morning."));
 			Assert.DoesNotContain("1 Good morning.", events);
 			Assert.Equal(new[] { "To the park" }, options.Select(o => o.Text));
-		}
-		finally
+		});
+	}
+
+	[Fact]
+	public void AWordWithACommentInItsTextOrWithNoTextPlaysInTurn()
+	{
+		WithMorning(@"<scenario>
+	<window style=""default""/>
+	<word id=""1"" style=""default"" charset=""default"">Good <!-- at the door -->morning.</word>
+	<word id=""2"" style=""default"" charset=""default""/>
+	<word id=""3"" style=""default"" charset=""default"">Shall we go out?</word>
+</scenario>", at =>
 		{
-			own.Stop();
-		}
+			NovelManager.New(at, Index, new VarTable(), Watch, null);
+			RunUntil(() => events.Contains("1 Good morning."));
+			Next();
+			Next();
+			Assert.Equal(new[] { "scenario s_001", "open", "1 Good morning.", "2 ", "3 Shall we go out?" }, events);
+		});
 	}
 
 	[Fact]

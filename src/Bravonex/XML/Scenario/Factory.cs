@@ -115,14 +115,16 @@ namespace Bravonex.XML.Scenario {
 		}
 
 		/// <summary>
-		/// Text nodes become plain text pieces; every other node is assumed to be an element, so a
-		/// comment or processing instruction would make elem null here.
+		/// Text nodes become plain text pieces; other nodes that are not elements, such as a
+		/// comment or a processing instruction, give no piece.
 		/// </summary>
 		static XWordComponent CreateWordComponent(XNode node) {
 			if (node is XText)
 				return new Text(node as XText);
 
 			var elem = node as XElement;
+			if (elem == null)
+				return null;
 			switch (elem.Name.LocalName) {
 				case "br":
 					return new Break();

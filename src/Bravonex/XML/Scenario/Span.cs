@@ -99,9 +99,9 @@ namespace Bravonex.XML.Scenario {
 			string text;
 			string speaker;
 			public SpanStepContent(Span content, NovelManager manager, Class.ConstantValueTable table) : base(content, manager, table) {
-				// Joins the non-null child texts; Aggregate throws if there are none, for example
-				// an empty span.
-				text = Steps.Select(c=>c.Text).Where(s=>s != null).Aggregate((a,b) => a+b);
+				// Joins the non-null child texts; with none, for example an empty span, the text is
+				// empty.
+				text = Steps.Select(c=>c.Text).Where(s=>s != null).Aggregate("", (a,b) => a+b);
 				// The first non-null speaker among the children wins.
 				speaker = Steps.Select(c=>c.Speaker).FirstOrDefault(s => s != null);
 			}
