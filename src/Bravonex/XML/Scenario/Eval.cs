@@ -68,6 +68,7 @@ namespace Bravonex.XML.Scenario
 					condition = new VariableBool(machina.Parse(condExp));
 				}
 
+				this.prevValues = null;
 				if (token != null) {
 					// Local values are snapshotted only when the expression actually runs, so
 					// Backward restores just the steps that changed them.

@@ -22,8 +22,9 @@ namespace Bravonex.XML.Scenario {
                 this.invisibleKey = e.AttributeStrictString("invisible");
                 this.disableKey = e.AttributeStrictString("disabled");
                 // Only the first direct text node is used as the label; an option with no text
-                // child has no XText, so this dereferences null and throws.
-                this.text = (e.Nodes().FirstOrDefault(node => node is XText) as XText).Value;
+                // child has no label.
+                var label = e.Nodes().FirstOrDefault(node => node is XText) as XText;
+                this.text = label != null ? label.Value : null;
             }
             public string Target {
                 get {

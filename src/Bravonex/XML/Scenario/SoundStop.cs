@@ -59,6 +59,7 @@ namespace Bravonex.XML.Scenario
 				// Only the first matching sound is snapshotted for Backward, though every sound
 				// with this name is removed below.
 				Record.Sound recordSound = state.Sounds.FirstOrDefault(s => s.Name == sound.name);
+				prevSound = null;
 				if (recordSound != null) {
 					prevSound = recordSound.Clone();
 				}
