@@ -2,10 +2,12 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Threading;
+using System.Xml.Linq;
 using Bravonex.Class;
 using Bravonex.Helper;
 using UnityEngine;
 using Xunit;
+using Scenario = Bravonex.XML.Scenario;
 
 public class EngineTests
 {
@@ -181,5 +183,31 @@ public class EngineTests
 		Assert.True(pages.Current.HasEnded);
 		Assert.False(pages.MoveNext());
 		Assert.Equal(new[] { "ab", "cd" }, shown);
+	}
+
+	[Fact]
+	public void SteppingBackAtTheStartOfTheListStaysThere()
+	{
+		var step = new Bravonex.Scenario.StepProcedure(new Bravonex.Record.State(), null, null);
+		Assert.Null(step.StepBackwardIf(content => true));
+		Assert.Equal(0, step.RecordIndex);
+	}
+
+	[Fact]
+	public void ABlockUndoesItsChildrenLastFirstAndEndsPastThoseWithNothingToPlay()
+	{
+		var state = new Bravonex.Record.State();
+		state.MainSet.Find(null).Add(new Bravonex.Record.Sprite("sakuya", 1));
+		var block = new Scenario.Block(XElement.Parse("<block><act target='sakuya'><move x='100'/></act><act target='sakuya'><move x='200'/></act></block>")).CreateStep(null, null);
+		block.ForwardWrapper(false, state);
+		block.BackwardWrapper(state);
+		Assert.Empty(state.MainSet.Find(null).Find("sakuya").Positions);
+
+		// Stepped and not played, the acts have nothing to play: an update passes each.
+		block.ForwardWrapper(false, state);
+		var play = block.CreatePlay(state);
+		play.Update();
+		play.Update();
+		Assert.True(play.HasEnded);
 	}
 }
