@@ -76,7 +76,8 @@ public class BackLogScrollViewController : MonoBehaviour {
 
     private void OnDestroy() {
         NovelTemporaryImage.Instance.FinishChasingBacklog();
-        if (jumpOnDestroy) { 
+        // An empty log previews no item, so there is nothing to jump back to.
+        if (jumpOnDestroy && currentItemOfTemporaryTexture != null) { 
             GameObject screenBlocker = ralviRenTouchBlockScreen.Block();
             currentItemOfTemporaryTexture.Jump(() => {
                 Destroy(screenBlocker);
@@ -100,8 +101,11 @@ public class BackLogScrollViewController : MonoBehaviour {
             return;
         }
         // Past the last log item: the bottom edge is fixed one padding below the bottom of the
-        // last shown item.
+        // last shown item; an empty log shows no item, so there is no edge to fix.
         if (itemIndex > backLogManager.CurrentLog.Items.Count() - 1) {
+            if (showingItemList.Count == 0) {
+                return;
+            }
             RectTransform lastRect = showingItemList.Last().itemObject.GetComponent<RectTransform>();
             var lastBottom = AnchoredPositionYFromThis(lastRect.gameObject);
             dummy.FixEdge(false, lastBottom - lastRect.rect.height - padding);

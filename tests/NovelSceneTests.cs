@@ -326,6 +326,39 @@ public class NovelSceneTests : HostedTest
 		RunUntil(() => controller.Novel.Text == "Good morning." && Commands.Find("BackLog(Clone)") == null);
 	}
 
+	// A morning that opens with its choice has no line before it: the endless backlog opens empty
+	// and closes without a jump, and the choice then goes on.
+	[Fact]
+	public void TheEndlessBacklogOpensAndClosesOnAPartWithoutALine()
+	{
+		var copy = CopySample(Path.Combine(folder, "novel"));
+		File.WriteAllText(Path.Combine(copy, "xml/android/s_001.xml"), @"<scenario>
+	<select><option target=""s_002"">To the park</option></select>
+</scenario>");
+		var own = StartHost(copy, out var at);
+		Scenes.Port = new Uri(at).Port;
+		var output = new StringWriter();
+		var console = Console.Out;
+		Console.SetOut(output);
+		try
+		{
+			Start(scene: "NovelController");
+			WaitUntilShown("SelectionPanel(Clone)");
+			Click("Backlog");
+			WaitUntilShown("BackLog(Clone)");
+			Click("Close");
+			Answer("To the park");
+			var controller = Object.FindObjectsOfType<NovelController>().Single();
+			RunUntil(() => controller.Novel.Text == "The park is quiet today.");
+			Assert.DoesNotContain("Exception", output.ToString());
+		}
+		finally
+		{
+			Console.SetOut(console);
+			own.Stop();
+		}
+	}
+
 	// Loads Novel at the start of that script, then frames until its comments have been asked for.
 	void JumpTo(string script, string text)
 	{
