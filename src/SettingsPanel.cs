@@ -80,14 +80,14 @@ public class SettingsPanel : MonoBehaviour {
                 ConfigCenter.Instance.SetStringField(ConfigCenter.UserName, userName);
                 ConfigCenter.Instance.SetStringField(ConfigCenter.Language, language);
                 // Setting slider values raises onValueChanged, writing the same reset values back
-                // to config.
-                autoPlay.value = ConfigCenter.Instance.GetFloatField(ConfigCenter.AutoPlaySpeed);
-                messageSpeed.value = ConfigCenter.Instance.GetFloatField(ConfigCenter.MessageSpeed);
-                windowOpacity.value = ConfigCenter.Instance.GetFloatField(ConfigCenter.WindowOpacity);
+                // to config; a slider missing from the panel is skipped, as in Awake.
+                if (autoPlay != null) autoPlay.value = ConfigCenter.Instance.GetFloatField(ConfigCenter.AutoPlaySpeed);
+                if (messageSpeed != null) messageSpeed.value = ConfigCenter.Instance.GetFloatField(ConfigCenter.MessageSpeed);
+                if (windowOpacity != null) windowOpacity.value = ConfigCenter.Instance.GetFloatField(ConfigCenter.WindowOpacity);
 
-                voiceVolume.value = ConfigCenter.Instance.GetFloatField(ConfigCenter.VoiceVolume);
-                bgmVolume.value = ConfigCenter.Instance.GetFloatField(ConfigCenter.BGMVolume);
-                seVolume.value = ConfigCenter.Instance.GetFloatField(ConfigCenter.SEVolume);
+                if (voiceVolume != null) voiceVolume.value = ConfigCenter.Instance.GetFloatField(ConfigCenter.VoiceVolume);
+                if (bgmVolume != null) bgmVolume.value = ConfigCenter.Instance.GetFloatField(ConfigCenter.BGMVolume);
+                if (seVolume != null) seVolume.value = ConfigCenter.Instance.GetFloatField(ConfigCenter.SEVolume);
 
                 commentEnable.Value = ConfigCenter.Instance.GetBoolField(ConfigCenter.CommentEnable) ? 1 : 0;
                 movieEnable.Value = ConfigCenter.Instance.GetBoolField(ConfigCenter.MovieEnable) ? 1 : 0;

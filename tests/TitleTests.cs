@@ -268,11 +268,19 @@ public class TitleTests : HostedTest
 		Assert.Equal("ko", ConfigCenter.Instance.GetStringField(ConfigCenter.Language));
 		Assert.Equal("ko", Commands.Find("LanguagePicture").GetComponent<Image>().sprite.name);
 
-		// The panel with on/off buttons in place of toggles binds them the same way.
-		IMHModalPanelShower.Show(Scenes.SettingsPanel(), "Settings");
+		// The panel with on/off buttons in place of toggles binds them the same way, and resets
+		// them without its auto play slider.
+		var prefab = Scenes.SettingsPanel();
+		typeof(SettingsPanel).GetField("autoPlay", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(prefab.GetComponent<SettingsPanel>(), null);
+		var panel = IMHModalPanelShower.Show(prefab, "Settings");
 		PlayerLoop.Frame();
-		Commands.Click(Object.FindObjectsOfType<ralviRenButtonSet>().First(s => s.name == "movieEnable").transform.Find("Off").gameObject);
+		var movie = panel.GetComponentsInChildren<ralviRenButtonSet>().Single(s => s.name == "movieEnable");
+		Commands.Click(movie.transform.Find("Off").gameObject);
 		Assert.False(ConfigCenter.Instance.GetBoolField(ConfigCenter.MovieEnable));
+		Commands.Click(panel.transform.Find("ResetSettings").gameObject);
+		Assert.Equal(Language.Current.LocalizedText("setting_reset"), DialogBody());
+		Answer("OK");
+		Assert.Equal(1, movie.Value);
 	}
 
 	[Fact]
