@@ -55,8 +55,8 @@ public class CommentInputPanelWithScroll : MonoBehaviour
 		}
 		if (isMine)
 		{
-			obj.GetComponent<Button>().enabled = false;
-			obj.GetComponent<Text>().color = myCommentColor;
+			obj.GetComponentInChildren<Button>().enabled = false;
+			obj.GetComponentInChildren<Text>().color = myCommentColor;
 			// Own posts go to sibling index 1, near the top of the list.
 			obj.transform.SetSiblingIndex(1);
 		}
@@ -65,17 +65,17 @@ public class CommentInputPanelWithScroll : MonoBehaviour
 			if (obj.GetComponent<Button>() != null)
 			{
 				obj.GetComponent<Button>().onClick.AddListener(() =>
-					this.ReportComment(tag));
+					this.ReportComment(tag, obj));
 			}
 			else
 			{
 				obj.GetComponentInChildren<Button>().onClick.AddListener(() =>
-					this.ReportComment(tag));
+					this.ReportComment(tag, obj));
 			}
 		}
 	}
 
-	private void ReportComment(string tag)
+	private void ReportComment(string tag, GameObject cell)
 	{
 		// Looks up by the tag text, so only comments of the current word can be reported.
 		Comment comment = CommentController.Instance.CurrentCommentArray.FirstOrDefault(item => item.comment_id.ToString() == tag);
@@ -89,10 +89,9 @@ public class CommentInputPanelWithScroll : MonoBehaviour
 							new ralviRenDialogBuilder()
 								.SetBody(Language.Current.LocalizedText("report_comment_success"))
 								.AddCancelButton(Language.Current.LocalizedText("OK")).Build();
-							// Removes an object tagged with the comment id after a successful
-							// mute.
-							if (GameObject.FindWithTag(tag) != null)
-								Destroy(GameObject.FindWithTag(tag));
+							// Removes the reported comment's cell after a successful mute.
+							if (cell != null)
+								Destroy(cell);
 						}, e =>
 						{
 							new ralviRenDialogBuilder()

@@ -395,13 +395,27 @@ public class NovelSceneTests : HostedTest
 
 		Click("Comment");
 		WaitUntilShown("CommentInputPanel(Clone)");
+		// The own post goes on a cell whose text and button sit on a child, in the own colour.
+		var cell = new GameObject("OwnCell");
+		cell.AddComponent<RectTransform>();
+		var label = new GameObject("Label");
+		label.AddComponent<RectTransform>().SetParent(cell.transform);
+		label.AddComponent<Text>();
+		label.AddComponent<Button>();
+		PlayerLoop.MakeAsset(cell);
+		typeof(CommentInputPanelWithScroll).GetField("commentCellPrefab", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+			.SetValue(Object.FindObjectsOfType<CommentInputPanelWithScroll>().Single(), cell);
 		Commands.Run("type", "CommentInput Nice!");
 		Click("Send");
 		RunUntil(() => host.Api.Comments.Any(c => c.body == "Nice!"));
+		RunUntil(() => Object.FindObjectsOfType<Text>().Any(t => t.name == "Label" && t.text == "Nice!"));
+		Assert.Equal(Color.yellow, Object.FindObjectsOfType<Text>().Single(t => t.name == "Label").color);
 
+		// A muted comment leaves the list.
 		Commands.Click(Object.FindObjectsOfType<Text>().Single(t => t.name == "CommentCell(Clone)" && t.text == "Hello!").gameObject);
 		Answer("OK");
 		RunUntil(() => host.Api.Muted.Contains(1));
+		RunUntil(() => !Object.FindObjectsOfType<Text>().Any(t => t.name == "CommentCell(Clone)" && t.text == "Hello!"));
 
 		// The post comes back over the park's second word, and not over the morning's.
 		JumpTo("s_002", "The park is quiet today.");
