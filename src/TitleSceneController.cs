@@ -126,6 +126,8 @@ public class TitleSceneController : MonoBehaviour
         {
             if (screenFading != null)
                 Destroy(screenFading.gameObject);
+            // The scroll stops where it is ended, so its finish does not skip a second time.
+            backgroundImage.GetComponent<TweenPosition>().enabled = false;
             backgroundImage.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -rootHeight);
         }
 

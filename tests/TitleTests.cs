@@ -95,6 +95,7 @@ public class TitleTests : HostedTest
 		Commands.Press(Commands.Find("TapArea"));
 		Assert.Equal(-720f, background.GetComponent<RectTransform>().anchoredPosition.y, 3);
 		RunUntil(() => Commands.Find("UI").GetComponent<CanvasGroup>().alpha == 1f);
+		Assert.Single(Commands.Find("UI").GetComponents<TweenAlpha>());
 	}
 
 	[Fact]
