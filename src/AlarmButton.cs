@@ -17,8 +17,8 @@ public class AlarmButton : MonoBehaviour
 		if(ES2.Exists(AlarmPanel.AlarmSetFlagTag))
 		{
 			var cachedTime = System.DateTime.FromBinary(ES2.Load<long>(AlarmPanel.AlarmSetFlagTag));
-			// A past alarm time shows the on sprite here.
-			if(cachedTime < System.DateTime.Now)
+			// An alarm time still to come shows the on sprite.
+			if(cachedTime > System.DateTime.Now)
 			{
 				//already alarmed
 				GetComponent<Image>().sprite = onSprite;

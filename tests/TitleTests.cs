@@ -85,6 +85,7 @@ public class TitleTests : HostedTest
 		Assert.False(File.Exists(index));
 		Assert.Equal(Language.Current.LocalizedText("cache_delete"), DialogBody());
 		Assert.NotNull(Commands.Find("AlarmIcon"));
+		Assert.Equal("alarm_on", Commands.Find("AlarmButton").GetComponent<Image>().sprite?.name);
 		var music = MultiSceneSound.Instance.GetComponent<AudioSource>();
 		Assert.Equal(("title", true), (music.clip.name, music.isPlaying));
 		RunUntil(() => Commands.Find("Discount") != null);
