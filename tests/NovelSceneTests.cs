@@ -295,9 +295,14 @@ public class NovelSceneTests : HostedTest
 		Start();
 		Next("Shall we go out?");
 		Click("Backlog");
-		WaitUntilShown("BacklogItem(Clone)");
-		Assert.Equal(new[] { "Sakuya\r\nGood morning.", "Sakuya\r\nShall we go out?" },
-			Commands.Find("Backlog(Clone)").GetComponentsInChildren<Text>().Select(t => t.text));
+		// The newest line is taller than the others; the bottom padding lines it up as one of
+		// them, 80 high.
+		RunUntil(() => Commands.Find("BacklogItem(Clone)") != null);
+		var lines = Commands.Find("Backlog(Clone)").GetComponentsInChildren<Text>();
+		lines.Last().GetComponent<RectTransform>().sizeDelta = new Vector2(1000f, 120f);
+		PlayerLoop.Frame();
+		Assert.Equal(new[] { "Sakuya\r\nGood morning.", "Sakuya\r\nShall we go out?" }, lines.Select(t => t.text));
+		Assert.Equal(-40, Commands.Find("Backlog(Clone)").GetComponent<ScrollRect>().content.GetComponent<VerticalLayoutGroup>().padding.bottom);
 
 		JumpBackInTheOlderView(1f);
 	}
