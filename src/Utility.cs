@@ -69,7 +69,7 @@ public class Utility {
   public static Rect CeilRect(Rect r) {
     float x = Mathf.Max(-r.xMin, r.xMax);
     float y = Mathf.Max(-r.yMin, r.yMax);
-    return new Rect(r.center.x - x, r.center.y - y, x * 2.0f, y * 2.0f);
+    return new Rect(-x, -y, x * 2.0f, y * 2.0f);
   }
 
   /// <summary>
@@ -222,9 +222,9 @@ public class Utility {
   /// Determines whether this string looks like a standard name following the scripting standard
   /// </summary>
   public static bool IsStrictString(string str) {
-    // The first pattern has no anchors and matches any string, so only names wrapped in double
-    // underscores are rejected.
-    return str == null || (Regex.IsMatch(str, @"[0-9a-zA-Z_]*") && !Regex.IsMatch(str, @"^__.*__$"));
+    // Only letters, digits and underscores pass, and names wrapped in double underscores are
+    // rejected.
+    return str == null || (Regex.IsMatch(str, @"^[0-9a-zA-Z_]*$") && !Regex.IsMatch(str, @"^__.*__$"));
   }
 
   /// <summary>

@@ -103,6 +103,15 @@ public class EngineTests
 	}
 
 	[Fact]
+	public void CeilRectWidensToTheOriginAndStrictNamesHoldOnlyLettersDigitsAndUnderscores()
+	{
+		// x from -1 to 3 and y from 0 to 2 widen to -3..3 and -2..2.
+		Assert.Equal(new Rect(-3f, -2f, 6f, 4f), Utility.CeilRect(new Rect(-1f, 0f, 4f, 2f)));
+		Assert.True(Utility.IsStrictString("bg_pond"));
+		Assert.False(Utility.IsStrictString("bg pond!"));
+	}
+
+	[Fact]
 	public void EvaluatorsReadInvariantNumbersAndFallBackToTheDefault()
 	{
 		var culture = Thread.CurrentThread.CurrentCulture;
