@@ -94,8 +94,9 @@ public class CommentController : MonoBehaviour, IConfigObserver
 
 	private void OnScenarioStart(string scriptId, string label)
 	{
-		// The fetched list replaces the previous scenario's comments only on success; on failure
-		// the old list stays in use.
+		// The previous scenario's comments are dropped; the fetched list takes their place only on
+		// success, so on failure the words show without comments.
+		this.commentArray = null;
 		NovelAPI.GetComment(scriptId, true, (DataComment s) =>
 			{
 				this.commentArray = s.comment;

@@ -25,9 +25,8 @@ public class LoadingIndicator : MonoBehaviour {
 		
 		NovelController.Instance.Novel.OnResumeGame += () => {
 			text.color = Color.clear;
-			// This assumes a download wait has already started the coroutine; a resume with none
-			// running passes null here.
-			StopCoroutine(coroutine);
+			// A resume before any download wait has no coroutine to stop.
+			if (coroutine != null) StopCoroutine(coroutine);
 		};
 	}
 	

@@ -151,9 +151,8 @@ public class NewGameOrContinuePanel : MonoBehaviour
         // if any are missing.
         if (NovelData.SaveManager.Instance.nonConsumableItems.Contains("2.0-downloaded"))
         {
-            // Any platform other than Android uses the ios folder here, while Start picks ios only
-            // for IPhonePlayer.
-            string index = "xml/"+( Application.platform == RuntimePlatform.Android ?"android/":"ios/")+"index.xml";
+            // Only IPhonePlayer uses the ios folder, as in Start.
+            string index = "xml/"+( Application.platform == RuntimePlatform.IPhonePlayer ?"ios/":"android/")+"index.xml";
             BravonexAssetManager.New(Language.Current.LocalizedText("remoteroot"), index, true, (manager) => {
                 manager.ExistAll((b) => {
                     if(b){

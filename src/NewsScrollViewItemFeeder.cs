@@ -38,9 +38,8 @@ public class NewsScrollViewItemFeeder : ScrollItemFeeder<News>
         SetString(target, "Date", date.ToString(Language.Current.LocalizedText("dateformat")));
 
         GameObject newFlag = target.transform.FindChild("New").gameObject;
-        // The UTC publish time is subtracted from local time, so the one-week "New" flag can shift
-        // by the device's UTC offset.
-        TimeSpan diff = DateTime.Now - date;
+        // The UTC publish time is subtracted from the UTC time now for the one-week "New" flag.
+        TimeSpan diff = DateTime.UtcNow - date;
         newFlag.SetActive(diff.TotalDays < 7);
 
         if (!string.IsNullOrEmpty(item.link))
@@ -58,6 +57,7 @@ public class NewsScrollViewItemFeeder : ScrollItemFeeder<News>
         var www = new WWW(link);
         yield return www;
         SetTexture(target, "Image", www.texture);
+        www.Dispose();
     }
 
     /// <summary>
