@@ -295,9 +295,14 @@ public class NovelSceneTests : HostedTest
 		Start();
 		Next("Shall we go out?");
 		Click("Backlog");
-		WaitUntilShown("BacklogItem(Clone)");
-		Assert.Equal(new[] { "Sakuya\r\nGood morning.", "Sakuya\r\nShall we go out?" },
-			Commands.Find("Backlog(Clone)").GetComponentsInChildren<Text>().Select(t => t.text));
+		// The newest line is taller than the others; the bottom padding lines it up as one of
+		// them, 80 high.
+		RunUntil(() => Commands.Find("BacklogItem(Clone)") != null);
+		var lines = Commands.Find("Backlog(Clone)").GetComponentsInChildren<Text>();
+		lines.Last().GetComponent<RectTransform>().sizeDelta = new Vector2(1000f, 120f);
+		PlayerLoop.Frame();
+		Assert.Equal(new[] { "Sakuya\r\nGood morning.", "Sakuya\r\nShall we go out?" }, lines.Select(t => t.text));
+		Assert.Equal(-40, Commands.Find("Backlog(Clone)").GetComponent<ScrollRect>().content.GetComponent<VerticalLayoutGroup>().padding.bottom);
 
 		JumpBackInTheOlderView(1f);
 	}
@@ -324,6 +329,39 @@ public class NovelSceneTests : HostedTest
 		RunUntil(() => Object.FindObjectsOfType<Button>().Count(b => b.name == "BackLogItem(Clone)") == 2);
 		Commands.Click(Object.FindObjectsOfType<Button>().Single(b => b.GetComponent<Text>()?.text == "Sakuya\r\nGood morning.").gameObject);
 		RunUntil(() => controller.Novel.Text == "Good morning." && Commands.Find("BackLog(Clone)") == null);
+	}
+
+	// A morning that opens with its choice has no line before it: the endless backlog opens empty
+	// and closes without a jump, and the choice then goes on.
+	[Fact]
+	public void TheEndlessBacklogOpensAndClosesOnAPartWithoutALine()
+	{
+		var copy = CopySample(Path.Combine(folder, "novel"));
+		File.WriteAllText(Path.Combine(copy, "xml/android/s_001.xml"), @"<scenario>
+	<select><option target=""s_002"">To the park</option></select>
+</scenario>");
+		var own = StartHost(copy, out var at);
+		Scenes.Port = new Uri(at).Port;
+		var output = new StringWriter();
+		var console = Console.Out;
+		Console.SetOut(output);
+		try
+		{
+			Start(scene: "NovelController");
+			WaitUntilShown("SelectionPanel(Clone)");
+			Click("Backlog");
+			WaitUntilShown("BackLog(Clone)");
+			Click("Close");
+			Answer("To the park");
+			var controller = Object.FindObjectsOfType<NovelController>().Single();
+			RunUntil(() => controller.Novel.Text == "The park is quiet today.");
+			Assert.DoesNotContain("Exception", output.ToString());
+		}
+		finally
+		{
+			Console.SetOut(console);
+			own.Stop();
+		}
 	}
 
 	// Loads Novel at the start of that script, then frames until its comments have been asked for.
@@ -362,13 +400,27 @@ public class NovelSceneTests : HostedTest
 
 		Click("Comment");
 		WaitUntilShown("CommentInputPanel(Clone)");
+		// The own post goes on a cell whose text and button sit on a child, in the own colour.
+		var cell = new GameObject("OwnCell");
+		cell.AddComponent<RectTransform>();
+		var label = new GameObject("Label");
+		label.AddComponent<RectTransform>().SetParent(cell.transform);
+		label.AddComponent<Text>();
+		label.AddComponent<Button>();
+		PlayerLoop.MakeAsset(cell);
+		typeof(CommentInputPanelWithScroll).GetField("commentCellPrefab", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+			.SetValue(Object.FindObjectsOfType<CommentInputPanelWithScroll>().Single(), cell);
 		Commands.Run("type", "CommentInput Nice!");
 		Click("Send");
 		RunUntil(() => host.Api.Comments.Any(c => c.body == "Nice!"));
+		RunUntil(() => Object.FindObjectsOfType<Text>().Any(t => t.name == "Label" && t.text == "Nice!"));
+		Assert.Equal(Color.yellow, Object.FindObjectsOfType<Text>().Single(t => t.name == "Label").color);
 
+		// A muted comment leaves the list.
 		Commands.Click(Object.FindObjectsOfType<Text>().Single(t => t.name == "CommentCell(Clone)" && t.text == "Hello!").gameObject);
 		Answer("OK");
 		RunUntil(() => host.Api.Muted.Contains(1));
+		RunUntil(() => !Object.FindObjectsOfType<Text>().Any(t => t.name == "CommentCell(Clone)" && t.text == "Hello!"));
 
 		// The post comes back over the park's second word, and not over the morning's.
 		JumpTo("s_002", "The park is quiet today.");

@@ -85,6 +85,7 @@ public class TitleTests : HostedTest
 		Assert.False(File.Exists(index));
 		Assert.Equal(Language.Current.LocalizedText("cache_delete"), DialogBody());
 		Assert.NotNull(Commands.Find("AlarmIcon"));
+		Assert.Equal("alarm_on", Commands.Find("AlarmButton").GetComponent<Image>().sprite?.name);
 		var music = MultiSceneSound.Instance.GetComponent<AudioSource>();
 		Assert.Equal(("title", true), (music.clip.name, music.isPlaying));
 		RunUntil(() => Commands.Find("Discount") != null);
@@ -95,6 +96,7 @@ public class TitleTests : HostedTest
 		Commands.Press(Commands.Find("TapArea"));
 		Assert.Equal(-720f, background.GetComponent<RectTransform>().anchoredPosition.y, 3);
 		RunUntil(() => Commands.Find("UI").GetComponent<CanvasGroup>().alpha == 1f);
+		Assert.Single(Commands.Find("UI").GetComponents<TweenAlpha>());
 	}
 
 	[Fact]
@@ -268,11 +270,19 @@ public class TitleTests : HostedTest
 		Assert.Equal("ko", ConfigCenter.Instance.GetStringField(ConfigCenter.Language));
 		Assert.Equal("ko", Commands.Find("LanguagePicture").GetComponent<Image>().sprite.name);
 
-		// The panel with on/off buttons in place of toggles binds them the same way.
-		IMHModalPanelShower.Show(Scenes.SettingsPanel(), "Settings");
+		// The panel with on/off buttons in place of toggles binds them the same way, and resets
+		// them without its auto play slider.
+		var prefab = Scenes.SettingsPanel();
+		typeof(SettingsPanel).GetField("autoPlay", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(prefab.GetComponent<SettingsPanel>(), null);
+		var panel = IMHModalPanelShower.Show(prefab, "Settings");
 		PlayerLoop.Frame();
-		Commands.Click(Object.FindObjectsOfType<ralviRenButtonSet>().First(s => s.name == "movieEnable").transform.Find("Off").gameObject);
+		var movie = panel.GetComponentsInChildren<ralviRenButtonSet>().Single(s => s.name == "movieEnable");
+		Commands.Click(movie.transform.Find("Off").gameObject);
 		Assert.False(ConfigCenter.Instance.GetBoolField(ConfigCenter.MovieEnable));
+		Commands.Click(panel.transform.Find("ResetSettings").gameObject);
+		Assert.Equal(Language.Current.LocalizedText("setting_reset"), DialogBody());
+		Answer("OK");
+		Assert.Equal(1, movie.Value);
 	}
 
 	[Fact]
