@@ -39,7 +39,8 @@ public class BravonexFFmpegMovieImage : BravonexImage, IImageController {
 		gameObject.layer = ImageManager.ImageLayer;
 	}
 	void Update(){
-		Variables.InvokeUpdateEvent ();
+		if(Variables != null)
+			Variables.InvokeUpdateEvent ();
 	}
 	protected override void OnDestroy ()
 	{

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Bravonex.Helper;
 using Bravonex.Lib.Xkomachi;
 using Server;
@@ -258,6 +259,30 @@ public class MediaTests : HostedTest
 		Assert.Equal(0, broken.GetComponent<FFmpegMovieDecoder>().Width);
 		Assert.Null(broken.GetComponent<BravonexFFmepgMovieGraphic>().Sprite);
 		Assert.Single(words);
+	}
+
+	[Fact]
+	public void AMovieTakesThePictureOfItsAltAndItsImageRunsBeforeASpriteGivesItVariables()
+	{
+		var output = new StringWriter();
+		var console = Console.Out;
+		Console.SetOut(output);
+		try
+		{
+			NovelManager.New(root, Index, new VarTable(), (n, initial) => { Watch(n); return "s_012"; }, null);
+			RunUntil(() => words.Count == 1);
+			var movie = new ObjectModel.Movie(XElement.Parse("<movie key='mv_alt'><alt><picture src='image/ev_sakuya_02.png'/></alt><webm src='movie/sample.webm'/></movie>"), novel);
+			movie.Reserve();
+			RunUntil(() => File.Exists(Path.Combine(folder, "cache", "image", "ev_sakuya_02.png")));
+
+			movie.Create(novel.LayerSet.MainLayer.gameObject);
+			RunFrames(3);
+			Assert.DoesNotContain("Exception", output.ToString());
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
 	}
 
 	[Fact]

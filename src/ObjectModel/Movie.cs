@@ -28,7 +28,7 @@ namespace ObjectModel
                 switch (xe.Name.LocalName)
                 {
                     case "alt":
-                        var graphics = GraphicFactory.CreateGraphics(this, e.Elements(), manager);
+                        var graphics = GraphicFactory.CreateGraphics(this, xe.Elements(), manager);
 
                         // The alt graphic must resolve to exactly one graphic, and only its sprite
                         // factory is kept.
