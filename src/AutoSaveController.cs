@@ -37,7 +37,10 @@ public class AutoSaveController : MonoBehaviour
 
 	void OnApplicationPause(bool pauseState)
 	{
-		// Saves on pause because the app may be closed while in the background.
+		// Saves on pause because the app may be closed while in the background. Before the novel
+		// exists there is nothing to save, and Start still waits for it.
+		if(novelController.Novel == null)
+			return;
 		if(pauseState)
 		{
 			NovelData.SaveManager.Instance.AutoSave(novelController.Novel.Save());

@@ -94,8 +94,8 @@ public class NovelProceedingGatekeeper : MonoBehaviour {
 		}
 		
 		// The novel is paused even in neutral or hidden-window states; the hidden window stays
-		// hidden.
-		novelController.Novel.Pause();
+		// hidden. Before the novel has loaded there is nothing to pause.
+		if (novelController.Novel != null) novelController.Novel.Pause();
 	}
 	
 	public void Resume() {

@@ -231,6 +231,27 @@ public class NovelSceneTests : HostedTest
 	}
 
 	[Fact]
+	public void APauseAndResumeWhileTheNovelStillLoadsLeaveItToPlay()
+	{
+		var output = new StringWriter();
+		var console = Console.Out;
+		Console.SetOut(output);
+		try
+		{
+			Scenes.Start("Novel");
+			Assert.Null(Novel);
+			Commands.Run("pause", null);
+			Commands.Run("resume", null);
+			WaitFor("Good morning.");
+			Assert.DoesNotContain("Exception", output.ToString());
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+	}
+
+	[Fact]
 	public void WordsReadGoToTheReadLogTheScenarioStartIsSentAndAGatedScenarioShowsTheWaitPanelWithTheTextOfThePassportsAndFlags()
 	{
 		Start();
