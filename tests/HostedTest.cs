@@ -28,4 +28,21 @@ public abstract class HostedTest : IDisposable
 		PlayerLoop.Reset();
 		Directory.Delete(folder, true);
 	}
+
+	// Runs the steps and gives what they wrote to the console, where the stand-in logs exceptions.
+	protected static string Output(Action steps)
+	{
+		var output = new StringWriter();
+		var console = Console.Out;
+		Console.SetOut(output);
+		try
+		{
+			steps();
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return output.ToString();
+	}
 }

@@ -264,25 +264,17 @@ public class MediaTests : HostedTest
 	[Fact]
 	public void AMovieTakesThePictureOfItsAltAndItsImageRunsBeforeASpriteGivesItVariables()
 	{
-		var output = new StringWriter();
-		var console = Console.Out;
-		Console.SetOut(output);
-		try
-		{
-			NovelManager.New(root, Index, new VarTable(), (n, initial) => { Watch(n); return "s_012"; }, null);
-			RunUntil(() => words.Count == 1);
-			var movie = new ObjectModel.Movie(XElement.Parse("<movie key='mv_alt'><alt><picture src='image/ev_sakuya_02.png'/></alt><webm src='movie/sample.webm'/></movie>"), novel);
-			movie.Reserve();
-			RunUntil(() => File.Exists(Path.Combine(folder, "cache", "image", "ev_sakuya_02.png")));
+		NovelManager.New(root, Index, new VarTable(), (n, initial) => { Watch(n); return "s_012"; }, null);
+		RunUntil(() => words.Count == 1);
+		var movie = new ObjectModel.Movie(XElement.Parse("<movie key='mv_alt'><alt><picture src='image/ev_sakuya_02.png'/></alt><webm src='movie/sample.webm'/></movie>"), novel);
+		movie.Reserve();
+		RunUntil(() => File.Exists(Path.Combine(folder, "cache", "image", "ev_sakuya_02.png")));
 
+		Assert.DoesNotContain("Exception", Output(() =>
+		{
 			movie.Create(novel.LayerSet.MainLayer.gameObject);
 			RunFrames(3);
-			Assert.DoesNotContain("Exception", output.ToString());
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
+		}));
 	}
 
 	[Fact]

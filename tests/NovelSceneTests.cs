@@ -233,22 +233,14 @@ public class NovelSceneTests : HostedTest
 	[Fact]
 	public void APauseAndResumeWhileTheNovelStillLoadsLeaveItToPlay()
 	{
-		var output = new StringWriter();
-		var console = Console.Out;
-		Console.SetOut(output);
-		try
+		Assert.DoesNotContain("Exception", Output(() =>
 		{
 			Scenes.Start("Novel");
 			Assert.Null(Novel);
 			Commands.Run("pause", null);
 			Commands.Run("resume", null);
 			WaitFor("Good morning.");
-			Assert.DoesNotContain("Exception", output.ToString());
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
+		}));
 	}
 
 	[Fact]
