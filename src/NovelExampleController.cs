@@ -88,6 +88,9 @@ public class NovelExampleController : MonoBehaviour
     assetBroadcastRect.y /= Screen.height;
     assetBroadcastRect.width /= Screen.width;
     assetBroadcastRect.height /= Screen.height;
+
+    // The canvas camera, which shows the novel on the screen, draws into that part of it.
+    novel.MainCanvas.Camera.rect = assetBroadcastRect;
   }
 
   private void Awake()
@@ -237,6 +240,9 @@ public class NovelExampleController : MonoBehaviour
         OnTap();
       }
     }
+
+    // The keys below act on the novel, which exists only once loading has finished.
+    if (novel == null) return;
 
     // ウィンドウ透明度を下げたい場合
     if (Input.GetKeyDown(KeyCode.Alpha8))

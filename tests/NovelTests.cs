@@ -226,6 +226,8 @@ public class NovelTests : HostedTest
 		{
 			Player.Scenes.Start("NovelExample");
 			RunUntil(() => (novel = UnityEngine.Object.FindObjectsOfType<NovelManager>().FirstOrDefault()) != null && novel.Text == "Good morning.");
+			// The 1280x720 novel fits the width of the 640x1136 screen, centred between bars.
+			Assert.Equal(new Rect(0, 388f / 1136, 1, 360f / 1136), novel.MainCanvas.Camera.rect);
 			RunUntil(() => { Player.Commands.Click(); return output.ToString().Contains("select detected."); });
 			Assert.Equal("Shall we go out?", novel.Text);
 			Player.Commands.Key(KeyCode.Alpha1);
