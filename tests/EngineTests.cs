@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
+using System.Xml.Linq;
 using Bravonex.Helper;
 using UnityEngine;
 using Xunit;
@@ -100,6 +101,14 @@ public class EngineTests
 		Assert.Same(item, second.Item);
 		second.Item = null;
 		Assert.Equal(1, item.Freed);
+	}
+
+	[Fact]
+	public void GrayscalesWhoseGammasDifferPastTheFirstDecimalHaveTheirOwnIdentifiers()
+	{
+		var a = new ObjectModel.Grayscale(XElement.Parse("<grayscale rgamma='1.31'/>"));
+		var b = new ObjectModel.Grayscale(XElement.Parse("<grayscale rgamma='1.32'/>"));
+		Assert.NotEqual(a.Identifier, b.Identifier);
 	}
 
 	[Fact]

@@ -34,9 +34,9 @@ public class Grayscale:IMergeTexture{
 	return shader;
     }
     /// <summary>
-    /// The identifier includes the gamma, so different gamma settings are kept apart.
+    /// The identifier includes each gamma value in full, so different gamma settings are kept apart.
     /// </summary>
-    public string Identifier{get{return "Grayscale:"+gamma;}}
+    public string Identifier{get{return "Grayscale:"+gamma.x+":"+gamma.y+":"+gamma.z+":"+gamma.w;}}
     public Vector2 Scale{get{return Vector2.one;}}
     Material Material{get{
 	if (material == null) {
