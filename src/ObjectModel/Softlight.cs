@@ -41,7 +41,7 @@ namespace ObjectModel
 		/// The identifier covers every parameter, so two softlights with different settings never
 		/// share a cached result.
 		/// </summary>
-		public string Identifier { get { return _Identifier + ":" + color.ToCode() + brightness.ToString() + contrast.ToString(); } }
+		public string Identifier { get { return _Identifier + ":" + color.ToCode() + ":" + brightness.ToString() + ":" + contrast.ToString(); } }
 		public Vector2 Scale { get { return Vector2.one; } }
 		Material Material
 		{
