@@ -49,11 +49,13 @@ public class MultiLanguageNovelController : BaseNovelController {
 	
 	public void SetTemporaryTexture(RenderTexture renderTexture) {
 		RenderTexture.active = renderTexture;
-		// The copied texture is not kept anywhere after this method returns.
+		// The copy becomes NovelTexture in place of the previous one.
 		var tex = new Texture2D((int)renderTexture.width, (int)renderTexture.height, TextureFormat.RGB24, false);
 		tex.ReadPixels(new Rect(0, 0, renderTexture.width, renderTexture.height), 0, 0);
 		tex.Apply();
 		RenderTexture.active = null;
+		if (NovelTexture != null) Destroy(NovelTexture);
+		NovelTexture = tex;
 		
 		// The caller's render texture is destroyed here, so it must not be used afterwards.
 		Destroy(renderTexture);

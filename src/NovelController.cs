@@ -31,12 +31,14 @@ public class NovelController : BaseNovelController {
 	
 	public void SetTemporaryTexture(RenderTexture renderTexture) {
 		RenderTexture.active = renderTexture;
-		// The copied texture is discarded after this method; the render texture passed in is
-		// destroyed.
+		// The copy becomes NovelTexture in place of the previous one; the render texture passed in
+		// is destroyed.
 		var tex = new Texture2D((int)renderTexture.width, (int)renderTexture.height, TextureFormat.RGB24, false);
 		tex.ReadPixels(new Rect(0, 0, renderTexture.width, renderTexture.height), 0, 0);
 		tex.Apply();
 		RenderTexture.active = null;
+		if (NovelTexture != null) Destroy(NovelTexture);
+		NovelTexture = tex;
 
 		Destroy(renderTexture);
 	}

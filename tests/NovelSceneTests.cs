@@ -244,6 +244,21 @@ public class NovelSceneTests : HostedTest
 	}
 
 	[Fact]
+	public void TheTemporaryTextureKeepsTheNewestCopyAndLetsTheOlderGo()
+	{
+		// The older controller, kept from starting its own novel.
+		var holder = new GameObject("NovelController");
+		holder.SetActive(false);
+		var controller = holder.AddComponent<NovelController>();
+		controller.SetTemporaryTexture(new RenderTexture(8, 4, 0));
+		var first = controller.NovelTexture;
+		controller.SetTemporaryTexture(new RenderTexture(6, 2, 0));
+		PlayerLoop.Frame();
+		Assert.True(first == null);
+		Assert.Equal(new Vector2(6, 2), new Vector2(controller.NovelTexture.width, controller.NovelTexture.height));
+	}
+
+	[Fact]
 	public void WordsReadGoToTheReadLogTheScenarioStartIsSentAndAGatedScenarioShowsTheWaitPanelWithTheTextOfThePassportsAndFlags()
 	{
 		Start();
