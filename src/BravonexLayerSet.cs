@@ -114,8 +114,8 @@ public class BravonexLayerSet : BravonexBehaviour, Prefabable
 			layer.Order = count++;
 		}
 		
-		// Max throws if no layers remain.
-		maxOrder = layers.Select((l) => l.Order).Max();
+		// With no layers left, the next one takes order 1, as in a new set.
+		maxOrder = layers.Select((l) => l.Order).DefaultIfEmpty().Max();
 	}
 
 	/// <summary>

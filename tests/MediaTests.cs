@@ -145,6 +145,10 @@ public class MediaTests : HostedTest
 		novel.Next();
 		Near(new Vector2(-1.4f, 0.1f), sakuya.transform.localPosition);
 		Assert.Equal(Tinted, Tint(sakuya));
+
+		// When the last layer goes, the next one added is ordered as in a new set.
+		novel.LayerSet.MainLayer.DestorySelf();
+		Assert.Equal(1, novel.LayerSet.AddLayer("next", true).Order);
 	}
 
 	[Fact]
