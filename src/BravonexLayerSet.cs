@@ -215,11 +215,12 @@ public class BravonexLayerSet : BravonexBehaviour, Prefabable
 				}
 				
 				Manager.OnWindowOpen.Call(0);
+
+				// The window opening is skipped to its final state; a saved set without a window
+				// leaves it closed.
+				var open = Manager.MainCanvas.Window.Open();
+				open.Skip();
 			}
-			
-			// The window opening is skipped to its final state.
-			var open = Manager.MainCanvas.Window.Open();
-			open.Skip();
 		}
 
 		// Cameras are re-enabled only after every image and window sprite has loaded, then

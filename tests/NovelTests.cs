@@ -155,22 +155,60 @@ public class NovelTests : HostedTest
 		Assert.True(((IBoolType)novel.State.LocalValues["greeted"]).ToBool());
 	}
 
-	[Fact]
-	public void ASaveAfterALocalStoreThatNoWordFollowsResumesAtTheLineAfterIt()
+	// Plays a copy of the sample whose morning is the given scenario up to its first word, runs
+	// the steps with the copy's root, then stops the copy's host.
+	void PlayMorning(string morning, Action<string> steps)
 	{
-		// A copy of the sample whose morning stores a local value and offers its choice at once.
 		var copy = CopySample(Path.Combine(folder, "novel"));
-		File.WriteAllText(Path.Combine(copy, "xml/android/s_001.xml"), @"<scenario>
-	<window style=""default""/>
-	<word id=""1"" style=""default"" charset=""default"">Good morning.</word>
-	<eval><store name=""greeted""><bool value=""true""/></store></eval>
-	<select><option target=""s_002"">To the park</option><option invisible=""greeted"">Who are you?</option></select>
-</scenario>");
+		File.WriteAllText(Path.Combine(copy, "xml/android/s_001.xml"), morning);
 		var own = StartHost(copy, out var at);
 		try
 		{
 			NovelManager.New(at, Index, new VarTable(), Watch, null);
 			RunUntil(() => events.Contains("1 Good morning."));
+			steps(at);
+		}
+		finally
+		{
+			own.Stop();
+		}
+	}
+
+	[Fact]
+	public void ALoadOfASaveMadeAfterTheWindowClosedLeavesItClosed()
+	{
+		// The morning closes its window and stores a local value before it offers its choice, so a
+		// save there points past the close.
+		PlayMorning(@"<scenario>
+	<window style=""default""/>
+	<word id=""1"" style=""default"" charset=""default"">Good morning.</word>
+	<window close=""true""/>
+	<eval><store name=""greeted""><bool value=""true""/></store></eval>
+	<select><option target=""s_002"">To the park</option></select>
+</scenario>", at =>
+		{
+			while (options == null) Next();
+			var window = novel.MainCanvas.Window.transform;
+			RunUntil(() => window.localScale.y == 0);
+
+			bool loaded = false;
+			novel.Load(novel.SaveByte(), () => loaded = true);
+			RunUntil(() => loaded);
+			Assert.Equal(0, window.localScale.y);
+		});
+	}
+
+	[Fact]
+	public void ASaveAfterALocalStoreThatNoWordFollowsResumesAtTheLineAfterIt()
+	{
+		// The morning stores a local value and offers its choice at once.
+		PlayMorning(@"<scenario>
+	<window style=""default""/>
+	<word id=""1"" style=""default"" charset=""default"">Good morning.</word>
+	<eval><store name=""greeted""><bool value=""true""/></store></eval>
+	<select><option target=""s_002"">To the park</option><option invisible=""greeted"">Who are you?</option></select>
+</scenario>", at =>
+		{
 			Next();
 			Assert.NotNull(options);
 			var data = novel.SaveByte();
@@ -184,11 +222,7 @@ public class NovelTests : HostedTest
 			RunUntil(() => options != null || events.Contains("1 Good morning."));
 			Assert.DoesNotContain("1 Good morning.", events);
 			Assert.Equal(new[] { "To the park" }, options.Select(o => o.Text));
-		}
-		finally
-		{
-			own.Stop();
-		}
+		});
 	}
 
 	[Fact]
