@@ -75,10 +75,12 @@ public class BravonexSoundPlayer : BravonexBehaviour, Prefabable
 	public BravonexSound AddBGM( string _name, string src, float loopStart, float loopEnd, AssetFactory<AudioClip> _audio )
 	{
 		
-		BravonexSound cSound = Prefab< BravonexSound >.Create( SerializeName( _name ), gameObject );
+		BravonexBGM cSound = Prefab< BravonexBGM >.Create( SerializeName( _name ), gameObject );
 
 		cSound.Name = _name;
 		cSound.Type = Type.bgm;
+		cSound.LoopStart = loopStart;
+		cSound.LoopEnd = loopEnd;
 		cSound.VolumePreference = volumePreferences[ Type.bgm ];
 		cSound.SetAudio( src, _audio.Create() );
 

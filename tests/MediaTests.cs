@@ -210,6 +210,12 @@ public class MediaTests : HostedTest
 		Assert.Equal(0.5f, Audio("step").volume, 4);
 		Assert.Equal("bgm_street", Audio("__bgm__").clip.name);
 		Assert.Equal(0.8f, Audio("__bgm__").volume, 4);
+
+		// A BGM record with loop points gives the BGM those points.
+		novel.SoundPlayer.Load(new List<Bravonex.Record.Sound> { new Bravonex.Record.Sound("__bgm__", "sound/bgm_street.wav", BravonexSoundPlayer.Type.bgm, 0.8f, 0.1f, 0.3f) });
+		PlayerLoop.Frame();
+		var bgm = (BravonexBGM)novel.SoundPlayer.FindSound("__bgm__");
+		Assert.Equal(new Vector2(0.1f, 0.3f), new Vector2(bgm.LoopStart, bgm.LoopEnd));
 	}
 
 	[Fact]
