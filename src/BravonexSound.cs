@@ -79,10 +79,11 @@ public class BravonexSound : BravonexBehaviour, Bravonex.Prefabable {
 
     /// <summary>
     /// Interpolates linearly from the current volume to the target over duration, replacing any
-    /// running fade including a StopAndDestroy fade.
+    /// running fade including a StopAndDestroy fade, after which the sound is no longer dying.
     /// </summary>
     public void ChangeVolume(float volume, float duration) {
         var v = Volume;
+        isDead = false;
         UpdateVolume();
         
         counter = new UpdateCounter {

@@ -81,6 +81,8 @@ public class BravonexText : BravonexBehaviour, Bravonex.Prefabable {
 
     public ICharacterStyle Charset {
         set {
+            // The handler leaves the earlier font, so it is subscribed once, to the current font.
+            if (font != null) font.FontBuiltCallback -= HandleFontSubTextureBuiltCallback;
             font = value.Font;
             UIText.font = value.Font.Font;
             
@@ -128,7 +130,7 @@ public class BravonexText : BravonexBehaviour, Bravonex.Prefabable {
     }
 
     void OnDestroy() {
-        font.FontBuiltCallback -= HandleFontSubTextureBuiltCallback;
+        if (font != null) font.FontBuiltCallback -= HandleFontSubTextureBuiltCallback;
         Destroy(UIText.material);
     }
 }

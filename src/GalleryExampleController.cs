@@ -21,6 +21,8 @@ public class GalleryExampleController : MonoBehaviour
 		// All asset work waits for this callback, so the instance stays null until the index has
 		// been loaded.
 		BravonexAssetManager.New(remoteRoot, indexPath, encrypted, manager => {
+			// A component destroyed before the index arrived takes no asset it could not release.
+			if(this == null) return;
 			AssetFactory<Sprite> factory = manager.GetImage("ev_sakuya_01");
 
 			instance = factory.Create();
