@@ -140,6 +140,14 @@ public class EngineTests
 	}
 
 	[Fact]
+	public void GrayscalesWhoseGammasDifferPastTheFirstDecimalHaveTheirOwnIdentifiers()
+	{
+		var a = new ObjectModel.Grayscale(XElement.Parse("<grayscale rgamma='1.31'/>"));
+		var b = new ObjectModel.Grayscale(XElement.Parse("<grayscale rgamma='1.32'/>"));
+		Assert.NotEqual(a.Identifier, b.Identifier);
+	}
+
+	[Fact]
 	public void EvaluatorsReadInvariantNumbersAndFallBackToTheDefault()
 	{
 		var culture = Thread.CurrentThread.CurrentCulture;

@@ -146,6 +146,10 @@ public class MediaTests : HostedTest
 		novel.Next();
 		Near(new Vector2(-1.4f, 0.1f), sakuya.transform.localPosition);
 		Assert.Equal(Tinted, Tint(sakuya));
+
+		// When the last layer goes, the next one added is ordered as in a new set.
+		novel.LayerSet.MainLayer.DestorySelf();
+		Assert.Equal(1, novel.LayerSet.AddLayer("next", true).Order);
 	}
 
 	[Fact]
@@ -233,6 +237,12 @@ public class MediaTests : HostedTest
 		Assert.Equal(0.5f, Audio("step").volume, 4);
 		Assert.Equal("bgm_street", Audio("__bgm__").clip.name);
 		Assert.Equal(0.8f, Audio("__bgm__").volume, 4);
+
+		// A BGM record with loop points gives the BGM those points.
+		novel.SoundPlayer.Load(new List<Bravonex.Record.Sound> { new Bravonex.Record.Sound("__bgm__", "sound/bgm_street.wav", BravonexSoundPlayer.Type.bgm, 0.8f, 0.1f, 0.3f) });
+		PlayerLoop.Frame();
+		var bgm = (BravonexBGM)novel.SoundPlayer.FindSound("__bgm__");
+		Assert.Equal(new Vector2(0.1f, 0.3f), new Vector2(bgm.LoopStart, bgm.LoopEnd));
 	}
 
 	[Fact]
@@ -298,6 +308,22 @@ public class MediaTests : HostedTest
 		Assert.Equal(0, broken.GetComponent<FFmpegMovieDecoder>().Width);
 		Assert.Null(broken.GetComponent<BravonexFFmepgMovieGraphic>().Sprite);
 		Assert.Single(words);
+	}
+
+	[Fact]
+	public void AMovieTakesThePictureOfItsAltAndItsImageRunsBeforeASpriteGivesItVariables()
+	{
+		NovelManager.New(root, Index, new VarTable(), (n, initial) => { Watch(n); return "s_012"; }, null);
+		RunUntil(() => words.Count == 1);
+		var movie = new ObjectModel.Movie(XElement.Parse("<movie key='mv_alt'><alt><picture src='image/ev_sakuya_02.png'/></alt><webm src='movie/sample.webm'/></movie>"), novel);
+		movie.Reserve();
+		RunUntil(() => File.Exists(Path.Combine(folder, "cache", "image", "ev_sakuya_02.png")));
+
+		Assert.DoesNotContain("Exception", Output(() =>
+		{
+			movie.Create(novel.LayerSet.MainLayer.gameObject);
+			RunFrames(3);
+		}));
 	}
 
 	[Fact]

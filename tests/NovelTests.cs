@@ -155,15 +155,18 @@ public class NovelTests : HostedTest
 		Assert.True(((IBoolType)novel.State.LocalValues["greeted"]).ToBool());
 	}
 
-	// Plays a copy of the sample whose morning is the script given, from the copy's root.
-	void WithMorning(string script, Action<string> play)
+	// Plays a copy of the sample whose morning is the given scenario up to its first word, runs
+	// the steps with the copy's root, then stops the copy's host.
+	void PlayMorning(string morning, Action<string> steps)
 	{
 		var copy = CopySample(Path.Combine(folder, "novel"));
-		File.WriteAllText(Path.Combine(copy, "xml/android/s_001.xml"), script);
+		File.WriteAllText(Path.Combine(copy, "xml/android/s_001.xml"), morning);
 		var own = StartHost(copy, out var at);
 		try
 		{
-			play(at);
+			NovelManager.New(at, Index, new VarTable(), Watch, null);
+			RunUntil(() => events.Contains("1 Good morning."));
+			steps(at);
 		}
 		finally
 		{
@@ -172,18 +175,40 @@ public class NovelTests : HostedTest
 	}
 
 	[Fact]
+	public void ALoadOfASaveMadeAfterTheWindowClosedLeavesItClosed()
+	{
+		// The morning closes its window and stores a local value before it offers its choice, so a
+		// save there points past the close.
+		PlayMorning(@"<scenario>
+	<window style=""default""/>
+	<word id=""1"" style=""default"" charset=""default"">Good morning.</word>
+	<window close=""true""/>
+	<eval><store name=""greeted""><bool value=""true""/></store></eval>
+	<select><option target=""s_002"">To the park</option></select>
+</scenario>", at =>
+		{
+			while (options == null) Next();
+			var window = novel.MainCanvas.Window.transform;
+			RunUntil(() => window.localScale.y == 0);
+
+			bool loaded = false;
+			novel.Load(novel.SaveByte(), () => loaded = true);
+			RunUntil(() => loaded);
+			Assert.Equal(0, window.localScale.y);
+		});
+	}
+
+	[Fact]
 	public void ASaveAfterALocalStoreThatNoWordFollowsResumesAtTheLineAfterIt()
 	{
-		// A copy of the sample whose morning stores a local value and offers its choice at once.
-		WithMorning(@"<scenario>
+		// The morning stores a local value and offers its choice at once.
+		PlayMorning(@"<scenario>
 	<window style=""default""/>
 	<word id=""1"" style=""default"" charset=""default"">Good morning.</word>
 	<eval><store name=""greeted""><bool value=""true""/></store></eval>
 	<select><option target=""s_002"">To the park</option><option invisible=""greeted"">Who are you?</option></select>
 </scenario>", at =>
 		{
-			NovelManager.New(at, Index, new VarTable(), Watch, null);
-			RunUntil(() => events.Contains("1 Good morning."));
 			Next();
 			Assert.NotNull(options);
 			var data = novel.SaveByte();
@@ -203,15 +228,13 @@ public class NovelTests : HostedTest
 	[Fact]
 	public void AWordWithACommentInItsTextOrWithNoTextPlaysInTurn()
 	{
-		WithMorning(@"<scenario>
+		PlayMorning(@"<scenario>
 	<window style=""default""/>
 	<word id=""1"" style=""default"" charset=""default"">Good <!-- at the door -->morning.</word>
 	<word id=""2"" style=""default"" charset=""default""/>
 	<word id=""3"" style=""default"" charset=""default"">Shall we go out?</word>
 </scenario>", at =>
 		{
-			NovelManager.New(at, Index, new VarTable(), Watch, null);
-			RunUntil(() => events.Contains("1 Good morning."));
 			Next();
 			Next();
 			Assert.Equal(new[] { "scenario s_001", "open", "1 Good morning.", "2 ", "3 Shall we go out?" }, events);
@@ -253,6 +276,8 @@ public class NovelTests : HostedTest
 		{
 			Player.Scenes.Start("NovelExample");
 			RunUntil(() => (novel = UnityEngine.Object.FindObjectsOfType<NovelManager>().FirstOrDefault()) != null && novel.Text == "Good morning.");
+			// The 1280x720 novel fits the width of the 640x1136 screen, centred between bars.
+			Assert.Equal(new Rect(0, 388f / 1136, 1, 360f / 1136), novel.MainCanvas.Camera.rect);
 			RunUntil(() => { Player.Commands.Click(); return output.ToString().Contains("select detected."); });
 			Assert.Equal("Shall we go out?", novel.Text);
 			Player.Commands.Key(KeyCode.Alpha1);
