@@ -370,24 +370,22 @@ public class NovelSceneTests : HostedTest
 </scenario>");
 		var own = StartHost(copy, out var at);
 		Scenes.Port = new Uri(at).Port;
-		var output = new StringWriter();
-		var console = Console.Out;
-		Console.SetOut(output);
 		try
 		{
-			Start(scene: "NovelController");
-			WaitUntilShown("SelectionPanel(Clone)");
-			Click("Backlog");
-			WaitUntilShown("BackLog(Clone)");
-			Click("Close");
-			Answer("To the park");
-			var controller = Object.FindObjectsOfType<NovelController>().Single();
-			RunUntil(() => controller.Novel.Text == "The park is quiet today.");
-			Assert.DoesNotContain("Exception", output.ToString());
+			Assert.DoesNotContain("Exception", Output(() =>
+			{
+				Start(scene: "NovelController");
+				WaitUntilShown("SelectionPanel(Clone)");
+				Click("Backlog");
+				WaitUntilShown("BackLog(Clone)");
+				Click("Close");
+				Answer("To the park");
+				var controller = Object.FindObjectsOfType<NovelController>().Single();
+				RunUntil(() => controller.Novel.Text == "The park is quiet today.");
+			}));
 		}
 		finally
 		{
-			Console.SetOut(console);
 			own.Stop();
 		}
 	}
