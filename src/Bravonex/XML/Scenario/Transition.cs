@@ -23,7 +23,7 @@ namespace Bravonex.XML.Scenario
 			target = e.AttributeStrictString("target");
 			duration = new EvaluateInt(e.AttributeString("duration"));
 
-			IEnumerable<TransitionInterface> trs = TransitinoFactory.CreateTransitions(e.Elements());
+			IEnumerable<TransitionInterface> trs = TransitionFactory.CreateTransitions(e.Elements());
 			// At most one nested transition element is accepted; more than one throws from
 			// SingleOrDefault.
 			transition = trs.SingleOrDefault();

@@ -32,7 +32,7 @@ namespace Bravonex.XML.Transition
 	/// Maps an XML element name to a transition; any name other than "fade" or "universal" throws
 	/// instead of being skipped.
 	/// </summary>
-	internal static class TransitinoFactory
+	internal static class TransitionFactory
 	{
 		private static Dictionary<string , int> ResCount;
 
