@@ -46,12 +46,12 @@ namespace Bravonex.XML.Scenario {
                     return false;
                 }
 
-                var phi = table.FindExpression(this.invisibleKey);
+                var expression = table.FindExpression(this.invisibleKey);
                 // A missing key is only logged; the null expression still goes on to Parse.
-                if (phi == null) {
+                if (expression == null) {
                     Debug.LogWarning("No expression key:" + this.invisibleKey + " was found.");
                 }
-                var token = system.Parse(phi);
+                var token = system.Parse(expression);
                 var variable = new global::Bravonex.Helper.VariableBool(token);
                 return variable.Eval();
             }
@@ -63,11 +63,11 @@ namespace Bravonex.XML.Scenario {
                 if (this.disableKey == null) {
                     return false;
                 }
-                var phi = table.FindExpression(this.disableKey);
-                if (phi == null) {
+                var expression = table.FindExpression(this.disableKey);
+                if (expression == null) {
                     Debug.LogWarning("No expression key:" + this.disableKey + " was found.");
                 }
-                var token = system.Parse(phi);
+                var token = system.Parse(expression);
                 var variable = new global::Bravonex.Helper.VariableBool(token);
                 return variable.Eval();
             }

@@ -71,21 +71,21 @@ namespace Bravonex.XML.Scenario {
                 pos = (this.sprite.pos.Eval() - manager.Index.Resolution * 0.5f) / Utility.PixelsToUnits;
                 pos.y = -pos.y;
 
-                var phi = this.sprite.order.Eval();
+                var order = this.sprite.order.Eval();
                 var _sprite = this.FindRecordSprite(state);
                 if (_sprite != null) {
                     this.newSprite = false;
                     this.prevPos = _sprite.Origin;
                     this.prevIndex = _sprite.SortingIndex;
                     // An existing sprite keeps its sorting index when no order is given.
-                    index = phi.HasValue ? phi.Value : prevIndex;
+                    index = order.HasValue ? order.Value : prevIndex;
                 } else {
                     this.newSprite = true;
                     // A new sprite has no previous index to fall back on, so an order is required.
-                    if (!phi.HasValue) {
+                    if (!order.HasValue) {
                         throw new UnityException("You must assign order of layer: " + this.sprite.name);
                     }
-                    this.index = phi.Value;
+                    this.index = order.Value;
                 }
             }
             /// <summary>

@@ -67,8 +67,8 @@ namespace Bravonex.XML.Scenario {
 
                 // A movie the player has seen before can be skipped by input. The first viewing
                 // records the path in global state, so only later viewings get CancelOnInput.
-                var phi = this.manager.GlobalState[this.path] as IBoolType;
-                this.cancelable = phi != null && phi.ToBool();
+                var seen = this.manager.GlobalState[this.path] as IBoolType;
+                this.cancelable = seen != null && seen.ToBool();
                 if (!this.cancelable) {
                     this.manager.GlobalState[this.path] = new BoolType(true);
                 }
