@@ -40,8 +40,7 @@ namespace Bravonex.XML.Scenario {
             var style = table.FindWindowStyle(this.style);
             // A style may have no image, in which case no sprite is set.
             if (style.Image != null) {
-                var phi = table.FindImage(style.Image);
-                image = ImageFactory.CreateSpriteImage(phi, manager);
+                image = ImageFactory.CreateSpriteImage(table.FindImage(style.Image), manager);
             } else {
                 image = null;
             }
