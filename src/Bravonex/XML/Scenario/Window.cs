@@ -71,19 +71,19 @@ namespace Bravonex.XML.Scenario {
 
             public override bool Forward(bool onPlaying, State state) {
                 this.duration = (float)this.window.duration.Eval() * 0.001f;
-                var _class = state.MainSet.Window;
+                var windowRecord = state.MainSet.Window;
                 // The previous style is remembered before it is changed; null here means no window
                 // was open, and Backward relies on that.
-                if(_class!=null)
-                    this.prevStyle = _class.Style;
+                if(windowRecord!=null)
+                    this.prevStyle = windowRecord.Style;
 
                 if (this.window.isOpen) {
-                    if (_class == null) {
-                        _class = new Bravonex.Record.Window();
-                        _class.Style = this.window.style;
-                        state.MainSet.Window = _class;
+                    if (windowRecord == null) {
+                        windowRecord = new Bravonex.Record.Window();
+                        windowRecord.Style = this.window.style;
+                        state.MainSet.Window = windowRecord;
                     } else {
-                        _class.Style = window.style;
+                        windowRecord.Style = window.style;
                     }
                 } else {
                     state.MainSet.Window = null;
@@ -96,8 +96,8 @@ namespace Bravonex.XML.Scenario {
                 // before, removes the window again.
                 if (this.window.isOpen) {
                     if (this.prevStyle != null) {
-                        var _class = state.MainSet.Window;
-                        _class.Style = this.prevStyle;
+                        var windowRecord = state.MainSet.Window;
+                        windowRecord.Style = this.prevStyle;
                     } else {
                         state.MainSet.Window = null;
                     }
@@ -105,9 +105,9 @@ namespace Bravonex.XML.Scenario {
                     // Undoing a close recreates the window with its earlier style; if none was
                     // open, nothing is recreated.
                     if(this.prevStyle!=null){
-                        var _class = new Bravonex.Record.Window();
-                        _class.Style = this.prevStyle;
-                        state.MainSet.Window = _class;
+                        var windowRecord = new Bravonex.Record.Window();
+                        windowRecord.Style = this.prevStyle;
+                        state.MainSet.Window = windowRecord;
                     }
                 }
                 return true;
