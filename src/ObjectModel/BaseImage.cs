@@ -47,7 +47,7 @@ namespace ObjectModel
         {
             get
             {
-                return this.PixelOffset / (float)Utility.PixelsToUnits;
+                return this.PixelOffset / Utility.PixelsToUnits;
             }
         }
 

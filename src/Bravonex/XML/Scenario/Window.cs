@@ -70,7 +70,7 @@ namespace Bravonex.XML.Scenario {
             }
 
             public override bool Forward(bool onPlaying, State state) {
-                this.duration = (float)this.window.duration.Eval() * 0.001f;
+                this.duration = this.window.duration.Eval() * 0.001f;
                 var windowRecord = state.MainSet.Window;
                 // The previous style is remembered before it is changed; null here means no window
                 // was open, and Backward relies on that.
