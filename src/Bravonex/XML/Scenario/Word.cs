@@ -120,10 +120,10 @@ namespace Bravonex.XML.Scenario {
                     manager.WordWait();
                 };
 
-                var syncronize = new Synchronize();
+                var synchronize = new Synchronize();
                 // The auto-advance count starts only after both the voice has finished and the
                 // first text segment has completed.
-                using (var members = syncronize.Start()) {
+                using (var members = synchronize.Start()) {
                     this.manager.VoicePlayer.Play(this.word.voice, play.OnReady, members.Add());
                     var firstTextCallback = members.Add();
                     play.EachCallback += index => {
@@ -135,7 +135,7 @@ namespace Bravonex.XML.Scenario {
                         }
                     };
                 }
-                syncronize.AddCallback(StartAutoCount);
+                synchronize.AddCallback(StartAutoCount);
                 return play;
             }
             private void StartAutoCount() {
