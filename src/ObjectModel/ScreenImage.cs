@@ -46,8 +46,7 @@ namespace ObjectModel
         {
             foreach (var graphic in this.graphics)
             {
-                AssetInstance<Sprite> instance = graphic.SpriteFactory.Create();
-                instance.Release();
+                graphic.SpriteFactory.Create().Release();
             }
         }
 

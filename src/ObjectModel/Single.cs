@@ -58,8 +58,7 @@ namespace ObjectModel
         /// </summary>
         public void Load()
         {
-            AssetInstance<Sprite> c = this.factory.Create();
-            c.Release();
+            this.factory.Create().Release();
         }
 
         public AssetFactory<Sprite> SpriteAsset { get { return this.factory; } }
