@@ -14,8 +14,7 @@ namespace ObjectModel
 	{
 		static IGraphic CreateGraphic(XElement e, IImageManager manager)
 		{
-			var name = e.Name.LocalName;
-			switch (name)
+			switch (e.Name.LocalName)
 			{
 				case "picture":
 					return new NormalSpriteModel(e, manager.RemoteRoot);
@@ -31,8 +30,7 @@ namespace ObjectModel
 		}
 		static ISingleSprite CreateSprite(XElement e, IImageManager manager)
 		{
-			var name = e.Name.LocalName;
-			switch (name)
+			switch (e.Name.LocalName)
 			{
 				case "picture":
 					return new NormalSpriteModel(e, manager.RemoteRoot);
@@ -50,8 +48,7 @@ namespace ObjectModel
 		}
 		static IMergeSprite CreateMergeSprite(XElement e, IImageManager manager)
 		{
-			var name = e.Name.LocalName;
-			switch (name)
+			switch (e.Name.LocalName)
 			{
 				case "picture":
 					return new NormalSpriteModel(e, manager.RemoteRoot);
@@ -65,8 +62,7 @@ namespace ObjectModel
 		}
 		static IGenericGraphic CreateGenericGraphic(XElement e, IImageManager manager)
 		{
-			var name = e.Name.LocalName;
-			switch (name)
+			switch (e.Name.LocalName)
 			{
 				case "picture":
 					return new NormalSpriteModel(e, manager.RemoteRoot);
@@ -90,8 +86,7 @@ namespace ObjectModel
 		/// </summary>
 		static IMergeTexture CreateBlend(XElement e, IImageManager manager)
 		{
-			var name = e.Name.LocalName;
-			switch (name)
+			switch (e.Name.LocalName)
 			{
 				case "picture":
 					return new NormalSpriteModel(e, manager.RemoteRoot);
