@@ -244,10 +244,8 @@ namespace Bravonex.Record {
 
         public Sprite(XElement e) {
             // The origin defaults to whatever AttributeFloat returns for a missing x or y.
-            var name = e.AttributeNNStrictString("name");
-            var index = e.AttributeInt("index");
-            this.name = name;
-            this.sortingIndex = index;
+            this.name = e.AttributeNNStrictString("name");
+            this.sortingIndex = e.AttributeInt("index");
             this.origin = new Vector2(e.AttributeFloat("x"), e.AttributeFloat("y"));
 
             var imageElement = e.Element("image");
