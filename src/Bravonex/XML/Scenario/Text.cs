@@ -21,10 +21,9 @@ namespace Bravonex.XML.Scenario {
 		public new class MyStepContent : TextBase.StepContent {
 			string text;
 			public MyStepContent(Text _text) {
-				var str = _text.text;
 				// Removes each newline plus the indentation after it, so XML line wrapping does
 				// not reach the message; "a\n    b" becomes "ab". Explicit breaks need br.
-				this.text = Regex.Replace(str, @"\n\s*", string.Empty);
+				this.text = Regex.Replace(_text.text, @"\n\s*", string.Empty);
 			}
 
 			public override string Text { get { return text; } }
