@@ -57,8 +57,7 @@ namespace Bravonex.XML.Scenario
             /// </summary>
             public override ActionBehaviour CreatePlay(Record.State state)
             {
-                var _mainThread         = manager.MainThread;
-                var _thread             = _mainThread.FindThread(join.name);
+                var _thread             = manager.MainThread.FindThread(join.name);
 
                 if(_thread != null)
                 {
