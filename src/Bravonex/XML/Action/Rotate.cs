@@ -34,14 +34,14 @@ public class Rotate:BaseAction,ActionInterface{
     public StepEval Eval(Record.Sprite current,IImageManager manager,ConstantValueTable table){
 	// Target after a full run: the stored rotation (zero when none) blended toward angle by
 	// Easing(1); with Easing(1)=1 this is exactly angle.
-	Vector3 pos = (current.Rotate(key) ?? Vector2.zero)*(1-Easing(1)) + angle*Easing(1);
+	Vector3 terminalAngle = (current.Rotate(key) ?? Vector2.zero)*(1-Easing(1)) + angle*Easing(1);
 	var eval = new StepEval {
 	    play  = Start
 	};
 	// When the easing ends at 0 the step leaves rotation unchanged, so no forward update is
 	// recorded.
 	if(!Mathf.Approximately(Easing(1),0))
-	    eval.forward = (l)=>l.AddRotate(key,pos);
+	    eval.forward = (l)=>l.AddRotate(key,terminalAngle);
 	return eval;
     }
 }
