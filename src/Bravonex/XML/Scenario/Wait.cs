@@ -22,8 +22,7 @@ namespace Bravonex.XML.Scenario
 
 		public ITextStepContent CreateWordStep(NovelManager manager, ConstantValueTable table)
 		{
-			// The cast holds because StepContent implements ITextStepContent.
-			return (ITextStepContent)CreateStep(manager, table);
+			return CreateStep(manager, table);
 		}
 
 		public override bool CullReserve()
