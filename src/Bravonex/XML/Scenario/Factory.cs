@@ -167,7 +167,7 @@ namespace Bravonex.XML.Scenario {
 		/// <summary>
 		/// Only sprite children are kept; other child tags are silently ignored.
 		/// </summary>
-		public static IEnumerable<Sprite> CreateLayers(IEnumerable<XElement> list, string parent) {
+		public static IEnumerable<Sprite> CreateSprites(IEnumerable<XElement> list, string parent) {
 			return list.Where(e => e.Name.LocalName == "sprite").Select(e => new Sprite(e, parent));
 		}
 

@@ -18,7 +18,7 @@ namespace Bravonex.XML.Scenario
 		public Layer(XElement e) : base(e)
 		{
 			this.name = e.AttributeNNStrictString("name");
-			sprites = Factory.CreateLayers(e.Elements(), name).ToArray();
+			sprites = Factory.CreateSprites(e.Elements(), name).ToArray();
 		}
 
 		public override IStepContent CreateStep(NovelManager manager, ConstantValueTable table)
