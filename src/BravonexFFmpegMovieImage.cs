@@ -10,7 +10,7 @@ public class BravonexFFmpegMovieImage : BravonexImage, IImageController {
 	Texture2D Cr;
 	Texture2D Cb;
 	public void Create(ILocalAsset asset, bool loop){
-		var graphic = gameObject.AddComponent<BravonexFFmepgMovieGraphic>();
+		var graphic = gameObject.AddComponent<BravonexFFmpegMovieGraphic>();
 		var factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy<byte[]> (asset as IAssetStorategy<byte[]>);
 		factory.Download (false, () => {
 			ffmpeg = gameObject.AddComponent<FFmpegMovieDecoder>();

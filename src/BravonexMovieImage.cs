@@ -3,7 +3,7 @@ using Bravonex.Lib.Asset;
 
 public class BravonexMovieImage : BravonexImage, IImageController {
 	public void Create(ILocalAsset asset, bool loop){
-		gameObject.AddComponent<BravonexFFmepgMovieGraphic>();
+		gameObject.AddComponent<BravonexFFmpegMovieGraphic>();
 		// Reports ready at once, since no asset is loaded here.
 		imageReady.Call();
 	}

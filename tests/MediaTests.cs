@@ -291,7 +291,7 @@ public class MediaTests : HostedTest
 		var film = Image("film");
 		var decoder = film.GetComponent<FFmpegMovieDecoder>();
 		Assert.Equal(new Vector2(64, 32), new Vector2(decoder.Width, decoder.Height));
-		var graphic = film.GetComponent<BravonexFFmepgMovieGraphic>();
+		var graphic = film.GetComponent<BravonexFFmpegMovieGraphic>();
 		Assert.Equal(new Vector2(64, 32), graphic.Size);
 		Assert.Equal(new Rect(0, 0, 64, 64), graphic.Sprite.rect);
 		bool end = false;
@@ -306,7 +306,7 @@ public class MediaTests : HostedTest
 		RunFrames(5);
 		var broken = Image("broken");
 		Assert.Equal(0, broken.GetComponent<FFmpegMovieDecoder>().Width);
-		Assert.Null(broken.GetComponent<BravonexFFmepgMovieGraphic>().Sprite);
+		Assert.Null(broken.GetComponent<BravonexFFmpegMovieGraphic>().Sprite);
 		Assert.Single(words);
 	}
 

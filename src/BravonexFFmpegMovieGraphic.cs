@@ -4,7 +4,7 @@ using UnityEngine;
 /// Draws a decoded movie: the sprite carries the Y plane, the other two textures the Cr and Cb
 /// planes, and Size is the movie's size in pixels.
 /// </summary>
-public class BravonexFFmepgMovieGraphic : BravonexSpriteGraphic {
+public class BravonexFFmpegMovieGraphic : BravonexSpriteGraphic {
 	public Texture Cr { get; private set; }
 	public Texture Cb { get; private set; }
 	public Vector2 Size { get; private set; }
