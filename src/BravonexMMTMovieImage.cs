@@ -28,7 +28,7 @@ public class BravonexMMTMovieImage : BravonexImage, IImageController {
 		var mesh = quad.GetComponent<MeshRenderer> ();
 		
 		mesh.materials = materials;
-		var qq = quad.AddComponent<BravonexMMTMovileMovieGraphic>();
+		var qq = quad.AddComponent<BravonexMMTMobileMovieGraphic>();
 		graphic = qq;
 		qq.gameObject.layer = this.gameObject.layer;
 		
