@@ -28,9 +28,8 @@ public class BravonexMMTMovieImage : BravonexImage, IImageController {
 		var mesh = quad.GetComponent<MeshRenderer> ();
 		
 		mesh.materials = materials;
-		var qq = quad.AddComponent<BravonexMMTMobileMovieGraphic>();
-		graphic = qq;
-		qq.gameObject.layer = this.gameObject.layer;
+		graphic = quad.AddComponent<BravonexMMTMobileMovieGraphic>();
+		quad.layer = this.gameObject.layer;
 		
 		var factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy<byte[]> (asset as IAssetStorategy<byte[]>);
 		factory.Download (true, () => {
