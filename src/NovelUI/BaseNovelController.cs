@@ -310,7 +310,7 @@ namespace NovelUI {
 			this.Novel.Play();
 		}
 
-		public virtual void SetTemporaryOnCLick(System.Action OnClick) {
+		public virtual void SetTemporaryOnClick(System.Action OnClick) {
 		}
 
 		public virtual void RemoveTemporaryOnClickAction() {

@@ -12,7 +12,7 @@ namespace NovelUI {
         /// <summary>
         /// Temporary click handler; remove it with RemoveTemporaryOnClickAction when done.
         /// </summary>
-        void SetTemporaryOnCLick(Action OnClick);
+        void SetTemporaryOnClick(Action OnClick);
         void RemoveTemporaryOnClickAction();
 
         /// <summary>
