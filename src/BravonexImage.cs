@@ -34,9 +34,9 @@ public class BravonexImage : BravonexImageBase, IImageController{
 		onLoad.AddAction (action);
 	}
 
-	protected override void VariablesReflesh ()
+	protected override void VariablesRefresh ()
 	{
-		base.VariablesReflesh ();
+		base.VariablesRefresh ();
 		variablesReady.Call ();
 	}
 	public ICounter FadeIn () {

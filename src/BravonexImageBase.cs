@@ -77,7 +77,7 @@ public class BravonexImageBase : BravonexBehaviour, ActionVariables.Setter {
 		set{
 			windowOpacity = value;
 			if(Variables != null)
-				VariablesReflesh();
+				VariablesRefresh();
 		}
 	}
 	public virtual ActionVariables Variables{
@@ -87,11 +87,11 @@ public class BravonexImageBase : BravonexBehaviour, ActionVariables.Setter {
 		set {
 			variables.Item = value;
 			Variables.SetCallback(this);
-			VariablesReflesh();
+			VariablesRefresh();
 		}
 	}
 
-	protected virtual void VariablesReflesh(){
+	protected virtual void VariablesRefresh(){
 		Variables.Reflesh();
 	}
 	public BravonexLayer Parent {
