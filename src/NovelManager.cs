@@ -627,7 +627,7 @@ public class NovelManager : BravonexAssetManager, Prefabable, IImageManager {
     /// <summary>
     /// Returns an empty string for a null or unknown key instead of throwing.
     /// </summary>
-    public string GetReplce (string key) {
+    public string GetReplace (string key) {
         if(key==null) return string.Empty;
         string val;
         if(!replaceText.TryGetValue(key, out val)) return string.Empty;

@@ -24,7 +24,7 @@ namespace Bravonex.XML.Scenario {
 			public MyStepContent(Replace rep, NovelManager manager) {
 				// Resolved once when the step is built, so later changes to the replacement are
 				// not shown by this step.
-				str = manager.GetReplce(rep.key);
+				str = manager.GetReplace(rep.key);
 			}
 
 			public override string Text { get { return str; } }
