@@ -467,7 +467,7 @@ public class NovelManager : BravonexAssetManager, Prefabable, IImageManager {
         var ss = scenario.FirstNode.Saves.First();
         var state = ss.Parse();
         if (nodeIndex > 0) {
-            RecurciveGetState(index.Table, scenario, state, 0, nodeIndex, (_state,_table)=>{
+            RecursiveGetState(index.Table, scenario, state, 0, nodeIndex, (_state,_table)=>{
                 onFinish.Call(_table, _state);
             });
         } else {
@@ -483,22 +483,22 @@ public class NovelManager : BravonexAssetManager, Prefabable, IImageManager {
     /// <param name="state">State.</param>
     /// <param name="startIndex">Start index.</param>
     /// <param name="endIndex">End index.</param>
-    void RecurciveGetState(ConstantValueTable table, Scenario scenario, State state, int startIndex, int endIndex, Action<State, ConstantValueTable> onFinish) {
+    void RecursiveGetState(ConstantValueTable table, Scenario scenario, State state, int startIndex, int endIndex, Action<State, ConstantValueTable> onFinish) {
         var node = scenario.Node(startIndex);
         var contentId = node.Terminal.ContentId;
         var scenarioScript = table.FindScenarioScript(node.Id, this);
         var step = scenarioScript.CreateProcedure(state);
 
-        Action blb = ()=>{
+        Action onLoad = ()=>{
             step.StepTo(contentId);
             if(++startIndex >= endIndex) {
                 onFinish.Call(step.State, scenarioScript.Table);
             } else {
-                RecurciveGetState(scenarioScript.Table, scenario, step.State, startIndex, endIndex, onFinish);
+                RecursiveGetState(scenarioScript.Table, scenario, step.State, startIndex, endIndex, onFinish);
             }
         };
 
-        scenarioScript.Load(0, blb);
+        scenarioScript.Load(0, onLoad);
     }
 
     #region action
