@@ -267,9 +267,7 @@ public class NovelManager : BravonexAssetManager, Prefabable, IImageManager {
     }
 
     public BacklogManager CallBacklog () {
-        var b = MainThread.CallBacklog();
-
-        return b;
+        return MainThread.CallBacklog();
     }
 
     #region Capture
@@ -464,8 +462,7 @@ public class NovelManager : BravonexAssetManager, Prefabable, IImageManager {
         if (scenario.FirstNode.HasInitial == false || scenario.FirstNode.Saves.Count == 0) {
             throw new System.Exception();
         }
-        var ss = scenario.FirstNode.Saves.First();
-        var state = ss.Parse();
+        var state = scenario.FirstNode.Saves.First().Parse();
         if (nodeIndex > 0) {
             RecursiveGetState(index.Table, scenario, state, 0, nodeIndex, (_state,_table)=>{
                 onFinish.Call(_table, _state);
