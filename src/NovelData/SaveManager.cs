@@ -296,7 +296,7 @@ namespace NovelData
                     DeleteReadLogCache();
                     ReadDone(scenarioID, wordID);
                 }
-                else if (currentReadingCache.ContentsWordID(wordID))
+                else if (currentReadingCache.ContainsWordID(wordID))
                 {
                     return;
                 }
@@ -351,7 +351,7 @@ namespace NovelData
                 MakeReadLogCache(scenarioID, wordID);
                 return currentReadingCache != null;
             }
-            else if (currentReadingCache.ContentsWordID(wordID))
+            else if (currentReadingCache.ContainsWordID(wordID))
             {
                 return true;
             }
@@ -624,7 +624,7 @@ namespace NovelData
             IEnumerable<ReadInfo> whereScenario = generalSaveData.readLog.Where(log => log.scenarioID == scenarioID);
             // FirstOrDefault gives null when no range of this scenario contains wordID, and
             // ReadDone relies on that null to create a new range.
-            currentReadingCache = whereScenario.FirstOrDefault(log => log.ContentsWordID(wordID));
+            currentReadingCache = whereScenario.FirstOrDefault(log => log.ContainsWordID(wordID));
 
             //次のReadInfoの始まりのWordIDを収めた変数に、それを収めます。
             ReadInfo nextReadInfo = whereScenario.Where(log => log.startWordID > wordID).OrderBy(log => log.startWordID).FirstOrDefault();

@@ -45,7 +45,7 @@ namespace NovelData
             /// </summary>
             /// <param name="pWordID"></param>
             /// <returns></returns>
-            public bool ContentsWordID(int pWordID)
+            public bool ContainsWordID(int pWordID)
             {
                 // Both ends are inclusive, so [3,7] contains 3 and 7.
                 return (startWordID <= pWordID && pWordID <= endWordID);
