@@ -101,7 +101,7 @@ namespace NovelData
             private static readonly string Tag_AdditionalTimeLeft = "add_time_left";
             private static readonly string Tag_LastDailyBonusGain = "last_gain";
             private static readonly string Tag_ReadLog = "readlog";
-            private static readonly string Tag_UnlockedContaints = "unlock";
+            private static readonly string Tag_UnlockedContents = "unlock";
             private static readonly string Tag_IndividualSaveFiles = "individual_saves";
             private static readonly string Tag_NewestSaveNumber = "newest_save";
             private static readonly string Tag_GlobalVarTable = "global_vartable";
@@ -116,7 +116,7 @@ namespace NovelData
 
             public static readonly DateTime BaseDate = new DateTime(2000, 1, 1, 0, 0, 0);
 
-            private static readonly char SplitStr_UnlockedContaints = '*';
+            private static readonly char SplitStr_UnlockedContents = '*';
 
 
 
@@ -191,8 +191,8 @@ namespace NovelData
                     // Each tag's names are stored as one '*'-joined string. A name containing '*'
                     // comes back as two names, and an empty list comes back holding one empty
                     // string.
-                    gsd.unlockedContents = reader.ReadDictionary<string, string>(Tag_UnlockedContaints).ToDictionary(
-                        t => t.Key, t => t.Value.Split(SplitStr_UnlockedContaints).ToList());
+                    gsd.unlockedContents = reader.ReadDictionary<string, string>(Tag_UnlockedContents).ToDictionary(
+                        t => t.Key, t => t.Value.Split(SplitStr_UnlockedContents).ToList());
 
                     gsd.individualSaveFiles = reader.ReadArray<int>(Tag_IndividualSaveFiles).ToList();
                     gsd.newestSaveNumber = reader.Read<int>(Tag_NewestSaveNumber);
@@ -227,7 +227,7 @@ namespace NovelData
 
                     writer.Write(readLog.Select(r => r.ToString()).ToArray(), Tag_ReadLog);
                     writer.Write(unlockedContents.ToDictionary(
-                        t => t.Key, t => string.Join(new string(SplitStr_UnlockedContaints, 1), t.Value.ToArray())), Tag_UnlockedContaints);
+                        t => t.Key, t => string.Join(new string(SplitStr_UnlockedContents, 1), t.Value.ToArray())), Tag_UnlockedContents);
 
                     writer.Write(individualSaveFiles.ToArray(), Tag_IndividualSaveFiles);
                     writer.Write(newestSaveNumber, Tag_NewestSaveNumber);
