@@ -42,8 +42,7 @@ public class BravonexLayerSet : BravonexBehaviour, Prefabable
 		{
 			foreach (var v in transform)
 			{
-				var t1 = (Transform)v;
-				var l = t1.GetComponent<BravonexLayer>();
+				var l = ((Transform)v).GetComponent<BravonexLayer>();
 
 				if (l != null)
 				{
