@@ -254,8 +254,8 @@ public class BravonexLayerSet : BravonexBehaviour, Prefabable
 	{
 		get
 		{
-			var transform1 = transform.Find("__clear_camera__");
-			return transform1 != null ? transform1.GetComponent<Camera>() : null;
+			var cameraTransform = transform.Find("__clear_camera__");
+			return cameraTransform != null ? cameraTransform.GetComponent<Camera>() : null;
 		}
 	}
 
