@@ -164,7 +164,7 @@ public class BravonexLayer : BravonexBehaviour, Prefabable
 		}
 		else
 		{
-			var sortingIndex = splist.Select(sqr => sqr.SortingIndex).Max();
+			var sortingIndex = splist.Select(spr => spr.SortingIndex).Max();
 			sprite.SortingIndex = sortingIndex + 1;
 		}
 
