@@ -19,7 +19,7 @@ public class BravonexFFmpegMovieImage : BravonexImage, IImageController {
 			ffmpeg.Init(asset.Path, out Y, out Cr, out Cb);
 			ffmpeg.Loop = loop;
 			ffmpeg.Play();
-			var sp = Sprite.Create(Y, new Rect(0, 0, Y.width, Y.height), Vector2.one * 0.5f, 100f);
+			var sp = Sprite.Create(Y, new Rect(0, 0, Y.width, Y.height), Vector2.one * 0.5f, Utility.PixelsToUnits);
 			ffmpeg.OnReady += () => {
 				graphic.SetTexture(sp, Cr, Cb, new Vector2(ffmpeg.Width, ffmpeg.Height));
 				if(Variables != null)
