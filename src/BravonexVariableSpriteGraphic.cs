@@ -9,8 +9,7 @@ public class BravonexVariableSpriteGraphic : BravonexSpriteGraphic {
 			this.GetComponent<Renderer> ().material.SetTexture("_AltTex", value.Texture);
 			// _Size carries the alternate texture's pixel dimensions; a 512x256 texture gives
 			// (512, 256).
-			Vector2 vec = new Vector2(value.Texture.width, value.Texture.height);
-			this.GetComponent<Renderer> ().material.SetVector ("_Size", vec);
+			this.GetComponent<Renderer> ().material.SetVector ("_Size", new Vector2(value.Texture.width, value.Texture.height));
 		}
 	}
 }
