@@ -42,8 +42,7 @@ public class BravonexLayerSet : BravonexBehaviour, Prefabable
 		{
 			foreach (var v in transform)
 			{
-				var t1 = (Transform)v;
-				var l = t1.GetComponent<BravonexLayer>();
+				var l = ((Transform)v).GetComponent<BravonexLayer>();
 
 				if (l != null)
 				{
@@ -255,8 +254,8 @@ public class BravonexLayerSet : BravonexBehaviour, Prefabable
 	{
 		get
 		{
-			var transform1 = transform.Find("__clear_camera__");
-			return transform1 != null ? transform1.GetComponent<Camera>() : null;
+			var cameraTransform = transform.Find("__clear_camera__");
+			return cameraTransform != null ? cameraTransform.GetComponent<Camera>() : null;
 		}
 	}
 

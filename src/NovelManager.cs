@@ -267,9 +267,7 @@ public class NovelManager : BravonexAssetManager, Prefabable, IImageManager {
     }
 
     public BacklogManager CallBacklog () {
-        var b = MainThread.CallBacklog();
-
-        return b;
+        return MainThread.CallBacklog();
     }
 
     #region Capture
@@ -464,10 +462,9 @@ public class NovelManager : BravonexAssetManager, Prefabable, IImageManager {
         if (scenario.FirstNode.HasInitial == false || scenario.FirstNode.Saves.Count == 0) {
             throw new System.Exception();
         }
-        var ss = scenario.FirstNode.Saves.First();
-        var state = ss.Parse();
+        var state = scenario.FirstNode.Saves.First().Parse();
         if (nodeIndex > 0) {
-            RecurciveGetState(index.Table, scenario, state, 0, nodeIndex, (_state,_table)=>{
+            RecursiveGetState(index.Table, scenario, state, 0, nodeIndex, (_state,_table)=>{
                 onFinish.Call(_table, _state);
             });
         } else {
@@ -483,22 +480,22 @@ public class NovelManager : BravonexAssetManager, Prefabable, IImageManager {
     /// <param name="state">State.</param>
     /// <param name="startIndex">Start index.</param>
     /// <param name="endIndex">End index.</param>
-    void RecurciveGetState(ConstantValueTable table, Scenario scenario, State state, int startIndex, int endIndex, Action<State, ConstantValueTable> onFinish) {
+    void RecursiveGetState(ConstantValueTable table, Scenario scenario, State state, int startIndex, int endIndex, Action<State, ConstantValueTable> onFinish) {
         var node = scenario.Node(startIndex);
         var contentId = node.Terminal.ContentId;
         var scenarioScript = table.FindScenarioScript(node.Id, this);
         var step = scenarioScript.CreateProcedure(state);
 
-        Action blb = ()=>{
+        Action onLoad = ()=>{
             step.StepTo(contentId);
             if(++startIndex >= endIndex) {
                 onFinish.Call(step.State, scenarioScript.Table);
             } else {
-                RecurciveGetState(scenarioScript.Table, scenario, step.State, startIndex, endIndex, onFinish);
+                RecursiveGetState(scenarioScript.Table, scenario, step.State, startIndex, endIndex, onFinish);
             }
         };
 
-        scenarioScript.Load(0, blb);
+        scenarioScript.Load(0, onLoad);
     }
 
     #region action
@@ -627,7 +624,7 @@ public class NovelManager : BravonexAssetManager, Prefabable, IImageManager {
     /// <summary>
     /// Returns an empty string for a null or unknown key instead of throwing.
     /// </summary>
-    public string GetReplce (string key) {
+    public string GetReplace (string key) {
         if(key==null) return string.Empty;
         string val;
         if(!replaceText.TryGetValue(key, out val)) return string.Empty;
