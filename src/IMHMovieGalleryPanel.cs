@@ -24,7 +24,7 @@ public class IMHMovieGalleryPanel : GalleryPanelBase
 			return;
 		}
 
-		NovelAPI.SendCheckGallary(s =>
+		NovelAPI.SendCheckGallery(s =>
 		{
 			specialDataCache = s;
 			SetUpWithCachedData();

@@ -153,7 +153,7 @@ public class ApiTests : HostedTest
 		Answer<DataDefault>((ok, ng) => NovelAPI.SendContact("reader@example.com", "Hello", ok, ng));
 		Answer<DataDefault>((ok, ng) => NovelAPI.SendRead("common01", 0, ok, ng));
 		Answer<DataDefault>((ok, ng) => NovelAPI.SendPushEnable(false, ok, ng));
-		var special = Answer<DataSpecial>((ok, ng) => NovelAPI.SendCheckGallary(ok, ng)).special.Single();
+		var special = Answer<DataSpecial>((ok, ng) => NovelAPI.SendCheckGallery(ok, ng)).special.Single();
 
 		Assert.Equal(("Opening", "http://127.0.0.1/opening", "http://127.0.0.1/opening.png"), (special.name, special.link, special.icon));
 		var calls = api.Requests.ToDictionary(r => r["call"]);

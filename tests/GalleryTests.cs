@@ -164,7 +164,7 @@ public class GalleryTests : HostedTest
 
 		Scenes.Start("APIInitForTest");
 		DataSpecial special = null;
-		NovelAPI.SendCheckGallary(s => special = s, null);
+		NovelAPI.SendCheckGallery(s => special = s, null);
 		RunUntil(() => special != null);
 		var request = host.Api.Requests.Single();
 		Assert.Equal((SaveManager.Instance.User_ID, "1", "1.0"), (request["user_id"], request["novel_id"], request["version"]));

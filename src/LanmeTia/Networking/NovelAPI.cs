@@ -85,7 +85,7 @@ namespace LanmeTia.Networking
 			Send("contact", onSuccess, onError, "email", email, "body", body);
 		}
 
-		public static void SendCheckGallary(Action<DataSpecial> onSuccess, Action<string> onError)
+		public static void SendCheckGallery(Action<DataSpecial> onSuccess, Action<string> onError)
 		{
 			Send("special", onSuccess, onError);
 		}
