@@ -20,24 +20,24 @@ public static class Singleton<T> where T : MonoBehaviour
                 weakReference = new System.WeakReference(null);
             }
 
-            T instatnce = weakReference.Target as T;
+            T instance = weakReference.Target as T;
 
-            if (instatnce == null)
+            if (instance == null)
             {
                 // Searches the whole scene on every miss, including each access while no instance
                 // exists.
-                instatnce = (Object.FindObjectOfType(typeof(T)) as T);
+                instance = (Object.FindObjectOfType(typeof(T)) as T);
                 
-                if(instatnce == null)
+                if(instance == null)
                 {
                     Debug.LogError("An instance of " + typeof(T) + 
                                    " is needed in the scene, but there is none.");
                 }
                 // A null result is cached too, so the next access searches again.
-                weakReference.Target = instatnce;
+                weakReference.Target = instance;
             }
 
-            return instatnce;
+            return instance;
         }
     }
 }
