@@ -61,7 +61,7 @@ public class MultiLanguageNovelController : BaseNovelController {
 		Destroy(renderTexture);
 	}
 	
-	public void ChangeLaunguageAndReload() {
+	public void ChangeLanguageAndReload() {
 		// Autosaves first, then marks the reload to restore from the autosave slot; the scene
 		// reload reopens at the same point under the new language.
 		NovelData.SaveManager.Instance.AutoSave(Novel.Save());

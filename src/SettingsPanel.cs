@@ -141,7 +141,7 @@ public class SettingsPanel : MonoBehaviour {
         // The novel reloads only when the language differs from the one at open, so picking the
         // same one costs nothing.
         if (MultiLanguageNovelController.Instance != null && this.languageOnAwake != ConfigCenter.Instance.GetStringField(ConfigCenter.Language)) {
-            MultiLanguageNovelController.Instance.ChangeLaunguageAndReload();
+            MultiLanguageNovelController.Instance.ChangeLanguageAndReload();
         }
     }
 }

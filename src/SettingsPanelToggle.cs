@@ -172,7 +172,7 @@ public class SettingsPanelToggle : MonoBehaviour
 		// back does not reload.
 		if(MultiLanguageNovelController.Instance != null 
 		&& languageOnAwake != ConfigCenter.Instance.GetStringField(ConfigCenter.Language)) {
-			MultiLanguageNovelController.Instance.ChangeLaunguageAndReload();
+			MultiLanguageNovelController.Instance.ChangeLanguageAndReload();
 		}
 	}
 }
