@@ -118,7 +118,7 @@ public class SettingsPanelToggle : MonoBehaviour
 	/// Method name that receives the broadcast; each receiver gets the new language code as its
 	/// argument.
 	/// </summary>
-	const string LaunguageIJBroadcast = "OnLanguageChange";
+	const string LanguageChangeMessage = "OnLanguageChange";
 	
 	/// <summary>
 	/// Stores the chosen code and notifies the UI tree at once; the story reload waits until this
@@ -132,32 +132,32 @@ public class SettingsPanelToggle : MonoBehaviour
 			ConfigCenter.Instance.SetStringField(ConfigCenter.Language, "en");
 			// DontRequireReceiver lets objects without the handler ignore the broadcast without a
 			// logged error.
-			ralviRen.ralviRenRoot.Root.BroadcastMessage(LaunguageIJBroadcast, "en", SendMessageOptions.DontRequireReceiver);
+			ralviRen.ralviRenRoot.Root.BroadcastMessage(LanguageChangeMessage, "en", SendMessageOptions.DontRequireReceiver);
 			return true;
 		})
 		.AddButton("日本語", () => {
 			ConfigCenter.Instance.SetStringField(ConfigCenter.Language, "ja");
-			ralviRen.ralviRenRoot.Root.BroadcastMessage(LaunguageIJBroadcast, "ja", SendMessageOptions.DontRequireReceiver);
+			ralviRen.ralviRenRoot.Root.BroadcastMessage(LanguageChangeMessage, "ja", SendMessageOptions.DontRequireReceiver);
 			return true;
 		})
 		.AddButton("中文（简体）", () => {
 			ConfigCenter.Instance.SetStringField(ConfigCenter.Language, "zh-CN");
-			ralviRen.ralviRenRoot.Root.BroadcastMessage(LaunguageIJBroadcast, "zh-CN", SendMessageOptions.DontRequireReceiver);
+			ralviRen.ralviRenRoot.Root.BroadcastMessage(LanguageChangeMessage, "zh-CN", SendMessageOptions.DontRequireReceiver);
 			return true;
 		})
 		.AddButton("中文（繁體）", () => {
 			ConfigCenter.Instance.SetStringField(ConfigCenter.Language, "zh-TW");
-			ralviRen.ralviRenRoot.Root.BroadcastMessage(LaunguageIJBroadcast, "zh-TW", SendMessageOptions.DontRequireReceiver);
+			ralviRen.ralviRenRoot.Root.BroadcastMessage(LanguageChangeMessage, "zh-TW", SendMessageOptions.DontRequireReceiver);
 			return true;
 		})
 		.AddButton("한국어", () => {
 			ConfigCenter.Instance.SetStringField(ConfigCenter.Language, "ko");
-			ralviRen.ralviRenRoot.Root.BroadcastMessage(LaunguageIJBroadcast, "ko", SendMessageOptions.DontRequireReceiver);
+			ralviRen.ralviRenRoot.Root.BroadcastMessage(LanguageChangeMessage, "ko", SendMessageOptions.DontRequireReceiver);
 			return true;
 		})
 		.AddButton("Français", () => {
 			ConfigCenter.Instance.SetStringField(ConfigCenter.Language, "fr");
-			ralviRen.ralviRenRoot.Root.BroadcastMessage(LaunguageIJBroadcast, "fr", SendMessageOptions.DontRequireReceiver);
+			ralviRen.ralviRenRoot.Root.BroadcastMessage(LanguageChangeMessage, "fr", SendMessageOptions.DontRequireReceiver);
 			return true;
 		})
 		.Build();
