@@ -35,7 +35,7 @@ public class CommentText : MonoBehaviour {
 		set { GetComponent<Text>().fontSize = value == 0 ? largeSize : value == 1 ? mediumSize : smallSize; }
 	}
 	
-	private float verocity;
+	private float velocity;
 
 	public int Position {
 		set {
@@ -43,7 +43,7 @@ public class CommentText : MonoBehaviour {
 				// Speed covers the panel width plus the label's own width within the duration,
 				// e.g. (800 + 200) / 5 s = 200 units per second. A duration of zero gives an
 				// infinite speed.
-				verocity = (PanelWidth + GetComponent<RectTransform>().rect.width) / durationInSeconds;
+				velocity = (PanelWidth + GetComponent<RectTransform>().rect.width) / durationInSeconds;
 				StartCoroutine(Move());
 			} else {
 				// Any value other than 1 is treated as a fixed comment, centred horizontally and
@@ -85,7 +85,7 @@ public class CommentText : MonoBehaviour {
 	public bool Conflict(CommentText followingTarget) {
 		// Compares each label's right or left edge divided by its speed, i.e. when that edge
 		// reaches the left side; true means the following label would catch up with this one.
-		return GetComponent<RectTransform>().Edges().right / verocity > followingTarget.GetComponent<RectTransform>().Edges().left / followingTarget.verocity; 
+		return GetComponent<RectTransform>().Edges().right / velocity > followingTarget.GetComponent<RectTransform>().Edges().left / followingTarget.velocity; 
 	}
 	
 	public Action<CommentText> OnDestroyAct { get; set; }
@@ -104,7 +104,7 @@ public class CommentText : MonoBehaviour {
 			var position2D = GetComponent<RectTransform>().anchoredPosition;
 			// Moves by elapsed wall-clock time rather than frame count, so speed stays steady when
 			// frame rate varies.
-			position2D.x -= verocity * (float)(now - previous).TotalSeconds;
+			position2D.x -= velocity * (float)(now - previous).TotalSeconds;
 			GetComponent<RectTransform>().anchoredPosition = position2D;
 			
 			previous = now;
