@@ -143,7 +143,7 @@ public class CommentPanel : MonoBehaviour
 				while (true)
 				{
 					var bounds = this.mediumShowingList.Where(com =>
-						com.PseudTop >= topStd - this.reservedCommentText.Height && com.PseudTop - com.Height <= topStd);
+						com.PseudoTop >= topStd - this.reservedCommentText.Height && com.PseudoTop - com.Height <= topStd);
 					if (bounds.Count() == 0)
 						break;
 					bool isConfict = true;
@@ -152,7 +152,7 @@ public class CommentPanel : MonoBehaviour
 						if (confict.Conflict(this.reservedCommentText))
 						{
 							isConfict = false;
-							topStd = confict.PseudTop - confict.Height - this.commentYSpace;
+							topStd = confict.PseudoTop - confict.Height - this.commentYSpace;
 						}
 					}
 					if (isConfict)
@@ -168,11 +168,11 @@ public class CommentPanel : MonoBehaviour
 				while (true)
 				{
 					var bounds = this.upsideShowingList.Where(com =>
-						com.PseudTop >= topStd - this.reservedCommentText.Height && com.PseudTop - com.Height <= topStd);
+						com.PseudoTop >= topStd - this.reservedCommentText.Height && com.PseudoTop - com.Height <= topStd);
 					if (bounds.Count() == 0)
 						break;
-					var last = bounds.OrderByDescending((com) => com.PseudTop).Last();
-					topStd = last.PseudTop - last.Height - commentYSpace;
+					var last = bounds.OrderByDescending((com) => com.PseudoTop).Last();
+					topStd = last.PseudoTop - last.Height - commentYSpace;
 				}
 				this.upsideShowingList.Add(this.reservedCommentText);
 				this.reservedCommentText.OnDestroyAct = (com) => { this.upsideShowingList.Remove(com); };
@@ -183,17 +183,17 @@ public class CommentPanel : MonoBehaviour
 				while (true)
 				{
 					var bounds = this.downsideShowingList.Where(com =>
-						com.PseudTop >= topStd - this.reservedCommentText.Height && com.PseudTop - com.Height <= topStd);
+						com.PseudoTop >= topStd - this.reservedCommentText.Height && com.PseudoTop - com.Height <= topStd);
 					if (bounds.Count() == 0)
 						break;
-					var last = bounds.OrderBy((com) => com.PseudTop).Last();
-					topStd = last.PseudTop + this.reservedCommentText.Height + commentYSpace;
+					var last = bounds.OrderBy((com) => com.PseudoTop).Last();
+					topStd = last.PseudoTop + this.reservedCommentText.Height + commentYSpace;
 				}
 				this.downsideShowingList.Add(this.reservedCommentText);
 				this.reservedCommentText.OnDestroyAct = (com) => { this.downsideShowingList.Remove(com); };
 				break;
 		}
-		this.reservedCommentText.PseudTop = topStd;
+		this.reservedCommentText.PseudoTop = topStd;
 		this.reservedCommentText = null;
 	}
 }

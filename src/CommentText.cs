@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Scrolling or fixed comment label; needs Text, Outline and RectTransform on the same object.
-/// PanelWidth and PanelHeight are shared by all labels and must be set before Position or PseudTop.
+/// PanelWidth and PanelHeight are shared by all labels and must be set before Position or PseudoTop.
 /// </summary>
 public class CommentText : MonoBehaviour {
 	[SerializeField] private int durationInSeconds;
@@ -58,13 +58,13 @@ public class CommentText : MonoBehaviour {
 		}
 	}
 	
-	private float pseudTop;
-	public float PseudTop {
-		get { return pseudTop; }
+	private float pseudoTop;
+	public float PseudoTop {
+		get { return pseudoTop; }
 		set {
-			pseudTop = value;
+			pseudoTop = value;
 			
-			var pos = pseudTop;
+			var pos = pseudoTop;
 			
 			// Wraps the requested top into the range (-PanelHeight + Height, 0] in steps of
 			// PanelHeight - Height, so the whole label stays inside the panel. If Height is at
