@@ -146,16 +146,16 @@ public class CommentPanel : MonoBehaviour
 						com.PseudoTop >= topStd - this.reservedCommentText.Height && com.PseudoTop - com.Height <= topStd);
 					if (bounds.Count() == 0)
 						break;
-					bool isConfict = true;
-					foreach (var confict in bounds)
+					bool noConflict = true;
+					foreach (var showing in bounds)
 					{
-						if (confict.Conflict(this.reservedCommentText))
+						if (showing.Conflict(this.reservedCommentText))
 						{
-							isConfict = false;
-							topStd = confict.PseudoTop - confict.Height - this.commentYSpace;
+							noConflict = false;
+							topStd = showing.PseudoTop - showing.Height - this.commentYSpace;
 						}
 					}
-					if (isConfict)
+					if (noConflict)
 						break;
 				}
 				this.mediumShowingList.Add(this.reservedCommentText);
