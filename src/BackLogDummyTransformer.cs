@@ -11,7 +11,7 @@ public class BackLogDummyTransformer : MonoBehaviour
 	RectTransform rectTransform;
 
 	bool upperEdgeFixed = false;
-	bool downerEdgeFixed = false;
+	bool lowerEdgeFixed = false;
 
 	Vector2 previousAnchoredPosition;
 
@@ -40,7 +40,7 @@ public class BackLogDummyTransformer : MonoBehaviour
 	/// </summary>
 	public void FixEdge(bool isUpperSide, float edgeInParentTransform)
 	{
-		if((isUpperSide && upperEdgeFixed) || (!isUpperSide && downerEdgeFixed))
+		if((isUpperSide && upperEdgeFixed) || (!isUpperSide && lowerEdgeFixed))
 			return;
 
 		if(isUpperSide)
@@ -51,7 +51,7 @@ public class BackLogDummyTransformer : MonoBehaviour
 		else
 		{
 			Stretch(0f, -edgeInParentTransform + rectTransform.Edges().bottom);
-			downerEdgeFixed = true;
+			lowerEdgeFixed = true;
 		}
 	}
 
@@ -67,7 +67,7 @@ public class BackLogDummyTransformer : MonoBehaviour
 			Stretch(1250f, 0f);
 		}
 
-		if(!downerEdgeFixed && rectTransform.Edges().bottom > -2500f)
+		if(!lowerEdgeFixed && rectTransform.Edges().bottom > -2500f)
 		{
 			Stretch(0f, 1250f);
 		}
