@@ -24,7 +24,7 @@ public class CommentInputPanel : MonoBehaviour
 			(DataDefault s) =>
 			{
 				Destroy(blockScreen);
-				var canvas = CreateBlackCanvas();
+				var canvas = CreateBlankCanvas();
 				new ralviRenDialogBuilder()
 					.SetRoot(canvas)
 					.SetBody(Language.Current.LocalizedText("comment_send"))
@@ -40,7 +40,7 @@ public class CommentInputPanel : MonoBehaviour
 			(string e) =>
 			{
 				Destroy(blockScreen);
-				var canvas = this.CreateBlackCanvas();
+				var canvas = this.CreateBlankCanvas();
 				new ralviRenDialogBuilder()
 					.SetRoot(canvas)
 					.SetTitle(Language.Current.LocalizedText("network_error"))
@@ -55,7 +55,7 @@ public class CommentInputPanel : MonoBehaviour
 			});
 	}
 
-	private GameObject CreateBlackCanvas()
+	private GameObject CreateBlankCanvas()
 	{
 		var obj = Instantiate(Resources.Load<GameObject>("BlankCanvas"));
 		return obj;
