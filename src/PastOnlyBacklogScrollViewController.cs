@@ -65,12 +65,12 @@ public class PastOnlyBacklogScrollViewController : MonoBehaviour {
 				padding.top = Mathf.FloorToInt(this.GetComponent<RectTransform>().rect.height - messagesHeight);
 				content.GetComponent<VerticalLayoutGroup>().padding = padding;
 			}
-			float messageHeightFixer = trueBackLogItems.First().GetComponent<RectTransform>().rect.height;
+			float newestItemHeight = trueBackLogItems.First().GetComponent<RectTransform>().rect.height;
 			var padding2 = content.GetComponent<VerticalLayoutGroup>().padding;
 			// Bottom padding is the serialized messageHeightFixer minus the newest item's height,
 			// so the last line's bottom edge lines up at a fixed place; a taller item gives
 			// negative padding.
-			padding2.bottom = Mathf.FloorToInt(this.messageHeightFixer - messageHeightFixer);
+			padding2.bottom = Mathf.FloorToInt(this.messageHeightFixer - newestItemHeight);
 			content.GetComponent<VerticalLayoutGroup>().padding = padding2;
 		}
 		
