@@ -112,10 +112,10 @@ public class NewGameOrContinuePanel : MonoBehaviour
     {
         // The "2.0-downloaded" entry in nonConsumableItems is the only record that scenario data
         // was pre-downloaded; it decides which of the download or validate buttons shows.
-        bool items = NovelData.SaveManager.Instance.nonConsumableItems.Contains("2.0-downloaded");
-        preDownloadButton.SetActive(!items);
-        validateButton.SetActive(items);
-        if (items)
+        bool downloaded = NovelData.SaveManager.Instance.nonConsumableItems.Contains("2.0-downloaded");
+        preDownloadButton.SetActive(!downloaded);
+        validateButton.SetActive(downloaded);
+        if (downloaded)
         {
             preDownloadIndication.GetComponentInChildren<UnityEngine.UI.Text>().text = LULocalization.Get("predownload_validate_body");
         }
