@@ -77,8 +77,7 @@ public class Utility {
   /// give no sensible result.
   /// </summary>
   public static int Ceil2Pow(float x) {
-    float linechscale = Mathf.Ceil(Mathf.Log(x, 2.0f));
-    return (int)Mathf.Pow(2.0f, linechscale);
+    return (int)Mathf.Pow(2.0f, Mathf.Ceil(Mathf.Log(x, 2.0f)));
   }
 
   public static Color? GetRGBColor(string colorCode) {
