@@ -113,7 +113,7 @@ public class CGViewPanel : MonoBehaviour
 		bool isOrdinaryRate = true;
 		// Tolerance 0.005: a 1536x2048 image gives 0.75 and uses the fixed view.
 		if(sprite != null)
-			isOrdinaryRate = Mathf.Abs((float)(sprite.rect.height / sprite.rect.width) - ordinaryRate) < 0.005f;
+			isOrdinaryRate = Mathf.Abs(sprite.rect.height / sprite.rect.width - ordinaryRate) < 0.005f;
 		
 		var previousView = currentView;
 		currentView = uLU.AddChild(gameObject, isOrdinaryRate ? fixedCGViewPrefab : scrollableCGViewPrefab);

@@ -50,7 +50,7 @@ public class MultiLanguageNovelController : BaseNovelController {
 	public void SetTemporaryTexture(RenderTexture renderTexture) {
 		RenderTexture.active = renderTexture;
 		// The copy becomes NovelTexture in place of the previous one.
-		var tex = new Texture2D((int)renderTexture.width, (int)renderTexture.height, TextureFormat.RGB24, false);
+		var tex = new Texture2D(renderTexture.width, renderTexture.height, TextureFormat.RGB24, false);
 		tex.ReadPixels(new Rect(0, 0, renderTexture.width, renderTexture.height), 0, 0);
 		tex.Apply();
 		RenderTexture.active = null;

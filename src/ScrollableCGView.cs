@@ -12,10 +12,10 @@ public class ScrollableCGView : CGViewBase
 		
 		var rect = sprite.rect;
 		
-		float rateWH = rect.width /(float) rect.height;
+		float rateWH = rect.width / rect.height;
 		
 		var pRect = ralviRen.ralviRenRoot.Root.GetComponent<RectTransform>().rect;
-		float pRatioWH = pRect.width /(float) pRect.height;
+		float pRatioWH = pRect.width / pRect.height;
 		
 		// E.g. on a 1080x1920 root a 2000x1000 image (ratio 2 > 0.5625) becomes 3840x1920 and
 		// scrolls sideways.

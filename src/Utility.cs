@@ -234,11 +234,11 @@ public class Utility {
     // A size wider than the screen's aspect is fitted to the width, otherwise to the height; it is
     // never enlarged, so ratio is at most 1.
     if(size.x * Screen.height > size.y * Screen.width) {
-      fitSize.x = Mathf.Min(size.x, (float)Screen.width);
+      fitSize.x = Mathf.Min(size.x, Screen.width);
       ratio = fitSize.x / size.x;
       fitSize.y = Mathf.Round(size.y * ratio);
     } else {
-      fitSize.y = Mathf.Min(size.y, (float)Screen.height);
+      fitSize.y = Mathf.Min(size.y, Screen.height);
       ratio = fitSize.y / size.y;
       fitSize.x = Mathf.Round(size.x * ratio);
     }

@@ -13,7 +13,7 @@ namespace ralviRen
 		public static GameObject AddChild(this GameObject parentObject, GameObject prefab)
 		{
 			// 生成
-			var child = UnityEngine.Object.Instantiate(prefab) as GameObject;
+			var child = UnityEngine.Object.Instantiate(prefab);
 			
 			// 親設定
 			child.transform.SetParent(parentObject.transform);
