@@ -57,8 +57,7 @@ public class CommentInputPanel : MonoBehaviour
 
 	private GameObject CreateBlankCanvas()
 	{
-		var obj = Instantiate(Resources.Load<GameObject>("BlankCanvas"));
-		return obj;
+		return Instantiate(Resources.Load<GameObject>("BlankCanvas"));
 	}
 
 	public void OnPostButton()

@@ -54,8 +54,7 @@ public static class LULocalization
     public static string GetLanguage ()
     {
         Init();
-        string lang = NovelData.ConfigCenter.Instance.GetStringField(NovelData.ConfigCenter.Language);
-        return lang;
+        return NovelData.ConfigCenter.Instance.GetStringField(NovelData.ConfigCenter.Language);
     }
 
     /// <summary>

@@ -11,7 +11,7 @@ public class TitlePopupMenuPanel : MonoBehaviour {
     public void OnSettingsButton()
     {
         // The settings panel replaces this menu under the same parent.
-        var settings = ralviRenTools.AddChild(transform.parent.gameObject, Resources.Load<GameObject>("Settings/SettingsPanel"));
+        ralviRenTools.AddChild(transform.parent.gameObject, Resources.Load<GameObject>("Settings/SettingsPanel"));
         Destroy(this.gameObject);
     }
     

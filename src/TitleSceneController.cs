@@ -66,9 +66,7 @@ public class TitleSceneController : MonoBehaviour
                 {
                     NovelManager.DeleteCache();
 
-                    var updateDialog = new ralviRenDialogBuilder().SetBody(Language.Current.LocalizedText("cache_delete")).AddCancelButton(Language.Current.LocalizedText("OK"));
-
-                    updateDialog.Build();
+                    new ralviRenDialogBuilder().SetBody(Language.Current.LocalizedText("cache_delete")).AddCancelButton(Language.Current.LocalizedText("OK")).Build();
                 }
             }
         }

@@ -23,8 +23,7 @@ public class ralviRenScreenFading : MonoBehaviour
 		// Built on the touch-blocking screen, so input is blocked during the fade unless
 		// ThroughRaycast is called.
 		var gameObject = ralviRenTouchBlockScreen.Create(rootObject);
-		var instance = gameObject.AddComponent<ralviRenScreenFading>();
-		return instance;
+		return gameObject.AddComponent<ralviRenScreenFading>();
 	}
 
 	// 背景色を指定
