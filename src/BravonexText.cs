@@ -14,7 +14,7 @@ using Bravonex.Class;
 [RequireComponent(typeof(Text), typeof(CanvasRenderer))]
 public class BravonexText : BravonexBehaviour, Bravonex.Prefabable {
 
-    private HogeFont       font;
+    private IRenderedFont       font;
     private Text           uiText;
     private Material       mat;
     private bool           textVisible;

@@ -62,12 +62,12 @@ namespace Bravonex.Class
 			normal , border , shadow
 		}
 
-		public HogeFont Font {
+		public IRenderedFont Font {
 			get;
 			set;
 		}
 
-		public static HogeFont CreateFont (string fontName, int fontSize, FontStyle fontStyle, FontEffect effect, float borderWidth, float shadowRadius)
+		public static IRenderedFont CreateFont (string fontName, int fontSize, FontStyle fontStyle, FontEffect effect, float borderWidth, float shadowRadius)
 		{
 
 			// The font is loaded from Resources by name. borderWidth and shadowRadius are each

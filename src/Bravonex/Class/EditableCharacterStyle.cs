@@ -19,7 +19,7 @@ namespace Bravonex.Class
 		private float? shadowRadius;
 		private Vector2? shadowPosition;
 
-		private HogeFont font;
+		private IRenderedFont font;
 
 		private ICharacterStyle baseStyle;
 
@@ -162,7 +162,7 @@ namespace Bravonex.Class
 			}
 		}
 
-		public HogeFont Font {
+		public IRenderedFont Font {
 			get {
 				// Built on first access from the merged values. Later setters keep it up to date.
 				if (font == null) {

@@ -10,7 +10,7 @@ namespace Bravonex.Class
 		/// <summary>
 		/// The font is read-only; Size and Style are set separately.
 		/// </summary>
-		Bravonex.Lib.RenderedFont.HogeFont Font { get; }
+		Bravonex.Lib.RenderedFont.IRenderedFont Font { get; }
 		string FontName { get; set; }
 		int Size { get; set; }
 		float LineHeight { get; set; }

@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace Bravonex.Lib.RenderedFont
 {
-  public class BorderFontHoge : FontBase, HogeFont
+  public class BorderFontHoge : FontBase, IRenderedFont
   {
     /// <summary>
     /// Shader state is shared by all instances; support stays 0 until first load, becomes 2 when
@@ -106,22 +106,22 @@ namespace Bravonex.Lib.RenderedFont
     }
 
 
-    void HogeFont.AddRequestChars(String chars)
+    void IRenderedFont.AddRequestChars(String chars)
     {
       AddRequestChars(chars);
     }
 
-    CharAndInfo[] HogeFont.GetInfo(String chars)
+    CharAndInfo[] IRenderedFont.GetInfo(String chars)
     {
       return GetInfo(chars);
     }
 
-    void HogeFont.WillRender()
+    void IRenderedFont.WillRender()
     {
       WillRender();
     }
 
-    void HogeFont.Dispose()
+    void IRenderedFont.Dispose()
     {
       Dispose();
       if (subTexture != null) {
@@ -129,24 +129,24 @@ namespace Bravonex.Lib.RenderedFont
       }
     }
 
-    Font HogeFont.Font
+    Font IRenderedFont.Font
     {
       get { return Font; }
     }
 
-    int HogeFont.FontSize
+    int IRenderedFont.FontSize
     {
       get { return FontSize; }
       set { FontSize = value; }
     }
 
-    FontStyle HogeFont.FontStyle
+    FontStyle IRenderedFont.FontStyle
     {
       get { return FontStyle; }
       set { FontStyle = value; }
     }
 
-    event Action<Texture> HogeFont.FontBuiltCallback
+    event Action<Texture> IRenderedFont.FontBuiltCallback
     {
       add { FontBuiltCallback += value; }
       remove { FontBuiltCallback -= value; }

@@ -7,50 +7,50 @@ namespace Bravonex.Lib.RenderedFont
   /// Plain font with no extra texture; the interface members forward to the FontBase ones, and
   /// SubTexture stays null.
   /// </summary>
-  public class NormalFont : FontBase, HogeFont
+  public class NormalFont : FontBase, IRenderedFont
   {
     public NormalFont(Font font, int size, FontStyle style) : base(font, size, style)
     {
     }
 
-    void HogeFont.AddRequestChars(String chars)
+    void IRenderedFont.AddRequestChars(String chars)
     {
       AddRequestChars(chars);
     }
 
-    CharAndInfo[] HogeFont.GetInfo(String chars)
+    CharAndInfo[] IRenderedFont.GetInfo(String chars)
     {
       return GetInfo(chars);
     }
 
-    void HogeFont.WillRender()
+    void IRenderedFont.WillRender()
     {
       WillRender();
     }
 
-    void HogeFont.Dispose()
+    void IRenderedFont.Dispose()
     {
       Dispose();
     }
 
-    Font HogeFont.Font
+    Font IRenderedFont.Font
     {
       get { return Font; }
     }
 
-    int HogeFont.FontSize
+    int IRenderedFont.FontSize
     {
       get { return FontSize; }
       set { FontSize = value; }
     }
 
-    FontStyle HogeFont.FontStyle
+    FontStyle IRenderedFont.FontStyle
     {
       get { return FontStyle; }
       set { FontStyle = value; }
     }
 
-    event Action<Texture> HogeFont.FontBuiltCallback
+    event Action<Texture> IRenderedFont.FontBuiltCallback
     {
       add { FontBuiltCallback += value; }
       remove { FontBuiltCallback -= value; }

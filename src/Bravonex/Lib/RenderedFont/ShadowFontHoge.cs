@@ -7,7 +7,7 @@ namespace Bravonex.Lib.RenderedFont
   /// Font whose SubTexture holds a soft shadow of the glyphs: the atlas blurred over the radius,
   /// drawn again on every rebuild. Shader state is shared as in BorderFontHoge.
   /// </summary>
-  public class ShadowFontHoge : FontBase, HogeFont
+  public class ShadowFontHoge : FontBase, IRenderedFont
   {
     static Material material = null;
     static int support;
@@ -92,22 +92,22 @@ namespace Bravonex.Lib.RenderedFont
     }
 
 
-    void HogeFont.AddRequestChars(String chars)
+    void IRenderedFont.AddRequestChars(String chars)
     {
       AddRequestChars(chars);
     }
 
-    CharAndInfo[] HogeFont.GetInfo(String chars)
+    CharAndInfo[] IRenderedFont.GetInfo(String chars)
     {
       return GetInfo(chars);
     }
 
-    void HogeFont.WillRender()
+    void IRenderedFont.WillRender()
     {
       WillRender();
     }
 
-    void HogeFont.Dispose()
+    void IRenderedFont.Dispose()
     {
       Dispose();
       if (subTexture != null) {
@@ -115,24 +115,24 @@ namespace Bravonex.Lib.RenderedFont
       }
     }
 
-    Font HogeFont.Font
+    Font IRenderedFont.Font
     {
       get { return Font; }
     }
 
-    int HogeFont.FontSize
+    int IRenderedFont.FontSize
     {
       get { return FontSize; }
       set { FontSize = value; }
     }
 
-    FontStyle HogeFont.FontStyle
+    FontStyle IRenderedFont.FontStyle
     {
       get { return FontStyle; }
       set { FontStyle = value; }
     }
 
-    event Action<Texture> HogeFont.FontBuiltCallback
+    event Action<Texture> IRenderedFont.FontBuiltCallback
     {
       add { FontBuiltCallback += value; }
       remove { FontBuiltCallback -= value; }

@@ -3,7 +3,7 @@ using System;
 
 namespace Bravonex.Lib.RenderedFont
 {
-	public interface HogeFont
+	public interface IRenderedFont
 	{
 		/// <summary>
 		/// Raised with the texture once glyphs are built.
