@@ -77,9 +77,9 @@ namespace Bravonex.Class
 			case FontEffect.normal:
 				return new NormalFont (font, fontSize, fontStyle);
 			case FontEffect.border:
-				return new BorderFontHoge (font, fontSize, fontStyle, borderWidth);
+				return new BorderFont (font, fontSize, fontStyle, borderWidth);
 			case FontEffect.shadow:
-				return new ShadowFontHoge (font, fontSize, fontStyle, shadowRadius);
+				return new ShadowFont (font, fontSize, fontStyle, shadowRadius);
 			default:
 				throw new Exception ("Unknown font effect");
 			}

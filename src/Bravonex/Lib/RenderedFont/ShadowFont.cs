@@ -5,9 +5,9 @@ namespace Bravonex.Lib.RenderedFont
 {
   /// <summary>
   /// Font whose SubTexture holds a soft shadow of the glyphs: the atlas blurred over the radius,
-  /// drawn again on every rebuild. Shader state is shared as in BorderFontHoge.
+  /// drawn again on every rebuild. Shader state is shared as in BorderFont.
   /// </summary>
-  public class ShadowFontHoge : FontBase, IRenderedFont
+  public class ShadowFont : FontBase, IRenderedFont
   {
     static Material material = null;
     static int support;
@@ -16,7 +16,7 @@ namespace Bravonex.Lib.RenderedFont
 
     private RenderTexture subTexture;
 
-    public ShadowFontHoge(Font font, int size, FontStyle style, float radius) : base(font, size, style)
+    public ShadowFont(Font font, int size, FontStyle style, float radius) : base(font, size, style)
     {
       this.radius = radius;
     }

@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace Bravonex.Lib.RenderedFont
 {
-  public class BorderFontHoge : FontBase, IRenderedFont
+  public class BorderFont : FontBase, IRenderedFont
   {
     /// <summary>
     /// Shader state is shared by all instances; support stays 0 until first load, becomes 2 when
@@ -17,7 +17,7 @@ namespace Bravonex.Lib.RenderedFont
 
     private RenderTexture subTexture;
 
-    public BorderFontHoge(Font font, int size, FontStyle style, float thickness) : base(font, size, style)
+    public BorderFont(Font font, int size, FontStyle style, float thickness) : base(font, size, style)
     {
       this.thickness = thickness;
     }
