@@ -132,7 +132,7 @@ public class BravonexSoundPlayer : BravonexBehaviour, Prefabable
 			BravonexSound element = sounds.FirstOrDefault( sound => sound.IsIdenticalResource( rec ) );
 			if( element == null ) {
 				// If rec.Type is neither value, element stays null and the next call throws.
-				AssetFactory< AudioClip > _factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy< AudioClip >( Bravonex.Asset.CreateAudio.New( Manager.RemoteRoot, rec.Src ) );
+				AssetFactory< AudioClip > _factory = BravonexAssetCache.Instance.CreateFactoryByStorategy< AudioClip >( Bravonex.Asset.CreateAudio.New( Manager.RemoteRoot, rec.Src ) );
 				switch( rec.Type ) {
 				case Type.sound:
 					element = AddSound( rec.Name, rec.Src, _factory );
@@ -269,7 +269,7 @@ public class BravonexVoicePlayer : BravonexBehaviour, Prefabable
 		onFinishCallback = new Callback( onFinish );
 
 		IAssetStorategy< AudioClip > assetAudio = Bravonex.Asset.CreateAudio.New( Manager.RemoteRoot, filePath );
-		AssetFactory< AudioClip > factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy< AudioClip >( assetAudio );
+		AssetFactory< AudioClip > factory = BravonexAssetCache.Instance.CreateFactoryByStorategy< AudioClip >( assetAudio );
 
 		// 前のインスタンス開放
 		if( instance != null ) {

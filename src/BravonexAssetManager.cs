@@ -67,7 +67,7 @@ public class BravonexAssetManager : MonoBehaviour, Prefabable
 		}
 
 		var storategy = CreateStreamXML.New(index.RemoteRoot, index.AssetsPath, index.AssetsEncrypted);
-		var factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy(storategy);
+		var factory = BravonexAssetCache.Instance.CreateFactoryByStorategy(storategy);
 		var asset = factory.Create();
 		asset.Release();
 
@@ -90,7 +90,7 @@ public class BravonexAssetManager : MonoBehaviour, Prefabable
 				var downloadAsset = new DownloadAsset<byte[]>(
 					new RawBuilder(), new RemoteLocation(index.RemoteRoot, src));
 
-				var factory1 = BravonexAssetHogeHoge.Instance
+				var factory1 = BravonexAssetCache.Instance
 					.CreateFactoryByIStorategy(downloadAsset);
 
 				// Success reports progress; the other callback only counts toward completion, so
@@ -128,7 +128,7 @@ public class BravonexAssetManager : MonoBehaviour, Prefabable
 		}
 
 		var storategy = CreateStreamXML.New(index.RemoteRoot, index.AssetsPath, index.AssetsEncrypted);
-		var factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy(storategy);
+		var factory = BravonexAssetCache.Instance.CreateFactoryByStorategy(storategy);
 		var asset = factory.Create();
 		asset.Release();
 		
@@ -148,7 +148,7 @@ public class BravonexAssetManager : MonoBehaviour, Prefabable
 					var downloadAsset = new DownloadAsset<byte[]>(
 						new RawBuilder(), new RemoteLocation(index.RemoteRoot, src));
 
-					var factory1 = BravonexAssetHogeHoge.Instance
+					var factory1 = BravonexAssetCache.Instance
 						.CreateFactoryByIStorategy(downloadAsset);
 
 					var onFinished = s.Add();

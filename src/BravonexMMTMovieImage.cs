@@ -32,7 +32,7 @@ public class BravonexMMTMovieImage : BravonexImage, IImageController {
 		graphic = qq;
 		qq.gameObject.layer = this.gameObject.layer;
 		
-		var factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy<byte[]> (asset as IAssetStorategy<byte[]>);
+		var factory = BravonexAssetCache.Instance.CreateFactoryByStorategy<byte[]> (asset as IAssetStorategy<byte[]>);
 		factory.Download (true, () => {
 			var moviePlayer = gameObject.AddComponent<MMT.MobileMovieTexture>();
 			moviePlayer.Path = asset.Path;

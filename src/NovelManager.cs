@@ -439,7 +439,7 @@ public class NovelManager : BravonexAssetManager, Prefabable, IImageManager {
     public static void DeleteCache() {
         if (FileUtils.DirExists(CacheDir())) {
             FileUtils.DeleteRecursive(CacheDir()); 
-            BravonexAssetHogeHoge.Instance.Clear();
+            BravonexAssetCache.Instance.Clear();
             MakeCacheDir ();
         }
     }
@@ -672,12 +672,12 @@ public class NovelManager : BravonexAssetManager, Prefabable, IImageManager {
     /// frame.
     /// </summary>
     void Update() {
-        if (!waitingForAsset && BravonexAssetHogeHoge.Instance.Waiting) {
+        if (!waitingForAsset && BravonexAssetCache.Instance.Waiting) {
             OnWaitAssetDownload.Call();
-        } else if (waitingForAsset && !BravonexAssetHogeHoge.Instance.Waiting) {
+        } else if (waitingForAsset && !BravonexAssetCache.Instance.Waiting) {
             OnResumeGame.Call();
         }
-        waitingForAsset = BravonexAssetHogeHoge.Instance.Waiting;
+        waitingForAsset = BravonexAssetCache.Instance.Waiting;
     }
 
     #region prefab

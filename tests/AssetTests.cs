@@ -25,7 +25,7 @@ public class AssetTests : IDisposable
 	public AssetTests()
 	{
 		PlayerLoop.Reset();
-		BravonexAssetHogeHoge.Instance.Clear();
+		BravonexAssetCache.Instance.Clear();
 		Application.persistentDataPath = Path.Combine(folder, "data");
 
 		// The host serves a copy of the sample novel, so a test may change its files.
@@ -109,7 +109,7 @@ public class AssetTests : IDisposable
 		BravonexAssetManager manager = null;
 		foreach (var at in new[] { root + "/", root })
 		{
-			BravonexAssetHogeHoge.Instance.Clear();
+			BravonexAssetCache.Instance.Clear();
 			if (Directory.Exists(Cached(""))) Directory.Delete(Cached(""), true);
 			host.Paths.Clear();
 			manager = NewManager(at);

@@ -16,7 +16,7 @@ public abstract class HostedTest : IDisposable
 	protected HostedTest()
 	{
 		PlayerLoop.Reset();
-		BravonexAssetHogeHoge.Instance.Clear();
+		BravonexAssetCache.Instance.Clear();
 		Application.persistentDataPath = folder;
 		host = AssetTests.StartHost(Path.Combine(AppContext.BaseDirectory, "novel"), out root);
 		Player.Scenes.Port = new Uri(root).Port;

@@ -28,7 +28,7 @@ namespace ObjectModel
 			// Position and crop apply to the merged result, not to each layer.
 			storategy = new TextureToSprite(PixelPosition,Crop, Utility.PixelsToUnits, texStorategy);
 
-			factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy(storategy);
+			factory = BravonexAssetCache.Instance.CreateFactoryByStorategy(storategy);
 		}
 		public override IAssetStorategy<Sprite> Storategy { get { return storategy; } }
 		public override AssetFactory<Sprite> SpriteFactory { get { return factory; } }

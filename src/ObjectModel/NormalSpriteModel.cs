@@ -16,7 +16,7 @@ namespace ObjectModel
 			// The src attribute is required and is resolved against the manager's remote root.
 			texStorategy = Bravonex.Asset.CreateTexture.New(remoteRoot,e.AttributeNNString("src"));
 			storategy = new TextureToSprite(PixelPosition,Crop, Utility.PixelsToUnits,texStorategy);
-			factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy(storategy);
+			factory = BravonexAssetCache.Instance.CreateFactoryByStorategy(storategy);
 		}
 
 		public override IAssetStorategy<Sprite> Storategy{ get { return storategy;} }

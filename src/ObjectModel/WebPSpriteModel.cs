@@ -22,7 +22,7 @@ namespace ObjectModel
 			}
 			texStorategy = Bravonex.Asset.CreateWebPTexture.New(remoteRoot, e.AttributeNNString("src"), size);
 			storategy = new TextureToSprite(PixelPosition,Crop, Utility.PixelsToUnits, texStorategy);
-			factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy(storategy);
+			factory = BravonexAssetCache.Instance.CreateFactoryByStorategy(storategy);
 		}
 		public override IAssetStorategy<Sprite> Storategy { get { return storategy; } }
 		public override AssetFactory<Sprite> SpriteFactory { get { return factory; } }

@@ -31,7 +31,7 @@ namespace Bravonex.Class
 		public void Load(string remoteRoot, string indexPath, ConstantValueTable table, bool download, bool encrypted, Action onFinish)
 		{
 			var storategy = CreateStreamXML.New(remoteRoot, indexPath, encrypted);
-			var factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy(storategy);
+			var factory = BravonexAssetCache.Instance.CreateFactoryByStorategy(storategy);
 			if (download)
 			{
 				factory.Download(true, () => Read(factory, remoteRoot, table, onFinish), () => Read(factory, remoteRoot, table, onFinish));

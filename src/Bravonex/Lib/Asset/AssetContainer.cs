@@ -71,7 +71,7 @@ namespace Bravonex.Lib.Asset
 					return;
 				}
 
-				var cache = BravonexAssetHogeHoge.Instance;
+				var cache = BravonexAssetCache.Instance;
 				cache.waiting++;
 				storategy.Download(true, () =>
 				{
@@ -126,7 +126,7 @@ namespace Bravonex.Lib.Asset
 				dependency.Release();
 			}
 			dependencies.Clear();
-			BravonexAssetHogeHoge.Instance.Remove(this);
+			BravonexAssetCache.Instance.Remove(this);
 		}
 	}
 }

@@ -9,7 +9,7 @@ namespace Bravonex.Lib.Asset
 
 	/// <summary>
 	/// Makes instances of one asset. Instances of the same id share one loaded asset, kept by
-	/// BravonexAssetHogeHoge until the last of them is released.
+	/// BravonexAssetCache until the last of them is released.
 	/// </summary>
 	public class AssetFactory<T> : AssetFactory where T : class
 	{
@@ -47,7 +47,7 @@ namespace Bravonex.Lib.Asset
 
 		public AssetInstance<T> Create()
 		{
-			return BravonexAssetHogeHoge.Instance.Find(storategy).Create();
+			return BravonexAssetCache.Instance.Find(storategy).Create();
 		}
 	}
 }

@@ -33,7 +33,7 @@ namespace Bravonex.Lib.Asset
                 throw new Exception();
             }
 
-            factories = storategies.Select(s => BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy(s)).ToArray();
+            factories = storategies.Select(s => BravonexAssetCache.Instance.CreateFactoryByStorategy(s)).ToArray();
             // The id joins the part ids in order with "<", so the same parts in another order
             // count as a different asset.
             identifier = "MergedTexture:" + string.Join("<", factories.Select(f => f.Id).ToArray());
@@ -272,7 +272,7 @@ namespace Bravonex.Lib.Asset
 
         public MergingTexture(IAssetStorategy<Texture2D> storategy, Vector2 coord)
         {
-            textureFactory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy(storategy);
+            textureFactory = BravonexAssetCache.Instance.CreateFactoryByStorategy(storategy);
             this.coord = coord;
             // The id rounds coord to whole numbers, so positions differing by less than one pixel
             // share an id.

@@ -25,7 +25,7 @@ namespace Bravonex.Lib.Asset
 
         public SpriteBlending(IAssetStorategy<Sprite> baseSprite, IEnumerable<Blend> blends)
         {
-            this.baseSpriteFactory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy(baseSprite);
+            this.baseSpriteFactory = BravonexAssetCache.Instance.CreateFactoryByStorategy(baseSprite);
 
             var blendArray = blends.ToArray();
 

@@ -17,7 +17,7 @@ namespace Bravonex.Lib.Asset
 
         public SpriteSet(IEnumerable<IAssetStorategy<Sprite>> sprites)
         {
-            this.sprites = sprites.Select(s => BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy(s)).ToArray();
+            this.sprites = sprites.Select(s => BravonexAssetCache.Instance.CreateFactoryByStorategy(s)).ToArray();
             // Aggregate without a seed throws on an empty set; otherwise the ids are joined with
             // "+" in order.
             identifier = "SpriteSet:" + sprites.Select(spr => spr.Id).Aggregate((a, b) => a + "+" + b);

@@ -20,7 +20,7 @@ namespace Bravonex.Lib.Asset
       this.crop = crop;
       this.pixelsToUnits = pixelsToUnits;
 
-      factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy(storategy);
+      factory = BravonexAssetCache.Instance.CreateFactoryByStorategy(storategy);
       // The id holds offset, crop and source id, so the same texture with different crop settings
       // caches as separate assets.
       id = "TextureToSprite:" + pixelOffset.ToString();

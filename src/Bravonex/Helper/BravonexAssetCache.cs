@@ -6,11 +6,11 @@ namespace Bravonex.Helper
 	/// <summary>
 	/// The asset cache: one container per asset id, kept while any instance of it is alive.
 	/// </summary>
-	public class BravonexAssetHogeHoge
+	public class BravonexAssetCache
 	{
-		static readonly BravonexAssetHogeHoge instance = new BravonexAssetHogeHoge();
+		static readonly BravonexAssetCache instance = new BravonexAssetCache();
 
-		public static BravonexAssetHogeHoge Instance { get { return instance; } }
+		public static BravonexAssetCache Instance { get { return instance; } }
 
 		Dictionary<string, AssetContainer> containers = new Dictionary<string, AssetContainer>();
 
