@@ -132,7 +132,7 @@ public class BravonexSoundPlayer : BravonexBehaviour, Prefabable
 			BravonexSound element = sounds.FirstOrDefault( sound => sound.IsIdenticalResource( rec ) );
 			if( element == null ) {
 				// If rec.Type is neither value, element stays null and the next call throws.
-				AssetFactory< AudioClip > _factory = BravonexAssetCache.Instance.CreateFactoryByStorategy< AudioClip >( Bravonex.Asset.CreateAudio.New( Manager.RemoteRoot, rec.Src ) );
+				AssetFactory< AudioClip > _factory = BravonexAssetCache.Instance.CreateFactoryByStrategy< AudioClip >( Bravonex.Asset.CreateAudio.New( Manager.RemoteRoot, rec.Src ) );
 				switch( rec.Type ) {
 				case Type.sound:
 					element = AddSound( rec.Name, rec.Src, _factory );
@@ -268,8 +268,8 @@ public class BravonexVoicePlayer : BravonexBehaviour, Prefabable
 		// belongs to the new line.
 		onFinishCallback = new Callback( onFinish );
 
-		IAssetStorategy< AudioClip > assetAudio = Bravonex.Asset.CreateAudio.New( Manager.RemoteRoot, filePath );
-		AssetFactory< AudioClip > factory = BravonexAssetCache.Instance.CreateFactoryByStorategy< AudioClip >( assetAudio );
+		IAssetStrategy< AudioClip > assetAudio = Bravonex.Asset.CreateAudio.New( Manager.RemoteRoot, filePath );
+		AssetFactory< AudioClip > factory = BravonexAssetCache.Instance.CreateFactoryByStrategy< AudioClip >( assetAudio );
 
 		// 前のインスタンス開放
 		if( instance != null ) {

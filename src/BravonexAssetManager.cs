@@ -67,7 +67,7 @@ public class BravonexAssetManager : MonoBehaviour, Prefabable
 		}
 
 		var storategy = CreateStreamXML.New(index.RemoteRoot, index.AssetsPath, index.AssetsEncrypted);
-		var factory = BravonexAssetCache.Instance.CreateFactoryByStorategy(storategy);
+		var factory = BravonexAssetCache.Instance.CreateFactoryByStrategy(storategy);
 		var asset = factory.Create();
 		asset.Release();
 
@@ -91,7 +91,7 @@ public class BravonexAssetManager : MonoBehaviour, Prefabable
 					new RawBuilder(), new RemoteLocation(index.RemoteRoot, src));
 
 				var factory1 = BravonexAssetCache.Instance
-					.CreateFactoryByIStorategy(downloadAsset);
+					.CreateFactoryByIStrategy(downloadAsset);
 
 				// Success reports progress; the other callback only counts toward completion, so
 				// FinishDownload still fires when a download fails.
@@ -128,7 +128,7 @@ public class BravonexAssetManager : MonoBehaviour, Prefabable
 		}
 
 		var storategy = CreateStreamXML.New(index.RemoteRoot, index.AssetsPath, index.AssetsEncrypted);
-		var factory = BravonexAssetCache.Instance.CreateFactoryByStorategy(storategy);
+		var factory = BravonexAssetCache.Instance.CreateFactoryByStrategy(storategy);
 		var asset = factory.Create();
 		asset.Release();
 		
@@ -149,7 +149,7 @@ public class BravonexAssetManager : MonoBehaviour, Prefabable
 						new RawBuilder(), new RemoteLocation(index.RemoteRoot, src));
 
 					var factory1 = BravonexAssetCache.Instance
-						.CreateFactoryByIStorategy(downloadAsset);
+						.CreateFactoryByIStrategy(downloadAsset);
 
 					var onFinished = s.Add();
 					factory1.IsOnLocal((value) =>

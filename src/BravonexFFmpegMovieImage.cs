@@ -11,7 +11,7 @@ public class BravonexFFmpegMovieImage : BravonexImage, IImageController {
 	Texture2D Cb;
 	public void Create(ILocalAsset asset, bool loop){
 		var graphic = gameObject.AddComponent<BravonexFFmepgMovieGraphic>();
-		var factory = BravonexAssetCache.Instance.CreateFactoryByStorategy<byte[]> (asset as IAssetStorategy<byte[]>);
+		var factory = BravonexAssetCache.Instance.CreateFactoryByStrategy<byte[]> (asset as IAssetStrategy<byte[]>);
 		factory.Download (false, () => {
 			ffmpeg = gameObject.AddComponent<FFmpegMovieDecoder>();
 			// The decoder fills the Y, Cr and Cb plane textures, and the Y plane also backs the

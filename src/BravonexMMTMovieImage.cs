@@ -32,7 +32,7 @@ public class BravonexMMTMovieImage : BravonexImage, IImageController {
 		graphic = qq;
 		qq.gameObject.layer = this.gameObject.layer;
 		
-		var factory = BravonexAssetCache.Instance.CreateFactoryByStorategy<byte[]> (asset as IAssetStorategy<byte[]>);
+		var factory = BravonexAssetCache.Instance.CreateFactoryByStrategy<byte[]> (asset as IAssetStrategy<byte[]>);
 		factory.Download (true, () => {
 			var moviePlayer = gameObject.AddComponent<MMT.MobileMovieTexture>();
 			moviePlayer.Path = asset.Path;

@@ -35,7 +35,7 @@ namespace ObjectModel
 			// and in XML order.
 			var com = new SpriteSet(graphics.Select(spr => spr.Storategy));
 
-			factory = BravonexAssetCache.Instance.CreateFactoryByStorategy(com);
+			factory = BravonexAssetCache.Instance.CreateFactoryByStrategy(com);
 		}
 		public Bravonex.IImageController Create(GameObject parent)
 		{

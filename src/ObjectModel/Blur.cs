@@ -71,7 +71,7 @@ public class Blur:IMergeTexture{
 	RenderTexture.ReleaseTemporary(buffer);
     }
 
-    public IAssetStorategy<MergedTexture.IMergeMethod> MergeStorategy(){
+    public IAssetStrategy<MergedTexture.IMergeMethod> MergeStorategy(){
 	return new TextureBlending(Identifier, new TextureBlending.BlendAnother(OnRenderImage));
     }
 }

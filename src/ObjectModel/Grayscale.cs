@@ -53,7 +53,7 @@ public class Grayscale:IMergeTexture{
 	};
     }
 
-    public IAssetStorategy<MergedTexture.IMergeMethod> MergeStorategy(){
+    public IAssetStrategy<MergedTexture.IMergeMethod> MergeStorategy(){
 	return new TextureBlending(Identifier, new TextureBlending.BlendAnother((Texture source, RenderTexture dest)=>{
 	    Graphics.Blit(source,dest,Material);
 	}));

@@ -10,7 +10,7 @@ namespace ObjectModel
     /// </summary>
     public interface IMergeTexture
     {
-        IAssetStorategy<IMergeMethod> MergeStorategy();
+        IAssetStrategy<IMergeMethod> MergeStorategy();
         Vector2 Scale { get; }
     }
 }

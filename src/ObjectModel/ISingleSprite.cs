@@ -16,7 +16,7 @@ namespace ObjectModel
     /// </summary>
     public interface ISingleSprite : IGraphic, ISpriteGraphic
     {
-        IAssetStorategy<UnityEngine.Sprite> Storategy { get; }
+        IAssetStrategy<UnityEngine.Sprite> Storategy { get; }
         /// <summary>
         /// Null when the sprite has no duration.
         /// </summary>

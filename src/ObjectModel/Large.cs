@@ -42,7 +42,7 @@ namespace ObjectModel
 			}
 		}
 
-		public override IAssetStorategy<Sprite> Storategy
+		public override IAssetStrategy<Sprite> Storategy
 		{
 			get
 			{
@@ -56,7 +56,7 @@ namespace ObjectModel
 			get { if (manager.UseLargeImage) return graphics[0].SpriteFactory; return graphics[1].SpriteFactory; }
 		}
 
-		public IAssetStorategy<MergedTexture.IMergeMethod> MergeStorategy()
+		public IAssetStrategy<MergedTexture.IMergeMethod> MergeStorategy()
 		{
 			if (manager.UseLargeImage) return graphics[0].MergeStorategy();
 			return graphics[1].MergeStorategy();

@@ -14,7 +14,7 @@ namespace ObjectModel
 	public class MergedSpriteModel : SingleSpriteBase
 	{
 		Vector2 scale;
-		IAssetStorategy<Sprite> storategy;
+		IAssetStrategy<Sprite> storategy;
 		AssetFactory<Sprite> factory;
 
 		public MergedSpriteModel(XElement e,IImageManager manager) : base(e)
@@ -28,9 +28,9 @@ namespace ObjectModel
 			// Position and crop apply to the merged result, not to each layer.
 			storategy = new TextureToSprite(PixelPosition,Crop, Utility.PixelsToUnits, texStorategy);
 
-			factory = BravonexAssetCache.Instance.CreateFactoryByStorategy(storategy);
+			factory = BravonexAssetCache.Instance.CreateFactoryByStrategy(storategy);
 		}
-		public override IAssetStorategy<Sprite> Storategy { get { return storategy; } }
+		public override IAssetStrategy<Sprite> Storategy { get { return storategy; } }
 		public override AssetFactory<Sprite> SpriteFactory { get { return factory; } }
 		public override Vector2 Scale { get { return scale; } }
 	}

@@ -84,7 +84,7 @@ namespace ObjectModel
                 {
                     // The movie asset is cast to a byte array strategy to obtain a downloadable
                     // factory.
-                    var factory = BravonexAssetCache.Instance.CreateFactoryByStorategy(movie as IAssetStorategy<byte[]>);
+                    var factory = BravonexAssetCache.Instance.CreateFactoryByStrategy(movie as IAssetStrategy<byte[]>);
                     factory.Download(false);
                 }
             }

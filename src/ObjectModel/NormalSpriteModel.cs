@@ -7,7 +7,7 @@ namespace ObjectModel
 {
 	public class NormalSpriteModel : SingleSpriteBase,IMergeSprite
 	{
-		IAssetStorategy<Texture2D> texStorategy;
+		IAssetStrategy<Texture2D> texStorategy;
 		TextureToSprite storategy;
 		AssetFactory<Sprite> factory;
 
@@ -16,12 +16,12 @@ namespace ObjectModel
 			// The src attribute is required and is resolved against the manager's remote root.
 			texStorategy = Bravonex.Asset.CreateTexture.New(remoteRoot,e.AttributeNNString("src"));
 			storategy = new TextureToSprite(PixelPosition,Crop, Utility.PixelsToUnits,texStorategy);
-			factory = BravonexAssetCache.Instance.CreateFactoryByStorategy(storategy);
+			factory = BravonexAssetCache.Instance.CreateFactoryByStrategy(storategy);
 		}
 
-		public override IAssetStorategy<Sprite> Storategy{ get { return storategy;} }
+		public override IAssetStrategy<Sprite> Storategy{ get { return storategy;} }
 		public override AssetFactory<Sprite> SpriteFactory { get { return factory;} }
-		public IAssetStorategy<MergedTexture.IMergeMethod> MergeStorategy()
+		public IAssetStrategy<MergedTexture.IMergeMethod> MergeStorategy()
 		{
 			// The y negation done in Graphic is undone here, so merge offsets use the XML's
 			// downward y.

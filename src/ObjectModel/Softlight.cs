@@ -60,7 +60,7 @@ namespace ObjectModel
 			}
 		}
 
-		public IAssetStorategy<MergedTexture.IMergeMethod> MergeStorategy()
+		public IAssetStrategy<MergedTexture.IMergeMethod> MergeStorategy()
 		{
 			return new TextureBlending(
 				Identifier,

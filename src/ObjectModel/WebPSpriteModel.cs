@@ -7,7 +7,7 @@ namespace ObjectModel
 {
 	public class WebPSpriteModel : SingleSpriteBase,IMergeSprite
 	{
-		IAssetStorategy<Texture2D> texStorategy;
+		IAssetStrategy<Texture2D> texStorategy;
 		AssetFactory<Sprite> factory;
 		TextureToSprite storategy;
 
@@ -22,11 +22,11 @@ namespace ObjectModel
 			}
 			texStorategy = Bravonex.Asset.CreateWebPTexture.New(remoteRoot, e.AttributeNNString("src"), size);
 			storategy = new TextureToSprite(PixelPosition,Crop, Utility.PixelsToUnits, texStorategy);
-			factory = BravonexAssetCache.Instance.CreateFactoryByStorategy(storategy);
+			factory = BravonexAssetCache.Instance.CreateFactoryByStrategy(storategy);
 		}
-		public override IAssetStorategy<Sprite> Storategy { get { return storategy; } }
+		public override IAssetStrategy<Sprite> Storategy { get { return storategy; } }
 		public override AssetFactory<Sprite> SpriteFactory { get { return factory; } }
-		public IAssetStorategy<MergedTexture.IMergeMethod> MergeStorategy()
+		public IAssetStrategy<MergedTexture.IMergeMethod> MergeStorategy()
 		{
 			// As in NormalSpriteModel, the offset goes back to the XML's downward y for merging.
 			var offset = new Vector2(PixelPosition.x, -PixelPosition.y);

@@ -5,13 +5,13 @@ namespace Bravonex.Asset
 {
     public class CreateAudio
     {
-        public static IAssetStorategy<AudioClip> New(string remoteRoot, string path)
+        public static IAssetStrategy<AudioClip> New(string remoteRoot, string path)
         {
             var parsedPath = new ParsedPath(remoteRoot, path);
             return parsedPath.Create(Remote);
         }
 
-        private static IAssetStorategy<AudioClip> Remote(Location loc)
+        private static IAssetStrategy<AudioClip> Remote(Location loc)
         {
             var builder = new AudioClipBuilder();
             return new WWWDownloadAsset<AudioClip>(builder, loc);

@@ -12,7 +12,7 @@ namespace Bravonex.Asset
             return parsedPath.Create(loc => Remote(loc)) as ILocalAsset;
         }
 
-        static IAssetStorategy<byte[]> Remote(Location loc)
+        static IAssetStrategy<byte[]> Remote(Location loc)
         {
             var builder = new RawBuilder();
             return new DownloadAsset<byte[]>(builder, loc);

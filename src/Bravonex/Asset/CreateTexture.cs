@@ -11,7 +11,7 @@ namespace Bravonex.Asset
         /// </summary>
         /// <param name="remoteRoot">the root directory of repository</param>
         /// <param name="path">Location has path. If you specify asset.remoteRoot="http://localhost/", and Location.path = "asset/s_002.png", the asset will be downloaded from "http://localhost/asset/s_002.png". </param>
-        public static IAssetStorategy<Texture2D> New(string remoteRoot, string path)
+        public static IAssetStrategy<Texture2D> New(string remoteRoot, string path)
         {
             var parsedPath = new ParsedPath(remoteRoot, path);
             // The factory is handed a RemoteLocation made from remoteRoot and path, so textures
@@ -19,7 +19,7 @@ namespace Bravonex.Asset
             return parsedPath.Create(loc => Remote(loc));
         }
 
-        private static IAssetStorategy<Texture2D> Remote(Location loc)
+        private static IAssetStrategy<Texture2D> Remote(Location loc)
         {
             var builder = new Texture2DBuilder();
             return new DownloadAsset<Texture2D>(builder, loc);

@@ -11,7 +11,7 @@ namespace Bravonex.Asset
         /// </summary>
         /// <param name="remoteRoot">the root directory of repository</param>
         /// <param name="path">Location has path. If you specify asset.remoteRoot="http://localhost/", and Location.path = "asset/s_002.webp", the asset will be downloaded from "http://localhost/asset/s_002.webp". </param>
-        public static IAssetStorategy<Texture2D> New(string remoteRoot, string path, int? encriptSize)
+        public static IAssetStrategy<Texture2D> New(string remoteRoot, string path, int? encriptSize)
         {
             var parsedPath = new ParsedPath(remoteRoot, path);
             // encriptSize may be null, and it is forwarded unchanged to the WebP builder so that
@@ -19,7 +19,7 @@ namespace Bravonex.Asset
             return parsedPath.Create(loc => Remote(loc, encriptSize));
         }
 
-        private static IAssetStorategy<Texture2D> Remote(Location loc, int? encriptSize)
+        private static IAssetStrategy<Texture2D> Remote(Location loc, int? encriptSize)
         {
             var builder = new WebPTextureBuilder(encriptSize);
             return new DownloadAsset<Texture2D>(builder, loc);

@@ -19,7 +19,7 @@ namespace Bravonex.Asset
         /// Every call builds a new RemoteLocation from the stored root and path, so the factory
         /// never receives a local location.
         /// </summary>
-        public IAssetStorategy<TAsset> Create<TAsset>(Func<Location, IAssetStorategy<TAsset>> remoteFactory) where TAsset : class
+        public IAssetStrategy<TAsset> Create<TAsset>(Func<Location, IAssetStrategy<TAsset>> remoteFactory) where TAsset : class
         {
             return remoteFactory(new RemoteLocation(root, path));
         }

@@ -30,8 +30,8 @@ namespace Bravonex.Class
 		/// </summary>
 		public void Load(string remoteRoot, string indexPath, ConstantValueTable table, bool download, bool encrypted, Action onFinish)
 		{
-			var storategy = CreateStreamXML.New(remoteRoot, indexPath, encrypted);
-			var factory = BravonexAssetCache.Instance.CreateFactoryByStorategy(storategy);
+			var strategy = CreateStreamXML.New(remoteRoot, indexPath, encrypted);
+			var factory = BravonexAssetCache.Instance.CreateFactoryByStrategy(strategy);
 			if (download)
 			{
 				factory.Download(true, () => Read(factory, remoteRoot, table, onFinish), () => Read(factory, remoteRoot, table, onFinish));

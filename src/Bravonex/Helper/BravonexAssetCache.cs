@@ -24,14 +24,14 @@ namespace Bravonex.Helper
 			get { return waiting > 0; }
 		}
 
-		public AssetFactory<T> CreateFactoryByStorategy<T>(IAssetStorategy<T> storategy) where T : class
+		public AssetFactory<T> CreateFactoryByStrategy<T>(IAssetStrategy<T> strategy) where T : class
 		{
-			return new AssetFactory<T>(storategy);
+			return new AssetFactory<T>(strategy);
 		}
 
-		public AssetFactory<T> CreateFactoryByIStorategy<T>(IAssetStorategy<T> storategy) where T : class
+		public AssetFactory<T> CreateFactoryByIStrategy<T>(IAssetStrategy<T> strategy) where T : class
 		{
-			return CreateFactoryByStorategy(storategy);
+			return CreateFactoryByStrategy(strategy);
 		}
 
 		/// <summary>
@@ -42,13 +42,13 @@ namespace Bravonex.Helper
 			containers.Clear();
 		}
 
-		internal AssetContainer<T> Find<T>(IAssetStorategy<T> storategy) where T : class
+		internal AssetContainer<T> Find<T>(IAssetStrategy<T> strategy) where T : class
 		{
 			AssetContainer container;
-			if (!containers.TryGetValue(storategy.Id, out container))
+			if (!containers.TryGetValue(strategy.Id, out container))
 			{
-				container = new AssetContainer<T>(storategy);
-				containers.Add(storategy.Id, container);
+				container = new AssetContainer<T>(strategy);
+				containers.Add(strategy.Id, container);
 			}
 			return (AssetContainer<T>)container;
 		}

@@ -28,19 +28,19 @@ namespace Bravonex.Lib.Asset
 	/// </summary>
 	class AssetContainer<T> : AssetContainer where T : class
 	{
-		IAssetStorategy<T> storategy;
+		IAssetStrategy<T> strategy;
 		List<AssetInstance<T>> waiting = new List<AssetInstance<T>>();
 		bool loaded;
 		T asset;
 
-		public AssetContainer(IAssetStorategy<T> storategy)
+		public AssetContainer(IAssetStrategy<T> strategy)
 		{
-			this.storategy = storategy;
+			this.strategy = strategy;
 		}
 
 		public override string Id
 		{
-			get { return storategy.Id; }
+			get { return strategy.Id; }
 		}
 
 		public AssetInstance<T> Create()
@@ -63,20 +63,20 @@ namespace Bravonex.Lib.Asset
 
 		void Load(AssetInstance<T> instance)
 		{
-			storategy.IsOnLocal(exist =>
+			strategy.IsOnLocal(exist =>
 			{
 				if (exist)
 				{
-					storategy.Load(instance, Finish);
+					strategy.Load(instance, Finish);
 					return;
 				}
 
 				var cache = BravonexAssetCache.Instance;
 				cache.waiting++;
-				storategy.Download(true, () =>
+				strategy.Download(true, () =>
 				{
 					cache.waiting--;
-					storategy.Load(instance, Finish);
+					strategy.Load(instance, Finish);
 				}, () =>
 				{
 					cache.waiting--;
@@ -118,7 +118,7 @@ namespace Bravonex.Lib.Asset
 
 			if (asset != null)
 			{
-				storategy.Unload(asset);
+				strategy.Unload(asset);
 				asset = null;
 			}
 			foreach (var dependency in dependencies)

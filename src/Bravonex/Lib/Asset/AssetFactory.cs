@@ -13,21 +13,21 @@ namespace Bravonex.Lib.Asset
 	/// </summary>
 	public class AssetFactory<T> : AssetFactory where T : class
 	{
-		IAssetStorategy<T> storategy;
+		IAssetStrategy<T> strategy;
 
-		public AssetFactory(IAssetStorategy<T> storategy)
+		public AssetFactory(IAssetStrategy<T> strategy)
 		{
-			this.storategy = storategy;
+			this.strategy = strategy;
 		}
 
 		public string Id
 		{
-			get { return storategy.Id; }
+			get { return strategy.Id; }
 		}
 
 		public void IsOnLocal(Action<bool> callback)
 		{
-			storategy.IsOnLocal(callback);
+			strategy.IsOnLocal(callback);
 		}
 
 		public void Download()
@@ -42,12 +42,12 @@ namespace Bravonex.Lib.Asset
 
 		public void Download(bool highPriority, Action callback, Action onError)
 		{
-			storategy.Download(highPriority, callback, onError);
+			strategy.Download(highPriority, callback, onError);
 		}
 
 		public AssetInstance<T> Create()
 		{
-			return BravonexAssetCache.Instance.Find(storategy).Create();
+			return BravonexAssetCache.Instance.Find(strategy).Create();
 		}
 	}
 }

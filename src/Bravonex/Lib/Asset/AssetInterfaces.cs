@@ -51,7 +51,7 @@ namespace Bravonex.Lib.Asset
 		void UpdateRecentlyUsedAt();
 	}
 
-	public interface IAssetStorategy<T> where T : class
+	public interface IAssetStrategy<T> where T : class
 	{
 		string Id { get; }
 		long LoadSize(T asset);

@@ -9,7 +9,7 @@ namespace Bravonex.Lib.Asset
     /// Strategy that keeps an asset as a file at a local path filled from a remote URL, then builds
     /// the object from the file's bytes through the builder.
     /// </summary>
-    class DownloadAsset<T> : ILocalAsset, IAssetStorategy<T> where T : class
+    class DownloadAsset<T> : ILocalAsset, IAssetStrategy<T> where T : class
     {
         IAssetBuilder<T> builder;
         string url;

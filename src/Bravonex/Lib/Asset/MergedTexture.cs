@@ -11,7 +11,7 @@ namespace Bravonex.Lib.Asset
     /// Builds one texture by running every merge method over a shared canvas sized to cover all of
     /// them.
     /// </summary>
-    public class MergedTexture : IAssetStorategy<UnityEngine.Texture2D>
+    public class MergedTexture : IAssetStrategy<UnityEngine.Texture2D>
     {
         public interface IMergeMethod
         {
@@ -24,16 +24,16 @@ namespace Bravonex.Lib.Asset
         AssetFactory<IMergeMethod>[] factories;
         string identifier;
 
-        public MergedTexture(IEnumerable<IAssetStorategy<IMergeMethod>> storategies)
+        public MergedTexture(IEnumerable<IAssetStrategy<IMergeMethod>> strategies)
         {
             // An empty set is rejected because the canvas size would be zero and the id would
             // carry no parts.
-            if (storategies.Count() == 0)
+            if (strategies.Count() == 0)
             {
                 throw new Exception();
             }
 
-            factories = storategies.Select(s => BravonexAssetCache.Instance.CreateFactoryByStorategy(s)).ToArray();
+            factories = strategies.Select(s => BravonexAssetCache.Instance.CreateFactoryByStrategy(s)).ToArray();
             // The id joins the part ids in order with "<", so the same parts in another order
             // count as a different asset.
             identifier = "MergedTexture:" + string.Join("<", factories.Select(f => f.Id).ToArray());
@@ -264,15 +264,15 @@ namespace Bravonex.Lib.Asset
     /// <summary>
     /// One part of a merge: a texture placed on the canvas with its top-left corner at coord.
     /// </summary>
-    public class MergingTexture : IAssetStorategy<MergedTexture.IMergeMethod>
+    public class MergingTexture : IAssetStrategy<MergedTexture.IMergeMethod>
     {
         AssetFactory<Texture2D> textureFactory;
         Vector2 coord;
         string id;
 
-        public MergingTexture(IAssetStorategy<Texture2D> storategy, Vector2 coord)
+        public MergingTexture(IAssetStrategy<Texture2D> strategy, Vector2 coord)
         {
-            textureFactory = BravonexAssetCache.Instance.CreateFactoryByStorategy(storategy);
+            textureFactory = BravonexAssetCache.Instance.CreateFactoryByStrategy(strategy);
             this.coord = coord;
             // The id rounds coord to whole numbers, so positions differing by less than one pixel
             // share an id.

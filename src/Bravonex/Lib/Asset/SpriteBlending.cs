@@ -10,7 +10,7 @@ namespace Bravonex.Lib.Asset
     /// Builds a sprite by passing the base sprite's texture through a chain of blend actions, each
     /// reading the previous result.
     /// </summary>
-    public class SpriteBlending : IAssetStorategy<Sprite>
+    public class SpriteBlending : IAssetStrategy<Sprite>
     {
         public struct Blend
         {
@@ -23,9 +23,9 @@ namespace Bravonex.Lib.Asset
         AssetFactory<Sprite> baseSpriteFactory;
         Action<UnityEngine.Texture, UnityEngine.RenderTexture>[] blends;
 
-        public SpriteBlending(IAssetStorategy<Sprite> baseSprite, IEnumerable<Blend> blends)
+        public SpriteBlending(IAssetStrategy<Sprite> baseSprite, IEnumerable<Blend> blends)
         {
-            this.baseSpriteFactory = BravonexAssetCache.Instance.CreateFactoryByStorategy(baseSprite);
+            this.baseSpriteFactory = BravonexAssetCache.Instance.CreateFactoryByStrategy(baseSprite);
 
             var blendArray = blends.ToArray();
 

@@ -10,14 +10,14 @@ namespace Bravonex.Lib.Asset
     /// <summary>
     /// Loads several sprites as one array that is ready only when all of them have loaded.
     /// </summary>
-    public class SpriteSet : IAssetStorategy<Sprite[]>
+    public class SpriteSet : IAssetStrategy<Sprite[]>
     {
         AssetFactory<Sprite>[] sprites;
         string identifier;
 
-        public SpriteSet(IEnumerable<IAssetStorategy<Sprite>> sprites)
+        public SpriteSet(IEnumerable<IAssetStrategy<Sprite>> sprites)
         {
-            this.sprites = sprites.Select(s => BravonexAssetCache.Instance.CreateFactoryByStorategy(s)).ToArray();
+            this.sprites = sprites.Select(s => BravonexAssetCache.Instance.CreateFactoryByStrategy(s)).ToArray();
             // Aggregate without a seed throws on an empty set; otherwise the ids are joined with
             // "+" in order.
             identifier = "SpriteSet:" + sprites.Select(spr => spr.Id).Aggregate((a, b) => a + "+" + b);

@@ -7,7 +7,7 @@ namespace Bravonex.Lib.Asset
   /// A merge step wrapped as an asset: it is always reported as local, needs no download and loads
   /// by handing back the same method object.
   /// </summary>
-  public class TextureBlending : IAssetStorategy<MergedTexture.IMergeMethod>
+  public class TextureBlending : IAssetStrategy<MergedTexture.IMergeMethod>
   {
     private string identifier;
 

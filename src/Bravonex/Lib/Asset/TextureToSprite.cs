@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace Bravonex.Lib.Asset
 {
-  public class TextureToSprite : IAssetStorategy<Sprite>
+  public class TextureToSprite : IAssetStrategy<Sprite>
   {
     private Vector2 pixelOffset;
     private Rect? crop;
@@ -14,13 +14,13 @@ namespace Bravonex.Lib.Asset
 
     private string id;
 
-    public TextureToSprite(Vector2 pixelOffset, Rect? crop, float pixelsToUnits, IAssetStorategy<Texture2D> storategy)
+    public TextureToSprite(Vector2 pixelOffset, Rect? crop, float pixelsToUnits, IAssetStrategy<Texture2D> strategy)
     {
       this.pixelOffset = pixelOffset;
       this.crop = crop;
       this.pixelsToUnits = pixelsToUnits;
 
-      factory = BravonexAssetCache.Instance.CreateFactoryByStorategy(storategy);
+      factory = BravonexAssetCache.Instance.CreateFactoryByStrategy(strategy);
       // The id holds offset, crop and source id, so the same texture with different crop settings
       // caches as separate assets.
       id = "TextureToSprite:" + pixelOffset.ToString();

@@ -4,7 +4,7 @@ using Bravonex.Helper;
 
 namespace Bravonex.Lib.Asset
 {
-  internal class WWWDownloadAsset<T> : IAssetStorategy<T> where T : class
+  internal class WWWDownloadAsset<T> : IAssetStrategy<T> where T : class
   {
     private IWWWAssetBuilder<T> builder;
 

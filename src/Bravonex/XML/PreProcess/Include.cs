@@ -25,7 +25,7 @@ namespace Bravonex.XML.PreProcess
         {
             // encrypted defaults to false and is passed through to the stream asset.
             var asset = CreateStreamXML.New(remoteRoot, this.src, this.encrypted);
-            var factory = BravonexAssetCache.Instance.CreateFactoryByStorategy(asset);
+            var factory = BravonexAssetCache.Instance.CreateFactoryByStrategy(asset);
             var instance = factory.Create();
             instance.AddLoadCallback(xml =>
             {

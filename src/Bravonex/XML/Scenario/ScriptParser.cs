@@ -127,7 +127,7 @@ namespace Bravonex.XML.Scenario {
 					, script.Src
 					, script.Encrypted
 			);
-			var factory = BravonexAssetCache.Instance.CreateFactoryByStorategy(storategy);
+			var factory = BravonexAssetCache.Instance.CreateFactoryByStrategy(storategy);
 			var instance = factory.Create();
 			instance.AddLoadCallback(xml => {
 				instance.Release();

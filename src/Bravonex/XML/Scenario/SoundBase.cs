@@ -54,7 +54,7 @@ namespace Bravonex.XML.Scenario
             {
                 if(src != null && factory == null)
                 {
-                    factory             = BravonexAssetCache.Instance.CreateFactoryByStorategy<AudioClip>(Asset.CreateAudio.New(manager.RemoteRoot, src));
+                    factory             = BravonexAssetCache.Instance.CreateFactoryByStrategy<AudioClip>(Asset.CreateAudio.New(manager.RemoteRoot, src));
                 }
 
                 if(factory != null)
@@ -70,7 +70,7 @@ namespace Bravonex.XML.Scenario
             {
                 if(src != null && factory == null)
                 {
-                    factory             = BravonexAssetCache.Instance.CreateFactoryByStorategy<AudioClip>(Asset.CreateAudio.New(manager.RemoteRoot, src));
+                    factory             = BravonexAssetCache.Instance.CreateFactoryByStrategy<AudioClip>(Asset.CreateAudio.New(manager.RemoteRoot, src));
                 }
 
                 // When not playing, an asset is created and released straight away, which loads it
@@ -106,7 +106,7 @@ namespace Bravonex.XML.Scenario
 
                 if(sound.src != null && sound.factory == null)
                 {
-                    sound.factory       = BravonexAssetCache.Instance.CreateFactoryByStorategy<AudioClip>(Asset.CreateAudio.New(manager.RemoteRoot, sound.src));
+                    sound.factory       = BravonexAssetCache.Instance.CreateFactoryByStrategy<AudioClip>(Asset.CreateAudio.New(manager.RemoteRoot, sound.src));
                 }
             }
 

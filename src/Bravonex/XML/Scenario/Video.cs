@@ -38,7 +38,7 @@ namespace Bravonex.XML.Scenario {
             // repeat the non-blocking download.
             if (this.factory == null) {
                 var asset = Bravonex.Asset.CreateRaw.New(manager.RemoteRoot, this.src);
-                this.factory = BravonexAssetCache.Instance.CreateFactoryByStorategy<byte[]>(asset as global::Bravonex.Lib.Asset.IAssetStorategy<byte[]>);
+                this.factory = BravonexAssetCache.Instance.CreateFactoryByStrategy<byte[]>(asset as global::Bravonex.Lib.Asset.IAssetStrategy<byte[]>);
                 this.path = asset.Path;
             }
             if (this.factory != null) {
@@ -57,7 +57,7 @@ namespace Bravonex.XML.Scenario {
                 this.manager = manager;
                 if (video.factory == null) {
                     var asset = Bravonex.Asset.CreateRaw.New(manager.RemoteRoot, video.src);
-                    video.factory = BravonexAssetCache.Instance.CreateFactoryByStorategy<byte[]>(asset as global::Bravonex.Lib.Asset.IAssetStorategy<byte[]>);
+                    video.factory = BravonexAssetCache.Instance.CreateFactoryByStrategy<byte[]>(asset as global::Bravonex.Lib.Asset.IAssetStrategy<byte[]>);
                     this.path = video.path = asset.Path;
                 } else {
                     this.path = video.path;

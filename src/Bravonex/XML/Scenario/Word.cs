@@ -47,7 +47,7 @@ namespace Bravonex.XML.Scenario {
             manager.OnWordReserve.Call(this.id);
             if (this.voice != null) {
                 var asset = Bravonex.Asset.CreateAudio.New(manager.RemoteRoot, this.voice);
-                var factory = BravonexAssetCache.Instance.CreateFactoryByStorategy<AudioClip>(asset);
+                var factory = BravonexAssetCache.Instance.CreateFactoryByStrategy<AudioClip>(asset);
                 //恐らくボイスはスキップの際に無視されるのでブロックしないほうがいい
                 factory.Download(false, null, null);
             }

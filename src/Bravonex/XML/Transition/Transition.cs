@@ -140,7 +140,7 @@ namespace Bravonex.XML.Transition
 
 			// 初回リソースロード
 			if ( factory == null ) {
-				factory = BravonexAssetCache.Instance.CreateFactoryByStorategy<Texture2D>( CreateTexture.New( manager.RemoteRoot , ruleImage ) );
+				factory = BravonexAssetCache.Instance.CreateFactoryByStrategy<Texture2D>( CreateTexture.New( manager.RemoteRoot , ruleImage ) );
 			}
 			var ins = factory.Create();
 			using ( var members = counter.Sync() ) {
@@ -185,7 +185,7 @@ namespace Bravonex.XML.Transition
 		public override void Reserve( NovelManager manager )
 		{
 			if ( factory == null ) {
-				factory = BravonexAssetCache.Instance.CreateFactoryByStorategy<Texture2D>( CreateTexture.New( manager.RemoteRoot , ruleImage ) );
+				factory = BravonexAssetCache.Instance.CreateFactoryByStrategy<Texture2D>( CreateTexture.New( manager.RemoteRoot , ruleImage ) );
 			}
 			// Only starts the download so that a later Start finds the texture ready.
 			factory.Download();
@@ -194,7 +194,7 @@ namespace Bravonex.XML.Transition
 		public override void Load( NovelManager manager )
 		{
 			if ( factory == null ) {
-				factory = BravonexAssetCache.Instance.CreateFactoryByStorategy<Texture2D>( CreateTexture.New( manager.RemoteRoot , ruleImage ) );
+				factory = BravonexAssetCache.Instance.CreateFactoryByStrategy<Texture2D>( CreateTexture.New( manager.RemoteRoot , ruleImage ) );
 			}
 			// Creates an instance and releases it straight away, so the texture is loaded without
 			// being held.
