@@ -19,7 +19,7 @@ namespace Bravonex.Helper
 		Type Eval();
 	}
 
-	public interface FileLoadStorategy
+	public interface FileLoadStrategy
 	{
 		/// <summary>
 		/// Hands the file bytes to the callback asynchronously.

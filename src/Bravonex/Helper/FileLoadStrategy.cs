@@ -3,7 +3,7 @@ using Bravonex.Lib.Thread;
 
 namespace Bravonex.Helper
 {
-	public class CryptedFileLoadStorategy : FileLoadStorategy
+	public class CryptedFileLoadStrategy : FileLoadStrategy
 	{
 		public void Load(string path, Action<byte[]> callback)
 		{
@@ -19,7 +19,7 @@ namespace Bravonex.Helper
 		}
 	}
 
-	public class RawFileLoadStorategy : FileLoadStorategy
+	public class RawFileLoadStrategy : FileLoadStrategy
 	{
 		public void Load(string path, Action<byte[]> callback)
 		{
