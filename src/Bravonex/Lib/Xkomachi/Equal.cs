@@ -29,7 +29,7 @@ namespace Bravonex.Lib.Xkomachi{
         var result = lb.ToBool() == rb.ToBool();
         return new BoolType(result);
       }
-      throw new InvaludArgument();
+      throw new InvalidArgument();
     }
   }
 }

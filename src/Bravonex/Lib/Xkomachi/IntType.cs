@@ -2,7 +2,7 @@ using System;
 using System.Xml.Linq;
 
 namespace Bravonex.Lib.Xkomachi{
-  public class InvaludArgument:Exception{}
+  public class InvalidArgument:Exception{}
   /// <summary>
   /// Implements both views, so a nonzero value reads as true.
   /// </summary>

@@ -21,7 +21,7 @@ namespace Bravonex.Lib.Xkomachi{
         var result = li.ToInt() < ri.ToInt();
         return new BoolType(result);
       }
-      throw new InvaludArgument();
+      throw new InvalidArgument();
     }
   }
 }

@@ -11,7 +11,7 @@ namespace Bravonex.Lib.Xkomachi{
     public Object Eval(){
       var tokenValues = tokens.Select(t => t.Eval() as IIntType).ToArray();
       if(tokenValues.Any(x => x == null))
-        throw new InvaludArgument();
+        throw new InvalidArgument();
       // Multiplication wraps silently on overflow. An empty element throws, because there is no
       // seed.
       var value = tokenValues.Select(x => x.ToInt()).Aggregate((a, b) => a * b);

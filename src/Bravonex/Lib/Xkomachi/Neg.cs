@@ -16,7 +16,7 @@ namespace Bravonex.Lib.Xkomachi{
         var result = -i.ToInt();
         return new IntType(result);
       }
-      throw new InvaludArgument();
+      throw new InvalidArgument();
     }
   }
 }

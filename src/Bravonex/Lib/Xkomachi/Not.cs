@@ -16,7 +16,7 @@ namespace Bravonex.Lib.Xkomachi{
         var result = !(b.ToBool());
         return new BoolType(result);
       }
-      throw new InvaludArgument();
+      throw new InvalidArgument();
     }
   }
 }

@@ -11,7 +11,7 @@ namespace Bravonex.Lib.Xkomachi{
     public Object Eval(){
       var token = tokens.Select(t => t.Eval() as IBoolType).ToArray();
       if(token.Any(x => x == null))
-        throw new InvaludArgument();
+        throw new InvalidArgument();
       // Aggregate with no seed throws on an empty element. All operands are evaluated.
       var result = token.Select(x => x.ToBool()).Aggregate((a, b) => a || b);
       return new BoolType(result);
