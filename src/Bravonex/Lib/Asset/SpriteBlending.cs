@@ -91,11 +91,11 @@ namespace Bravonex.Lib.Asset
                 }
                 foreach (var action in blends.Skip(1))
                 {
-                    var temp2 = temp;
+                    var previous = temp;
                     temp = RenderTexture.GetTemporary(width, height, 0, RenderTextureFormat.ARGB32);
-                    action.Call(temp2, temp);
+                    action.Call(previous, temp);
 
-                    RenderTexture.ReleaseTemporary(temp2);
+                    RenderTexture.ReleaseTemporary(previous);
                 }
 
                 Texture2D texture = new Texture2D(width, height, TextureFormat.ARGB32, false);
