@@ -74,10 +74,8 @@ namespace Bravonex.Lib.Asset
                 UnityEngine.Debug.LogError("Download error:" + message + " on " + url);
                 onError.Call();
             };
-            BravonexAssetDownloadQueue.Priority beforePriority = BravonexAssetDownloadQueue.Priority.high;
-            BravonexAssetDownloadQueue.Priority notPriority = BravonexAssetDownloadQueue.Priority.normal;
             // Downloads needed before loading go on the high-priority queue, all others on normal.
-            BravonexAssetDownloadQueue.Instance.Add(beforeLoading ? beforePriority : notPriority, item);
+            BravonexAssetDownloadQueue.Instance.Add(beforeLoading ? BravonexAssetDownloadQueue.Priority.high : BravonexAssetDownloadQueue.Priority.normal, item);
         }
 
         public void Load(AssetInstance<T> instance, Action<T> callback)

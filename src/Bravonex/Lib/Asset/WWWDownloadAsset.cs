@@ -52,10 +52,8 @@ namespace Bravonex.Lib.Asset
         Debug.LogError("Download error:" + message + " on " + url);
         onError.Call();
       };
-      BravonexAssetDownloadQueue.Priority qpHigh = BravonexAssetDownloadQueue.Priority.high;
-      BravonexAssetDownloadQueue.Priority qpNormal = BravonexAssetDownloadQueue.Priority.normal;
       // Downloads needed before loading go ahead of background ones in the shared queue.
-      BravonexAssetDownloadQueue.Instance.Add(beforeLoading ? qpHigh : qpNormal, item);
+      BravonexAssetDownloadQueue.Instance.Add(beforeLoading ? BravonexAssetDownloadQueue.Priority.high : BravonexAssetDownloadQueue.Priority.normal, item);
     }
 
     public void Load(AssetInstance<T> instance, Action<T> callback)
@@ -80,8 +78,7 @@ namespace Bravonex.Lib.Asset
         Debug.LogError("Download error:" + message + " on " + url);
         callback.Call((T)null);
       };
-      BravonexAssetDownloadQueue.Priority qpHigh = BravonexAssetDownloadQueue.Priority.high;
-      BravonexAssetDownloadQueue.Instance.Add(qpHigh, item);
+      BravonexAssetDownloadQueue.Instance.Add(BravonexAssetDownloadQueue.Priority.high, item);
     }
 
     public void Unload(T asset)
