@@ -96,10 +96,10 @@ namespace Bravonex.Lib.RenderedFont
       return chars.Select(_GetInfo).ToArray();
     }
 
-    bool RebuildChatacters(String reqestString)
+    bool RebuildCharacters(String requestString)
     {
       int before = originalFont.characterInfo.Length;
-      originalFont.RequestCharactersInTexture(reqestString, fontSize, fontStyle);
+      originalFont.RequestCharactersInTexture(requestString, fontSize, fontStyle);
       // A change in the glyph count is taken as a sign that the atlas changed and needs redrawing.
       return before != originalFont.characterInfo.Length;
     }
@@ -158,7 +158,7 @@ namespace Bravonex.Lib.RenderedFont
 
     public void WillRender()
     {
-      bool hasUpdate = RebuildChatacters(requestChars);
+      bool hasUpdate = RebuildCharacters(requestChars);
       // Pending characters are requested once and then cleared, so each request string is added to
       // the atlas only one time.
       requestChars = String.Empty;
