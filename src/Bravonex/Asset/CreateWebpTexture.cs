@@ -11,17 +11,17 @@ namespace Bravonex.Asset
         /// </summary>
         /// <param name="remoteRoot">the root directory of repository</param>
         /// <param name="path">Location has path. If you specify asset.remoteRoot="http://localhost/", and Location.path = "asset/s_002.webp", the asset will be downloaded from "http://localhost/asset/s_002.webp". </param>
-        public static IAssetStrategy<Texture2D> New(string remoteRoot, string path, int? encriptSize)
+        public static IAssetStrategy<Texture2D> New(string remoteRoot, string path, int? encryptSize)
         {
             var parsedPath = new ParsedPath(remoteRoot, path);
-            // encriptSize may be null, and it is forwarded unchanged to the WebP builder so that
+            // encryptSize may be null, and it is forwarded unchanged to the WebP builder so that
             // it decides how to decode.
-            return parsedPath.Create(loc => Remote(loc, encriptSize));
+            return parsedPath.Create(loc => Remote(loc, encryptSize));
         }
 
-        private static IAssetStrategy<Texture2D> Remote(Location loc, int? encriptSize)
+        private static IAssetStrategy<Texture2D> Remote(Location loc, int? encryptSize)
         {
-            var builder = new WebPTextureBuilder(encriptSize);
+            var builder = new WebPTextureBuilder(encryptSize);
             return new DownloadAsset<Texture2D>(builder, loc);
         }
     }
