@@ -34,7 +34,7 @@ public class BravonexTextContainer : BravonexBehaviour, ActionVariables.Setter, 
     
     public IEnumerable<ActionBehaviour> Add(IEnumerable<IMessageComponentArray> array) {
         // The wait icon is appended after the messages, so it comes last in each allocation.
-        var a = iterator.AllcateMessages(array.Concat(new [] {waitAnime} ));
+        var a = iterator.AllocateMessages(array.Concat(new [] {waitAnime} ));
         return generator.CreateActionByGroup(a, gameObject, Manager.MessageDuration);
     }
 

@@ -174,7 +174,7 @@ public class EngineTests
 		var expected = new[] { "ab@0,0", "cdefghi@20,0", "jkl@20,20" };
 
 		var iterator = new MessageGenerator(area, 3).CreateIterator();
-		Assert.Equal(expected, iterator.AllcateMessages(pieces).Select(p => Place(p.array, p.position)));
+		Assert.Equal(expected, iterator.AllocateMessages(pieces).Select(p => Place(p.array, p.position)));
 		var allocator = new MessageAllocator(area, 3);
 		Assert.Equal(expected, allocator.Allocate(pieces).Select(p => Place(p.array, p.position)));
 		// A replay, as after a font change, starts again at the top.
@@ -187,7 +187,7 @@ public class EngineTests
 		var shown = new List<string>();
 		IMessageComponentArray[] pieces = { new Piece("ab", shown), new BreakMessage(20), new Piece("cd", shown) };
 		var generator = new MessageGenerator(new Rect(0, 0, 100, 100), 1);
-		var pages = generator.CreateActionByGroup(generator.CreateIterator().AllcateMessages(pieces), new GameObject("text"), 1f).GetEnumerator();
+		var pages = generator.CreateActionByGroup(generator.CreateIterator().AllocateMessages(pieces), new GameObject("text"), 1f).GetEnumerator();
 
 		Assert.True(pages.MoveNext());
 		pages.Current.Update();

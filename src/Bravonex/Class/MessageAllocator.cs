@@ -68,7 +68,7 @@ namespace Bravonex.Class
             var resultList = new List<ComponentPosition>();
             foreach (var array in arrays)
             {
-                AllcateMain(array, resultList);
+                AllocateMain(array, resultList);
             }
 
             return resultList;
@@ -98,7 +98,7 @@ namespace Bravonex.Class
             line = 0;
         }
 
-        void AllcateMain(IMessageComponentArray array, List<ComponentPosition> result)
+        void AllocateMain(IMessageComponentArray array, List<ComponentPosition> result)
         {
             if (array.IndentClose)
             {
@@ -212,7 +212,7 @@ namespace Bravonex.Class
             pointer.x += widthList[overCount];
             // The remainder is laid out recursively, and it usually triggers a wrap because the
             // pointer now sits near the edge.
-            AllcateMain(pairOfArrays.Second, result);
+            AllocateMain(pairOfArrays.Second, result);
         }
 
 

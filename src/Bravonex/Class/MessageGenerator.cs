@@ -70,7 +70,7 @@ namespace Bravonex.Class
 				}
 			}
 
-			public IEnumerable<MessageGenerator.ComponentPosition> AllcateMessages (IEnumerable<IMessageComponentArray> arrayList)
+			public IEnumerable<MessageGenerator.ComponentPosition> AllocateMessages (IEnumerable<IMessageComponentArray> arrayList)
 			{
 				// Null pieces are skipped. Each yielded position carries a page id of line /
 				// maxLines.
@@ -171,7 +171,7 @@ namespace Bravonex.Class
 							pointer.x += widthList [i];
 							// Lays out the remainder recursively, so it may be split again over
 							// several lines.
-							var e = AllcateMessages (new IMessageComponentArray[] { pair.Second });
+							var e = AllocateMessages (new IMessageComponentArray[] { pair.Second });
 							foreach (var d in e) {
 								yield return d;
 							}
