@@ -16,7 +16,7 @@ public class BravonexActorImage : BravonexImage, IImageController {
 			if(graphic != null)
 				graphic.Sprite = sprite;
 			if(Variables != null)
-				Variables.Reflesh();
+				Variables.Refresh();
 			imageReady.Call();
 		});
 	}

@@ -18,7 +18,7 @@ public class BravonexAnimeSpriteImage : BravonexImage, IImageController {
 			graphic.Sprites = 
 				sprites.Select((spr, i) => new BravonexAnimeSprite.SpriteDuration(){sprite = spr, duration = durations[i]});
 			if(Variables != null)
-				Variables.Reflesh();
+				Variables.Refresh();
 			imageReady.Call();
 		});
 		return graphic;

@@ -23,7 +23,7 @@ public class BravonexFFmpegMovieImage : BravonexImage, IImageController {
 			ffmpeg.OnReady += () => {
 				graphic.SetTexture(sp, Cr, Cb, new Vector2(ffmpeg.Width, ffmpeg.Height));
 				if(Variables != null)
-					Variables.Reflesh();
+					Variables.Refresh();
 				imageReady.Call();
 			};
 			// On failure the graphic is hidden and imageReady never fires, so onLoad waits until

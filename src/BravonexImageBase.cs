@@ -92,7 +92,7 @@ public class BravonexImageBase : BravonexBehaviour, ActionVariables.Setter {
 	}
 
 	protected virtual void VariablesReflesh(){
-		Variables.Reflesh();
+		Variables.Refresh();
 	}
 	public BravonexLayer Parent {
 		get {

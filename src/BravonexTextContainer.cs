@@ -53,7 +53,7 @@ public class BravonexTextContainer : BravonexBehaviour, ActionVariables.Setter, 
             Vector2 origin;
             // The style position is scaled by 0.01, matching the ×100 in SetPosition.
             Variables.AddPosition("__window__", out origin).Call(value.Position * 0.01f);
-            Variables.Reflesh();
+            Variables.Refresh();
 
             area = value.Message.GetRect();
             // A new generator and iterator restart layout in the new area and line limit.
@@ -124,7 +124,7 @@ public class BravonexTextContainer : BravonexBehaviour, ActionVariables.Setter, 
             // Registers this window as the receiver of variable updates and applies the current
             // values at once.
             Variables.SetCallback(this);
-            Variables.Reflesh();
+            Variables.Refresh();
         }
     }
 

@@ -139,7 +139,7 @@ public class BravonexWindow : BravonexBehaviour, ActionVariables.Setter, Prefaba
 		set {
 			variables.Item = value;
 			Variables.SetCallback( this );
-			Variables.Reflesh();
+			Variables.Refresh();
 		}
 	}
 	public bool SetPosition( Vector2 pos ) {

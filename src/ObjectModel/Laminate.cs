@@ -62,7 +62,7 @@ namespace ObjectModel
 				graphic.AddLoadCallback(sprite =>
 				{
 					impl.Sprite = sprite;
-					if (image.Variables != null) image.Variables.Reflesh();
+					if (image.Variables != null) image.Variables.Refresh();
 					image.ImageReady.Call();
 				});
 				return;
@@ -91,7 +91,7 @@ namespace ObjectModel
 				{
 					laminate.Sprite = imageInstance.Asset;
 					laminate.LaminateTexture = laminateInstance.Asset.texture;
-					if (image.Variables != null) image.Variables.Reflesh();
+					if (image.Variables != null) image.Variables.Refresh();
 					image.ImageReady.Call();
 				});
 			}

@@ -31,7 +31,7 @@ namespace ObjectModel
 			prepared.AddLoadCallback(sprite =>
 			{
 				impl.Sprite = sprite;
-				if (image.Variables != null) image.Variables.Reflesh();
+				if (image.Variables != null) image.Variables.Refresh();
 				image.ImageReady.Call();
 			});
 		}

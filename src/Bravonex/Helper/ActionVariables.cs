@@ -198,7 +198,7 @@ namespace Bravonex.Helper
 		/// Re-sends every channel; each Set* call also fires OnVariablesUpdate, so setters see five
 		/// update events.
 		/// </summary>
-		public void Reflesh()
+		public void Refresh()
 		{
 			SetPosition();
 			SetScale();
