@@ -96,7 +96,7 @@ public class BravonexActorImage : BravonexImage, IImageController {
 			}
 			if(this != null){
 				GetComponent<SpriteRenderer>().enabled = false;
-				DestorySelf();
+				DestroySelf();
 			}
 			if(front2 != null){
 				front2.gameObject.SetActive(false);

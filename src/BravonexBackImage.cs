@@ -16,7 +16,7 @@ public class BravonexBackImage : BravonexGenericImage {
 			var name = this.Name;
 			transition.AddCallBack(()=>{
 				newImage.Name = name;
-				DestorySelf();
+				DestroySelf();
 			});
 			return transition;
 		}

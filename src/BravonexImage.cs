@@ -101,7 +101,7 @@ public class BravonexImage : BravonexImageBase, IImageController{
 				Graphic.FadeOpacity = 0.0f;
 			Variables.InvokeUpdateEvent();
 			transition = counter;
-			DestorySelf();
+			DestroySelf();
 		};
 		transition = counter;
 		return counter;

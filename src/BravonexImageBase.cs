@@ -29,7 +29,7 @@ public class BravonexImageBase : BravonexBehaviour, ActionVariables.Setter {
 		}
 	}
 	
-	public virtual void DestorySelf() {
+	public virtual void DestroySelf() {
 		if(this != null){
 			// Renamed and frozen at once because Destroy takes effect only at the end of the
 			// frame.

@@ -69,7 +69,7 @@ namespace Bravonex
 		/// </summary>
 		Bravonex.Helper.Callback OnDestroyCallback { get; set; }
 		Bravonex.Helper.ActionVariables Variables { get; set; }
-		void DestorySelf();
+		void DestroySelf();
 		Bravonex.Helper.ICounter Show(ObjectModel.ImageInterface image);
 		Bravonex.Helper.ICounter Hide();
 	}

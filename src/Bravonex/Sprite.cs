@@ -64,7 +64,7 @@ namespace Bravonex {
             set { variables.Item = value; }
         }
 
-        public void DestorySelf() {}
+        public void DestroySelf() {}
 
         
         /// <summary>
@@ -163,7 +163,7 @@ namespace Bravonex {
             set { variables.Item = value; }
         }
 
-        public void DestorySelf() {}
+        public void DestroySelf() {}
 
         private void Init(string name, int index, ActionVariables variables, BravonexLayer parent) {
             onDestroy = new Callback();
