@@ -241,7 +241,7 @@ namespace Bravonex
 				else
 				{
 					backlog.LoadBackward(index + 1, (backPart) => {
-						StepProcedure procedure = scenarioScript.CreateProcedure(backPart.TermialState);
+						StepProcedure procedure = scenarioScript.CreateProcedure(backPart.TerminalState);
 						scenarioScript.Load(-1, () => {
 							CreateBackward(scenario.Id, script, procedure, scenarioScript.Table);
 						});
@@ -336,7 +336,7 @@ namespace Bravonex
 				set { _loadPrev = value; }
 			}
 			
-			public State TermialState {
+			public State TerminalState {
 				get { return terminalState; }
 			}
 			
