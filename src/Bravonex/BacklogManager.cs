@@ -153,8 +153,7 @@ namespace Bravonex
 				throw new IndexOutOfRangeException();
 			IBackwardLog inspectee;
 			if(index == 0) {
-				IBackwardLog current = currentPart;
-				inspectee = current;
+				inspectee = currentPart;
 			}
 			else
 				inspectee = backwardLogList[index - 1];
