@@ -132,7 +132,7 @@ namespace Bravonex
 		public IEnumerable<ILog> CreateList()
 		{
 			return backwardLogList.Cast<ILog>().Reverse()
-				.Concat(Enumerable.Repeat((ILog)currentPart, 1))
+				.Concat(Enumerable.Repeat(currentPart, 1))
 				.Concat(forwardLogList.Cast<ILog>());
 		}
 		

@@ -64,7 +64,7 @@ namespace Bravonex.Class
         {
             // The anime object is created at once, and its frames are filled in later by the load
             // callback.
-            var anime = Prefab<BravonexTextAnime>.Create("Wait anime", parent, (Vector3)position);
+            var anime = Prefab<BravonexTextAnime>.Create("Wait anime", parent, position);
             var instance = animeSprite.AnimeFactory.Create();
             var counter = new UpdateCounter();
             // The callback may run after the anime object has been destroyed; then the loaded

@@ -67,7 +67,7 @@ namespace Bravonex.Class
 
         public ActionBehaviour Populate(GameObject parent, Vector2 position, float duration, int groupId)
         {
-            var img = Prefab<BravonexTextImage>.Create("img", parent, (Vector3)position);
+            var img = Prefab<BravonexTextImage>.Create("img", parent, position);
             img.SetImage(width, height);
             return img.Show(duration);
         }

@@ -171,7 +171,7 @@ namespace Bravonex.Lib.Asset
 				ThreadQueue.Sync(() =>
 				{
 					Debug.LogException(e);
-					callback.Call((Texture2D)null);
+					callback.Call(null);
 				});
 				return;
 			}

@@ -91,7 +91,7 @@ namespace Bravonex.Lib.Asset
         // The target copies the source's size, depth and format, so the blend callback always
         // writes into a texture matching its input.
         UnityEngine.RenderTexture rt = UnityEngine.RenderTexture.GetTemporary(source.width, source.height, source.depth, source.format);
-        blend.Call((UnityEngine.Texture)source, rt);
+        blend.Call(source, rt);
         // The source is handed back to the temporary pool here, so callers must not keep using the
         // texture they passed in; only the returned one stays valid.
         UnityEngine.RenderTexture.ReleaseTemporary(source);

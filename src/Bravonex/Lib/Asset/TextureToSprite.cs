@@ -60,7 +60,7 @@ namespace Bravonex.Lib.Asset
         // the temporary handle can be released at once.
         texInstance.Release();
         if (tex == null) {
-          callback.Call((Sprite)null);
+          callback.Call(null);
           return;
         }
 

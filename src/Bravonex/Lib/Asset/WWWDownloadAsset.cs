@@ -61,7 +61,7 @@ namespace Bravonex.Lib.Asset
       // A missing local file reports a null asset rather than trying the network; Download must
       // have run first.
       if (!Bravonex.Helper.FileUtils.Exists(path)) {
-        callback.Call((T)null);
+        callback.Call(null);
         return;
       }
 
@@ -76,7 +76,7 @@ namespace Bravonex.Lib.Asset
       item.onError = (string message) =>
       {
         Debug.LogError("Download error:" + message + " on " + url);
-        callback.Call((T)null);
+        callback.Call(null);
       };
       BravonexAssetDownloadQueue.Instance.Add(BravonexAssetDownloadQueue.Priority.high, item);
     }
