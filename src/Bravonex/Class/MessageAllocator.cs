@@ -139,7 +139,7 @@ namespace Bravonex.Class
             if (array.ForceBreak)
             {
                 // A huge x guarantees the next piece starts a new line.
-                pointer.x = 1.7014117e+38f;
+                pointer.x = float.MaxValue / 2;
                 currentLine.Add(array);
                 return;
             }
