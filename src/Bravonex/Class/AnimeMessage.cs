@@ -97,8 +97,7 @@ namespace Bravonex.Class
 
         public void PopulateImmediate(GameObject parent, Vector2 position, int groupId)
         {
-            var action = Populate(parent, position, 0, groupId);
-            action.Skip();
+            Populate(parent, position, 0, groupId).Skip();
         }
     }
 }

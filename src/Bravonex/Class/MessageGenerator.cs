@@ -171,8 +171,7 @@ namespace Bravonex.Class
 							pointer.x += widthList [i];
 							// Lays out the remainder recursively, so it may be split again over
 							// several lines.
-							var e = AllocateMessages (new IMessageComponentArray[] { pair.Second });
-							foreach (var d in e) {
+							foreach (var d in AllocateMessages (new IMessageComponentArray[] { pair.Second })) {
 								yield return d;
 							}
 						}
