@@ -25,9 +25,9 @@ namespace Bravonex.Class {
 			if(key == null) {
 				throw new System.Exception("Key must not be null on fetching expression.");
 			}
-			XElement image;
-			expressions.TryGetValue(key, out image);
-			return image;
+			XElement expression;
+			expressions.TryGetValue(key, out expression);
+			return expression;
 		}
 	}
 }
