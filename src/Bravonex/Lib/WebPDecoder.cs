@@ -218,29 +218,29 @@ namespace Bravonex.Lib
       offsety = this.features.height - features.height - offsety;
       // The array is pinned so the GC cannot move it while native code writes through the raw
       // pointer. The finally block always frees the pin, even when decoding throws.
-      GCHandle ptr = GCHandle.Alloc(image, GCHandleType.Pinned);
+      GCHandle handle = GCHandle.Alloc(image, GCHandleType.Pinned);
       try {
         // Points the decoder at the patch's first pixel inside the pinned base buffer. The stride
         // is the full base row width, so each decoded patch row lands in place inside the base
         // image.
-        IntPtr handle = Marshal.UnsafeAddrOfPinnedArrayElement(image, (offsetx + offsety * this.features.width) * ColorBytes);
+        IntPtr ptr = Marshal.UnsafeAddrOfPinnedArrayElement(image, (offsetx + offsety * this.features.width) * ColorBytes);
         IntPtr result;
         if(HasAlpha){
           result = WebPDecodeRGBAInto(
             data, (uint)data.Length,
-            handle, (uint)(this.features.width * features.height * ColorBytes),
+            ptr, (uint)(this.features.width * features.height * ColorBytes),
             this.features.width * ColorBytes);
         } else {
           result = WebPDecodeRGBInto(
             data, (uint)data.Length,
-            handle, (uint)(this.features.width * features.height * ColorBytes),
+            ptr, (uint)(this.features.width * features.height * ColorBytes),
             this.features.width * ColorBytes);
         }
         if(result.ToInt64() == 0){
           throw new WebPDecodeException("Decode error.");
         }
       } finally {
-        ptr.Free();
+        handle.Free();
       }
     }
 
