@@ -294,7 +294,7 @@ namespace Bravonex
 			int ssi = firsts.FindIndex(c => index < c);
 			if(ssi + 1 < scenarios.Count)
 				scenarios.RemoveRange(ssi + 1, scenarios.Count - ssi - 1);
-			for(int hh = index; hh < firsts[ssi] - 1; hh++)
+			for(int i = index; i < firsts[ssi] - 1; i++)
 				scenarios.Last().PopNode();
 			
 			novel.Next();
