@@ -67,7 +67,7 @@ public class BravonexAssetManager : MonoBehaviour, Prefabable
 		}
 
 		var storategy = CreateStreamXML.New(index.RemoteRoot, index.AssetsPath, index.AssetsEncrypted);
-		var factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy(storategy);
+		var factory = BravonexAssetCache.Instance.CreateFactoryByStrategy(storategy);
 		var asset = factory.Create();
 		asset.Release();
 
@@ -90,8 +90,8 @@ public class BravonexAssetManager : MonoBehaviour, Prefabable
 				var downloadAsset = new DownloadAsset<byte[]>(
 					new RawBuilder(), new RemoteLocation(index.RemoteRoot, src));
 
-				var factory1 = BravonexAssetHogeHoge.Instance
-					.CreateFactoryByIStorategy(downloadAsset);
+				var factory1 = BravonexAssetCache.Instance
+					.CreateFactoryByIStrategy(downloadAsset);
 
 				// Success reports progress; the other callback only counts toward completion, so
 				// FinishDownload still fires when a download fails.
@@ -128,7 +128,7 @@ public class BravonexAssetManager : MonoBehaviour, Prefabable
 		}
 
 		var storategy = CreateStreamXML.New(index.RemoteRoot, index.AssetsPath, index.AssetsEncrypted);
-		var factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy(storategy);
+		var factory = BravonexAssetCache.Instance.CreateFactoryByStrategy(storategy);
 		var asset = factory.Create();
 		asset.Release();
 		
@@ -148,8 +148,8 @@ public class BravonexAssetManager : MonoBehaviour, Prefabable
 					var downloadAsset = new DownloadAsset<byte[]>(
 						new RawBuilder(), new RemoteLocation(index.RemoteRoot, src));
 
-					var factory1 = BravonexAssetHogeHoge.Instance
-						.CreateFactoryByIStorategy(downloadAsset);
+					var factory1 = BravonexAssetCache.Instance
+						.CreateFactoryByIStrategy(downloadAsset);
 
 					var onFinished = s.Add();
 					factory1.IsOnLocal((value) =>

@@ -11,7 +11,7 @@ public class BravonexFFmpegMovieImage : BravonexImage, IImageController {
 	Texture2D Cb;
 	public void Create(ILocalAsset asset, bool loop){
 		var graphic = gameObject.AddComponent<BravonexFFmpegMovieGraphic>();
-		var factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy<byte[]> (asset as IAssetStorategy<byte[]>);
+		var factory = BravonexAssetCache.Instance.CreateFactoryByStrategy<byte[]> (asset as IAssetStrategy<byte[]>);
 		factory.Download (false, () => {
 			ffmpeg = gameObject.AddComponent<FFmpegMovieDecoder>();
 			// The decoder fills the Y, Cr and Cb plane textures, and the Y plane also backs the
@@ -23,7 +23,7 @@ public class BravonexFFmpegMovieImage : BravonexImage, IImageController {
 			ffmpeg.OnReady += () => {
 				graphic.SetTexture(sp, Cr, Cb, new Vector2(ffmpeg.Width, ffmpeg.Height));
 				if(Variables != null)
-					Variables.Reflesh();
+					Variables.Refresh();
 				imageReady.Call();
 			};
 			// On failure the graphic is hidden and imageReady never fires, so onLoad waits until

@@ -31,7 +31,7 @@ public class BravonexMMTMovieImage : BravonexImage, IImageController {
 		graphic = quad.AddComponent<BravonexMMTMobileMovieGraphic>();
 		quad.layer = this.gameObject.layer;
 		
-		var factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy<byte[]> (asset as IAssetStorategy<byte[]>);
+		var factory = BravonexAssetCache.Instance.CreateFactoryByStrategy<byte[]> (asset as IAssetStrategy<byte[]>);
 		factory.Download (true, () => {
 			var moviePlayer = gameObject.AddComponent<MMT.MobileMovieTexture>();
 			moviePlayer.Path = asset.Path;

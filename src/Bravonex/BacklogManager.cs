@@ -132,7 +132,7 @@ namespace Bravonex
 		public IEnumerable<ILog> CreateList()
 		{
 			return backwardLogList.Cast<ILog>().Reverse()
-				.Concat(Enumerable.Repeat((ILog)currentPart, 1))
+				.Concat(Enumerable.Repeat(currentPart, 1))
 				.Concat(forwardLogList.Cast<ILog>());
 		}
 		
@@ -153,8 +153,7 @@ namespace Bravonex
 				throw new IndexOutOfRangeException();
 			IBackwardLog inspectee;
 			if(index == 0) {
-				IBackwardLog current = currentPart;
-				inspectee = current;
+				inspectee = currentPart;
 			}
 			else
 				inspectee = backwardLogList[index - 1];
@@ -241,7 +240,7 @@ namespace Bravonex
 				else
 				{
 					backlog.LoadBackward(index + 1, (backPart) => {
-						StepProcedure procedure = scenarioScript.CreateProcedure(backPart.TermialState);
+						StepProcedure procedure = scenarioScript.CreateProcedure(backPart.TerminalState);
 						scenarioScript.Load(-1, () => {
 							CreateBackward(scenario.Id, script, procedure, scenarioScript.Table);
 						});
@@ -295,7 +294,7 @@ namespace Bravonex
 			int ssi = firsts.FindIndex(c => index < c);
 			if(ssi + 1 < scenarios.Count)
 				scenarios.RemoveRange(ssi + 1, scenarios.Count - ssi - 1);
-			for(int hh = index; hh < firsts[ssi] - 1; hh++)
+			for(int i = index; i < firsts[ssi] - 1; i++)
 				scenarios.Last().PopNode();
 			
 			novel.Next();
@@ -336,7 +335,7 @@ namespace Bravonex
 				set { _loadPrev = value; }
 			}
 			
-			public State TermialState {
+			public State TerminalState {
 				get { return terminalState; }
 			}
 			

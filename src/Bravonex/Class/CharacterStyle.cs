@@ -62,12 +62,12 @@ namespace Bravonex.Class
 			normal , border , shadow
 		}
 
-		public HogeFont Font {
+		public IRenderedFont Font {
 			get;
 			set;
 		}
 
-		public static HogeFont CreateFont (string fontName, int fontSize, FontStyle fontStyle, FontEffect effect, float borderWidth, float shadowRadius)
+		public static IRenderedFont CreateFont (string fontName, int fontSize, FontStyle fontStyle, FontEffect effect, float borderWidth, float shadowRadius)
 		{
 
 			// The font is loaded from Resources by name. borderWidth and shadowRadius are each
@@ -77,9 +77,9 @@ namespace Bravonex.Class
 			case FontEffect.normal:
 				return new NormalFont (font, fontSize, fontStyle);
 			case FontEffect.border:
-				return new BorderFontHoge (font, fontSize, fontStyle, borderWidth);
+				return new BorderFont (font, fontSize, fontStyle, borderWidth);
 			case FontEffect.shadow:
-				return new ShadowFontHoge (font, fontSize, fontStyle, shadowRadius);
+				return new ShadowFont (font, fontSize, fontStyle, shadowRadius);
 			default:
 				throw new Exception ("Unknown font effect");
 			}

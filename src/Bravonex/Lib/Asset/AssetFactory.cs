@@ -9,25 +9,25 @@ namespace Bravonex.Lib.Asset
 
 	/// <summary>
 	/// Makes instances of one asset. Instances of the same id share one loaded asset, kept by
-	/// BravonexAssetHogeHoge until the last of them is released.
+	/// BravonexAssetCache until the last of them is released.
 	/// </summary>
 	public class AssetFactory<T> : AssetFactory where T : class
 	{
-		IAssetStorategy<T> storategy;
+		IAssetStrategy<T> strategy;
 
-		public AssetFactory(IAssetStorategy<T> storategy)
+		public AssetFactory(IAssetStrategy<T> strategy)
 		{
-			this.storategy = storategy;
+			this.strategy = strategy;
 		}
 
 		public string Id
 		{
-			get { return storategy.Id; }
+			get { return strategy.Id; }
 		}
 
 		public void IsOnLocal(Action<bool> callback)
 		{
-			storategy.IsOnLocal(callback);
+			strategy.IsOnLocal(callback);
 		}
 
 		public void Download()
@@ -42,12 +42,12 @@ namespace Bravonex.Lib.Asset
 
 		public void Download(bool highPriority, Action callback, Action onError)
 		{
-			storategy.Download(highPriority, callback, onError);
+			strategy.Download(highPriority, callback, onError);
 		}
 
 		public AssetInstance<T> Create()
 		{
-			return BravonexAssetHogeHoge.Instance.Find(storategy).Create();
+			return BravonexAssetCache.Instance.Find(strategy).Create();
 		}
 	}
 }

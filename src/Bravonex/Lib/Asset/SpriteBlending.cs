@@ -10,7 +10,7 @@ namespace Bravonex.Lib.Asset
     /// Builds a sprite by passing the base sprite's texture through a chain of blend actions, each
     /// reading the previous result.
     /// </summary>
-    public class SpriteBlending : IAssetStorategy<Sprite>
+    public class SpriteBlending : IAssetStrategy<Sprite>
     {
         public struct Blend
         {
@@ -23,9 +23,9 @@ namespace Bravonex.Lib.Asset
         AssetFactory<Sprite> baseSpriteFactory;
         Action<UnityEngine.Texture, UnityEngine.RenderTexture>[] blends;
 
-        public SpriteBlending(IAssetStorategy<Sprite> baseSprite, IEnumerable<Blend> blends)
+        public SpriteBlending(IAssetStrategy<Sprite> baseSprite, IEnumerable<Blend> blends)
         {
-            this.baseSpriteFactory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy(baseSprite);
+            this.baseSpriteFactory = BravonexAssetCache.Instance.CreateFactoryByStrategy(baseSprite);
 
             var blendArray = blends.ToArray();
 
@@ -91,11 +91,11 @@ namespace Bravonex.Lib.Asset
                 }
                 foreach (var action in blends.Skip(1))
                 {
-                    var temp2 = temp;
+                    var previous = temp;
                     temp = RenderTexture.GetTemporary(width, height, 0, RenderTextureFormat.ARGB32);
-                    action.Call(temp2, temp);
+                    action.Call(previous, temp);
 
-                    RenderTexture.ReleaseTemporary(temp2);
+                    RenderTexture.ReleaseTemporary(previous);
                 }
 
                 Texture2D texture = new Texture2D(width, height, TextureFormat.ARGB32, false);

@@ -4,7 +4,7 @@ using Bravonex.Helper;
 
 namespace Bravonex.Lib.Asset
 {
-  internal class WWWDownloadAsset<T> : IAssetStorategy<T> where T : class
+  internal class WWWDownloadAsset<T> : IAssetStrategy<T> where T : class
   {
     private IWWWAssetBuilder<T> builder;
 
@@ -52,10 +52,8 @@ namespace Bravonex.Lib.Asset
         Debug.LogError("Download error:" + message + " on " + url);
         onError.Call();
       };
-      BravonexAssetDownloadQueue.Priority qpHigh = BravonexAssetDownloadQueue.Priority.high;
-      BravonexAssetDownloadQueue.Priority qpNormal = BravonexAssetDownloadQueue.Priority.normal;
       // Downloads needed before loading go ahead of background ones in the shared queue.
-      BravonexAssetDownloadQueue.Instance.Add(beforeLoading ? qpHigh : qpNormal, item);
+      BravonexAssetDownloadQueue.Instance.Add(beforeLoading ? BravonexAssetDownloadQueue.Priority.high : BravonexAssetDownloadQueue.Priority.normal, item);
     }
 
     public void Load(AssetInstance<T> instance, Action<T> callback)
@@ -63,7 +61,7 @@ namespace Bravonex.Lib.Asset
       // A missing local file reports a null asset rather than trying the network; Download must
       // have run first.
       if (!Bravonex.Helper.FileUtils.Exists(path)) {
-        callback.Call((T)null);
+        callback.Call(null);
         return;
       }
 
@@ -78,10 +76,9 @@ namespace Bravonex.Lib.Asset
       item.onError = (string message) =>
       {
         Debug.LogError("Download error:" + message + " on " + url);
-        callback.Call((T)null);
+        callback.Call(null);
       };
-      BravonexAssetDownloadQueue.Priority qpHigh = BravonexAssetDownloadQueue.Priority.high;
-      BravonexAssetDownloadQueue.Instance.Add(qpHigh, item);
+      BravonexAssetDownloadQueue.Instance.Add(BravonexAssetDownloadQueue.Priority.high, item);
     }
 
     public void Unload(T asset)

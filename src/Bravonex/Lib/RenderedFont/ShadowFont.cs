@@ -5,9 +5,9 @@ namespace Bravonex.Lib.RenderedFont
 {
   /// <summary>
   /// Font whose SubTexture holds a soft shadow of the glyphs: the atlas blurred over the radius,
-  /// drawn again on every rebuild. Shader state is shared as in BorderFontHoge.
+  /// drawn again on every rebuild. Shader state is shared as in BorderFont.
   /// </summary>
-  public class ShadowFontHoge : FontBase, HogeFont
+  public class ShadowFont : FontBase, IRenderedFont
   {
     static Material material = null;
     static int support;
@@ -16,7 +16,7 @@ namespace Bravonex.Lib.RenderedFont
 
     private RenderTexture subTexture;
 
-    public ShadowFontHoge(Font font, int size, FontStyle style, float radius) : base(font, size, style)
+    public ShadowFont(Font font, int size, FontStyle style, float radius) : base(font, size, style)
     {
       this.radius = radius;
     }
@@ -92,22 +92,22 @@ namespace Bravonex.Lib.RenderedFont
     }
 
 
-    void HogeFont.AddRequestChars(String chars)
+    void IRenderedFont.AddRequestChars(String chars)
     {
       AddRequestChars(chars);
     }
 
-    CharAndInfo[] HogeFont.GetInfo(String chars)
+    CharAndInfo[] IRenderedFont.GetInfo(String chars)
     {
       return GetInfo(chars);
     }
 
-    void HogeFont.WillRender()
+    void IRenderedFont.WillRender()
     {
       WillRender();
     }
 
-    void HogeFont.Dispose()
+    void IRenderedFont.Dispose()
     {
       Dispose();
       if (subTexture != null) {
@@ -115,24 +115,24 @@ namespace Bravonex.Lib.RenderedFont
       }
     }
 
-    Font HogeFont.Font
+    Font IRenderedFont.Font
     {
       get { return Font; }
     }
 
-    int HogeFont.FontSize
+    int IRenderedFont.FontSize
     {
       get { return FontSize; }
       set { FontSize = value; }
     }
 
-    FontStyle HogeFont.FontStyle
+    FontStyle IRenderedFont.FontStyle
     {
       get { return FontStyle; }
       set { FontStyle = value; }
     }
 
-    event Action<Texture> HogeFont.FontBuiltCallback
+    event Action<Texture> IRenderedFont.FontBuiltCallback
     {
       add { FontBuiltCallback += value; }
       remove { FontBuiltCallback -= value; }
