@@ -66,8 +66,8 @@ public class BravonexAssetManager : MonoBehaviour, Prefabable
 			return;
 		}
 
-		var storategy = CreateStreamXML.New(index.RemoteRoot, index.AssetsPath, index.AssetsEncrypted);
-		var factory = BravonexAssetCache.Instance.CreateFactoryByStrategy(storategy);
+		var strategy = CreateStreamXML.New(index.RemoteRoot, index.AssetsPath, index.AssetsEncrypted);
+		var factory = BravonexAssetCache.Instance.CreateFactoryByStrategy(strategy);
 		var asset = factory.Create();
 		asset.Release();
 
@@ -127,8 +127,8 @@ public class BravonexAssetManager : MonoBehaviour, Prefabable
 			return;
 		}
 
-		var storategy = CreateStreamXML.New(index.RemoteRoot, index.AssetsPath, index.AssetsEncrypted);
-		var factory = BravonexAssetCache.Instance.CreateFactoryByStrategy(storategy);
+		var strategy = CreateStreamXML.New(index.RemoteRoot, index.AssetsPath, index.AssetsEncrypted);
+		var factory = BravonexAssetCache.Instance.CreateFactoryByStrategy(strategy);
 		var asset = factory.Create();
 		asset.Release();
 		

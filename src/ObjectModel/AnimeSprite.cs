@@ -33,7 +33,7 @@ namespace ObjectModel
 
 			// All frames load as one Sprite[] asset, so the animation gets its sprites together
 			// and in XML order.
-			var com = new SpriteSet(graphics.Select(spr => spr.Storategy));
+			var com = new SpriteSet(graphics.Select(spr => spr.Strategy));
 
 			factory = BravonexAssetCache.Instance.CreateFactoryByStrategy(com);
 		}

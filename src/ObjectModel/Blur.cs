@@ -71,7 +71,7 @@ public class Blur:IMergeTexture{
 	RenderTexture.ReleaseTemporary(buffer);
     }
 
-    public IAssetStrategy<MergedTexture.IMergeMethod> MergeStorategy(){
+    public IAssetStrategy<MergedTexture.IMergeMethod> MergeStrategy(){
 	return new TextureBlending(Identifier, new TextureBlending.BlendAnother(OnRenderImage));
     }
 }

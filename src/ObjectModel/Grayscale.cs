@@ -53,7 +53,7 @@ public class Grayscale:IMergeTexture{
 	};
     }
 
-    public IAssetStrategy<MergedTexture.IMergeMethod> MergeStorategy(){
+    public IAssetStrategy<MergedTexture.IMergeMethod> MergeStrategy(){
 	return new TextureBlending(Identifier, new TextureBlending.BlendAnother((Texture source, RenderTexture dest)=>{
 	    Graphics.Blit(source,dest,Material);
 	}));

@@ -10,7 +10,7 @@ namespace ObjectModel
     /// </summary>
     public interface IMergeTexture
     {
-        IAssetStrategy<IMergeMethod> MergeStorategy();
+        IAssetStrategy<IMergeMethod> MergeStrategy();
         Vector2 Scale { get; }
     }
 }

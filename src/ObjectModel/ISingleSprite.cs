@@ -16,7 +16,7 @@ namespace ObjectModel
     /// </summary>
     public interface ISingleSprite : IGraphic, ISpriteGraphic
     {
-        IAssetStrategy<UnityEngine.Sprite> Storategy { get; }
+        IAssetStrategy<UnityEngine.Sprite> Strategy { get; }
         /// <summary>
         /// Null when the sprite has no duration.
         /// </summary>

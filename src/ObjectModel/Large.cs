@@ -42,12 +42,12 @@ namespace ObjectModel
 			}
 		}
 
-		public override IAssetStrategy<Sprite> Storategy
+		public override IAssetStrategy<Sprite> Strategy
 		{
 			get
 			{
-				if (manager.UseLargeImage) return graphics[0].Storategy;
-				return graphics[1].Storategy;
+				if (manager.UseLargeImage) return graphics[0].Strategy;
+				return graphics[1].Strategy;
 			}
 		}
 
@@ -56,10 +56,10 @@ namespace ObjectModel
 			get { if (manager.UseLargeImage) return graphics[0].SpriteFactory; return graphics[1].SpriteFactory; }
 		}
 
-		public IAssetStrategy<MergedTexture.IMergeMethod> MergeStorategy()
+		public IAssetStrategy<MergedTexture.IMergeMethod> MergeStrategy()
 		{
-			if (manager.UseLargeImage) return graphics[0].MergeStorategy();
-			return graphics[1].MergeStorategy();
+			if (manager.UseLargeImage) return graphics[0].MergeStrategy();
+			return graphics[1].MergeStrategy();
 		}
 	}
 }

@@ -14,7 +14,7 @@ namespace ObjectModel
 	public class MergedSpriteModel : SingleSpriteBase
 	{
 		Vector2 scale;
-		IAssetStrategy<Sprite> storategy;
+		IAssetStrategy<Sprite> strategy;
 		AssetFactory<Sprite> factory;
 
 		public MergedSpriteModel(XElement e,IImageManager manager) : base(e)
@@ -23,14 +23,14 @@ namespace ObjectModel
 			// The scale comes from the first child only, so an empty merge throws here.
 			scale = graphics.First().Scale;
 
-			var texStorategy = new MergedTexture(graphics.Select(m => m.MergeStorategy()));
+			var texStrategy = new MergedTexture(graphics.Select(m => m.MergeStrategy()));
 
 			// Position and crop apply to the merged result, not to each layer.
-			storategy = new TextureToSprite(PixelPosition,Crop, Utility.PixelsToUnits, texStorategy);
+			strategy = new TextureToSprite(PixelPosition,Crop, Utility.PixelsToUnits, texStrategy);
 
-			factory = BravonexAssetCache.Instance.CreateFactoryByStrategy(storategy);
+			factory = BravonexAssetCache.Instance.CreateFactoryByStrategy(strategy);
 		}
-		public override IAssetStrategy<Sprite> Storategy { get { return storategy; } }
+		public override IAssetStrategy<Sprite> Strategy { get { return strategy; } }
 		public override AssetFactory<Sprite> SpriteFactory { get { return factory; } }
 		public override Vector2 Scale { get { return scale; } }
 	}

@@ -44,7 +44,7 @@ namespace ObjectModel
 			SpriteFactory.Create().Release();
 		}
 		float? ISingleSprite.Duration { get { return Duration; } }
-		public abstract IAssetStrategy<Sprite> Storategy { get; }
+		public abstract IAssetStrategy<Sprite> Strategy { get; }
 		public abstract AssetFactory<Sprite> SpriteFactory { get; }
 	}
 }

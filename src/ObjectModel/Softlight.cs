@@ -60,7 +60,7 @@ namespace ObjectModel
 			}
 		}
 
-		public IAssetStrategy<MergedTexture.IMergeMethod> MergeStorategy()
+		public IAssetStrategy<MergedTexture.IMergeMethod> MergeStrategy()
 		{
 			return new TextureBlending(
 				Identifier,

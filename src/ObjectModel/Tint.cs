@@ -21,7 +21,7 @@ namespace ObjectModel
 		static Material material = null;
 		public string Identifier { get { return "Tint:" + color.ToCode(); } }
 		public Vector2 Scale { get { return Vector2.one; } }
-		public IAssetStrategy<MergedTexture.IMergeMethod> MergeStorategy()
+		public IAssetStrategy<MergedTexture.IMergeMethod> MergeStrategy()
 		{
 			return new TextureBlending(
 				Identifier,

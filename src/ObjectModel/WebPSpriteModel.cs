@@ -7,9 +7,9 @@ namespace ObjectModel
 {
 	public class WebPSpriteModel : SingleSpriteBase,IMergeSprite
 	{
-		IAssetStrategy<Texture2D> texStorategy;
+		IAssetStrategy<Texture2D> texStrategy;
 		AssetFactory<Sprite> factory;
-		TextureToSprite storategy;
+		TextureToSprite strategy;
 
 		public WebPSpriteModel(XElement e, string remoteRoot) : base(e)
 		{
@@ -20,17 +20,17 @@ namespace ObjectModel
 			{
 				size = e.AttributeInt("encrypt_size", -1);
 			}
-			texStorategy = Bravonex.Asset.CreateWebPTexture.New(remoteRoot, e.AttributeNNString("src"), size);
-			storategy = new TextureToSprite(PixelPosition,Crop, Utility.PixelsToUnits, texStorategy);
-			factory = BravonexAssetCache.Instance.CreateFactoryByStrategy(storategy);
+			texStrategy = Bravonex.Asset.CreateWebPTexture.New(remoteRoot, e.AttributeNNString("src"), size);
+			strategy = new TextureToSprite(PixelPosition,Crop, Utility.PixelsToUnits, texStrategy);
+			factory = BravonexAssetCache.Instance.CreateFactoryByStrategy(strategy);
 		}
-		public override IAssetStrategy<Sprite> Storategy { get { return storategy; } }
+		public override IAssetStrategy<Sprite> Strategy { get { return strategy; } }
 		public override AssetFactory<Sprite> SpriteFactory { get { return factory; } }
-		public IAssetStrategy<MergedTexture.IMergeMethod> MergeStorategy()
+		public IAssetStrategy<MergedTexture.IMergeMethod> MergeStrategy()
 		{
 			// As in NormalSpriteModel, the offset goes back to the XML's downward y for merging.
 			var offset = new Vector2(PixelPosition.x, -PixelPosition.y);
-			return new MergingTexture(texStorategy, offset);
+			return new MergingTexture(texStrategy, offset);
 		}
 	}
 }

@@ -122,12 +122,12 @@ namespace Bravonex.XML.Scenario {
 			if (loading) return;
 			loading = true;
 
-			var storategy = Asset.CreateStreamXML.New(
+			var strategy = Asset.CreateStreamXML.New(
 					manager.RemoteRoot
 					, script.Src
 					, script.Encrypted
 			);
-			var factory = BravonexAssetCache.Instance.CreateFactoryByStrategy(storategy);
+			var factory = BravonexAssetCache.Instance.CreateFactoryByStrategy(strategy);
 			var instance = factory.Create();
 			instance.AddLoadCallback(xml => {
 				instance.Release();
