@@ -324,7 +324,7 @@ public class BravonexLayer : BravonexBehaviour, Prefabable
 	/// レイヤーを破棄する。
 	/// 事前にonDestroyデリゲートが実行されます。
 	/// </summary>
-	public void DestorySelf()
+	public void DestroySelf()
 	{
 		// The name is changed first so that ReorderLayers, called from onDestroy, skips this layer
 		// while it is still in the hierarchy.

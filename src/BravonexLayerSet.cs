@@ -130,7 +130,7 @@ public class BravonexLayerSet : BravonexBehaviour, Prefabable
 
 		if (Manager.TextContainer != null && Manager.LayerSet == this)
 		{
-			Manager.TextContainer.DestorySelf();
+			Manager.TextContainer.DestroySelf();
 		}
 
 		var synchronize = new Synchronize();
@@ -244,7 +244,7 @@ public class BravonexLayerSet : BravonexBehaviour, Prefabable
 		
 		if (Manager.TextContainer != null)
 		{
-			Manager.TextContainer.DestorySelf();
+			Manager.TextContainer.DestroySelf();
 		}
 		
 		AddLayer(MainLayerName, true, true);

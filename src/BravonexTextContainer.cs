@@ -25,7 +25,7 @@ public class BravonexTextContainer : BravonexBehaviour, ActionVariables.Setter, 
     private MessageGenerator                  generator;
     private MessageGenerator.MessageIterator  iterator;
 
-    public void DestorySelf() {
+    public void DestroySelf() {
         if (this != null) {
             name = "__trashed__";
             BravonexBehaviour.Destroy(gameObject);

@@ -148,7 +148,7 @@ public class MediaTests : HostedTest
 		Assert.Equal(Tinted, Tint(sakuya));
 
 		// When the last layer goes, the next one added is ordered as in a new set.
-		novel.LayerSet.MainLayer.DestorySelf();
+		novel.LayerSet.MainLayer.DestroySelf();
 		Assert.Equal(1, novel.LayerSet.AddLayer("next", true).Order);
 	}
 

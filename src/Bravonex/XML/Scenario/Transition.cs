@@ -127,7 +127,7 @@ namespace Bravonex.XML.Scenario
 				// transitions have ended.
 				sc.AddCallBack(() => {
 					if (target != null) {
-						target.DestorySelf();
+						target.DestroySelf();
 					}
 				});
 				return sc;

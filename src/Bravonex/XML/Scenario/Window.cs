@@ -147,7 +147,7 @@ namespace Bravonex.XML.Scenario {
                     // The container is destroyed only after the close animation ends, so text
                     // stays visible while the window fades out.
                     action.AddCallBack(()=>{
-                        container.DestorySelf();
+                        container.DestroySelf();
                         this.manager.TextContainer = null;
                     });
                     manager.OnWindowClose.Call(duration);
