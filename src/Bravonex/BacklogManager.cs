@@ -498,8 +498,8 @@ namespace Bravonex
 					this.nextScenarioScript = Table.FindScenarioScript(go.ScriptId, backlog.novel);
 					
 					var me = new Point(this.ScenarioId, Script.Id, go.ContentId);
-					var destiny = new Point(nextScenarioScript.Scenario.Id, nextScenarioScript.Id, 0);
-					var save = new Save(destiny, terminalState);
+					var destination = new Point(nextScenarioScript.Scenario.Id, nextScenarioScript.Id, 0);
+					var save = new Save(destination, terminalState);
 					var newNode = this.addRecord(me, save);
 					Bravonex.Scenario.StepProcedure procedure = this.nextScenarioScript.CreateProcedure(terminalState);
 					
